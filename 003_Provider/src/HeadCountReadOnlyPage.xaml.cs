@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Provider
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HeadCountReadOnlyPage : ContentPage
+    {
+        private string actionName;
+        private DateTime selectedDate;
+
+        private IList<HeadCountLineViewModel> vmHeadCountLine;
+        public IList<HeadCountLineViewModel> VMHeadCountLine
+        {
+            get { return this.vmHeadCountLine; }
+            set
+            {
+                this.vmHeadCountLine = value;
+                this.hcLineListView.ItemsSource = value;
+            }
+        }
+
+        public HeadCountReadOnlyPage(string actionName, DateTime date, IList<DataAccess.HeadCountLineModel> vmLines)
+        {
+            InitializeComponent();
+            this.selectedDate = date;
+            this.actionName = actionName;
+            Initialize(vmLines);
+        }
+
+        /// <summary>
+        /// Lines load asynchronously after construction; until then VMHeadCountLine is null.
+        /// </summary>
+        private async void Initialize(IList<DataAccess.HeadCountLineModel> vmLines)
+        {
+            var children = await DataManager.Instance.GetChildList(selectedDate);
+            var list = vmLines.Select(x =>
+            {
+                var child = children.Where(c => c.Id == x.ChildId).FirstOrDefault();
+                return new HeadCountLineViewModel(x.HeadCountGuid, child, x);
+            }).OrderBy(x => x.Child.FirstName).ToList();
+            this.VMHeadCountLine = list;
+            // An empty count hides the list entirely.
+            hcLineListView.IsVisible = list.Count() > 0 ? true : false;
+        }
+        private void ChildSearch_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            var query = VMHeadCountLine;
+            if (string.IsNullOrEmpty(e.NewTextValue))
+            {
+                this.hcLineListView.ItemsSource = query;
+                return;
+            }
+
+            var words = e.NewTextValue.ToLower().Split(' ');
+            this.hcLineListView.ItemsSource = query.Where(x =>
+            {
+                bool contain = false;
+                foreach (var word in words)
+                {
+                    // Only the last word decides the match, as each iteration overwrites contain.
+                    contain = x.ChildName.ToLower().Contains(word);
+                }
+                return contain;
+            }).ToList();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace Provider
+{
+   public class MediaQueueDAL:BaseDAL
+    {
+       public MediaQueueDAL():base(App.DB)
+        {
+
+        }
+
+        /// <summary>
+        /// Every queued media row for the site.
+        /// </summary>
+        public System.Collections.Generic.IList<Provider.MediaQueueData> GetImaegs(int siteId)
+        {
+            lock (Database.locker)
+            {
+                var dbQuery = App.DB.GetDatabase();
+                var sql = "SELECT * FROM MediaQueueData WHERE SiteId=?";
+                return dbQuery.Query<MediaQueueData>(sql, siteId);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Provider
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class StringExtension
+    {
+        public StringExtension()
+        {
+        }
+    }
+}
