@@ -7,12 +7,8 @@ using Newtonsoft.Json;
 using System.Net.Http;
 using System.ComponentModel;
 using System.Net.Http.Headers;
-using Provider.Version1.ApiServer;
 using Xamarin.Forms.Internals;
-using Provider.Helpers.BLL;
 using Plugin.Connectivity;
-using Provider.Helpers.BLL.GlobalResources;
-using Provider.Util.BLL;
 
 namespace Provider
 {

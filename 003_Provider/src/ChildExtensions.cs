@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Provider;
-using Provider.Version1.Business;
 using static Provider.Constants;
 using static Provider.RollCallBLL;
 
@@ -52,7 +51,7 @@ namespace Provider
             {
                 // Notes are read for the first child's site only, so this assumes every child is
                 // from one site.
-                var childNotes = new Child().GetNotes(childList.First().SiteId);
+                var childNotes = new Version1.Business.Child().GetNotes(childList.First().SiteId);
                 childList.ForEach(x => {
                     if (childNotes.Any(y => y.ChildId == x.Id && y.SiteId == x.SiteId))
                     {

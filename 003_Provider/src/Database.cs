@@ -1,4 +1,3 @@
-using NUserLevelUp;
 using SQLite;
 using System;
 using System.Linq;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Plugin.Connectivity;
-using Provider.Common;
 using Rg.Plugins.Popup.Services;
 
 namespace Provider

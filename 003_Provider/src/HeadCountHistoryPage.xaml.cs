@@ -1,4 +1,3 @@
-using DataAccess;
 using Plugin.Connectivity;
 using System;
 using System.Collections;

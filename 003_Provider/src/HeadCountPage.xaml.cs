@@ -79,7 +79,7 @@ namespace Provider
 
         private HeadCountLineViewModel selectedAbsent;
 
-        public HeadCountPage(string actionName, DateTime date, IList<DataAccess.HeadCountLineModel> vmLines, bool unaccounted)
+        public HeadCountPage(string actionName, DateTime date, IList<HeadCountLineModel> vmLines, bool unaccounted)
         {
             this.IsUnAccounted = unaccounted;
             InitializeComponent();
@@ -92,7 +92,7 @@ namespace Provider
         /// async void: the list is filled after the constructor returns, so VMHeadCountLine is null
         /// until the child list loads.
         /// </summary>
-        private async void Initialize(IList<DataAccess.HeadCountLineModel> vmLines)
+        private async void Initialize(IList<HeadCountLineModel> vmLines)
         {
             var children = await DataManager.Instance.GetChildList(selectedDate);
             this.VMHeadCountLine = vmLines.Select(x =>

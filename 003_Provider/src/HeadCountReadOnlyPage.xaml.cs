@@ -23,7 +23,7 @@ namespace Provider
             }
         }
 
-        public HeadCountReadOnlyPage(string actionName, DateTime date, IList<DataAccess.HeadCountLineModel> vmLines)
+        public HeadCountReadOnlyPage(string actionName, DateTime date, IList<HeadCountLineModel> vmLines)
         {
             InitializeComponent();
             this.selectedDate = date;
@@ -34,7 +34,7 @@ namespace Provider
         /// <summary>
         /// Lines load asynchronously after construction; until then VMHeadCountLine is null.
         /// </summary>
-        private async void Initialize(IList<DataAccess.HeadCountLineModel> vmLines)
+        private async void Initialize(IList<HeadCountLineModel> vmLines)
         {
             var children = await DataManager.Instance.GetChildList(selectedDate);
             var list = vmLines.Select(x =>

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Xamarin.Forms;
 
-using Provider.CommonViews;
 
 
 namespace Provider

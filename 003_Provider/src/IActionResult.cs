@@ -2,6 +2,7 @@ namespace Provider
 {
     /// <summary>
     /// Callback used by pages and helpers to hand a result of any type back to the caller.
+    /// Generic result callback; caller identifies which component produced the result.
     /// </summary>
     public interface IActionResult
     {

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 
 using Provider.Filter;
-using Provider.CommonViews;
 
 namespace Provider
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Plugin.Settings;
-using Provider.Common;
 
 namespace Provider
 {

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
-using Provider.Pages.SignableContact;
-using Provider.Pages.SignInOut.SignInClassroom;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

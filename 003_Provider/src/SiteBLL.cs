@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Utils.LANRINIX;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Provider.Common.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,3 @@
-using Rentanex.ELearning.DataAccess;
-using Rentanex.ELearning.Models;
-using Provider.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

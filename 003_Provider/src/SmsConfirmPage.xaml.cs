@@ -1,10 +1,4 @@
-using Rentanex.ELearning.DataAccess;
-using Rentanex.ELearning.Models;
 using Plugin.Settings;
-using Provider.Common;
-using Provider.RestAPI.Common;
-using Provider.Services;
-using Provider.Utility;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Windows.Input;

@@ -1,8 +1,4 @@
-using Rentanex.ELearning.Models;
 using Plugin.Settings;
-using Provider.Common;
-using Provider.RestAPI.Common;
-using Provider.Services;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using System;

@@ -1,5 +1,3 @@
-using Provider.Common;
-using Provider.Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;

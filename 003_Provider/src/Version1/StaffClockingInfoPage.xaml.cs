@@ -1,6 +1,5 @@
 using Plugin.Connectivity;
 using Provider;
-using Provider.Toolbox;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
