@@ -52,6 +52,7 @@ namespace Provider
         {
             get
             {
+                if (Environment.GetEnvironmentVariable("PROVIDER_STORAGE") is string storage) return storage;
                 if (Constants.IsProduction)
                 {
                     return Constants.Prod_StorageEndpoint;

@@ -15,7 +15,7 @@ namespace Provider
 		public static bool IsProduction = true;
 
 		// API Address
-		public static string Root = "https://app.childcare.example";
+		public static string Root = Environment.GetEnvironmentVariable("PROVIDER_ROOT") ?? "https://app.childcare.example";
 		/// <summary>
 		/// Static fields initialise in textual order, so every path built from Root or ApiRoot must
 		/// stay below them. Changing Root moves every endpoint and media URL.
