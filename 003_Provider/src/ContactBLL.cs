@@ -118,7 +118,7 @@ namespace Provider
 					LastName = parent.LastName,
 					PhotoName = parent.PhotoName,
 					Mobile = parent.Mobile,
-					Type = ContactTypeBLL.Parent
+					Type = (int)ContactTypeEnum.Parent
 				});
 
 			// Create staff contact

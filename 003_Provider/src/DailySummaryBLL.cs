@@ -265,7 +265,7 @@ namespace Provider
 
                 foreach (var program in childRegPrograms)
                 {
-                    program.Sessions = programBLL.GetSessionByProgram(attendances, program).OrderBy(s => s.SessionName).ToList();
+                    program.Sessions = programBLL.GetSessionByProgram(attendances, program).OrderBy(s => ((SessionModel)s).SessionName).ToList();
                 }
 
                 childViewModel.Add(new ChildSummaryViewModel(attendances.Select(x => x.Child).First(), childRegPrograms, attendances));
@@ -305,7 +305,7 @@ namespace Provider
                    
                     foreach(var program in childRegPrograms)
                     {
-                        program.Sessions = programBLL.GetSessionByProgram(attendances, program).OrderBy(s => s.SessionName).ToList();                        
+                        program.Sessions = programBLL.GetSessionByProgram(attendances, program).OrderBy(s => ((SessionModel)s).SessionName).ToList();                        
                     }
               
                     childViewModel.Add(new ChildSummaryViewModel(child, childRegPrograms, attendances));

@@ -155,12 +155,12 @@ namespace Provider
 			// Program types with no case here get an empty session list.
 			switch (program.TypeId)
 			{
-				case Domain.Constants.PROGRAM_TYPE_REGULAR:
+				case (int)ProgramTypeEnum.Regular:
 					return programBll.GetRegularSessions(program, attendanceList, action, rollCallStatus);
-				case Domain.Constants.PROGRAM_TYPE_SCHOOL_NOT_IN_SESSION:
-				case Domain.Constants.PROGRAM_TYPE_OTHER:
+				case (int)ProgramTypeEnum.Holiday:
+				case (int)ProgramTypeEnum.Camp:
 					return programBll.GetOtherSessions(program, attendanceList, action, rollCallStatus);
-				case Domain.Constants.PROGRAM_TYPE_CLASS:
+				case (int)ProgramTypeEnum.Class:
 					return programBll.GetClassSessions(program, attendanceList, action, rollCallStatus);
 				default:
 					return new List<ProgramModel>();
@@ -290,7 +290,7 @@ namespace Provider
 
 				switch (programModel.TypeId)
 				{
-					case Domain.Constants.PROGRAM_TYPE_REGULAR:
+					case (int)ProgramTypeEnum.Regular:
 						if (programModel is SessionModel)
 						{
 							var sessionModel = programModel as SessionModel;
@@ -305,8 +305,8 @@ namespace Provider
 							attendanceList = attendanceList.Where(x => x.ProgramCategoryId == programModel.Id);
 						}
 						break;
-					case Domain.Constants.PROGRAM_TYPE_SCHOOL_NOT_IN_SESSION:
-					case Domain.Constants.PROGRAM_TYPE_OTHER:
+					case (int)ProgramTypeEnum.Holiday:
+					case (int)ProgramTypeEnum.Camp:
 						if (programModel is SessionModel)
 						{
 							var sessionModel = programModel as SessionModel;
@@ -318,7 +318,7 @@ namespace Provider
 							attendanceList = attendanceList.Where(x => x.SptId == programModel.Id);
 						}
 						break;
-					case Domain.Constants.PROGRAM_TYPE_CLASS:
+					case (int)ProgramTypeEnum.Class:
 						if (programModel is SessionModel)
 						{
 							var sessionModel = programModel as SessionModel;

@@ -138,12 +138,12 @@ namespace Provider
                 HeadCountLineDAL headCountLineDAL = new HeadCountLineDAL(App.DB);
                 // Shift type 0 is the same filter the head count upload uses, so the check matches
                 // what UploadAll would send.
-                var headCounts = headCountDAL.Get(shiftType: 0);
+                var headCounts = headCountDAL.Get(null, 0, null, null);
                 if (headCounts.Count > 0)
                 {
                     return true;
                 }
-                var hcLines = headCountLineDAL.GetLines();
+                var hcLines = headCountLineDAL.GetLines(null, null, null);
                 if (hcLines.Count > 0)
                 {
                     return true;
@@ -441,14 +441,14 @@ namespace Provider
         {
             HeadCountLineDAL headCountLineDAL = new HeadCountLineDAL(App.DB);
             HeadCountDAL headCountDAL = new HeadCountDAL(App.DB);
-            var headCounts = headCountDAL.GetDTO(shiftType: 0);
+            var headCounts = headCountDAL.GetDTO(0, null);
 
             var isFullySuccess = true;
 
             AppLogger.Instance.AddLog(AppLogLevel.Information, "DataSubmission", "SendAllNewHeadCount", "New HeadCount to be uploaded = " + headCounts.Count, "");
             foreach (var hcDTO in headCounts)
             {
-                var hcLinesDTO = headCountLineDAL.GetLinesDTO(hcDTO.Guid);
+                var hcLinesDTO = headCountLineDAL.GetLinesDTO(hcDTO.Guid, null);
                 AppLogger.Instance.AddLog(AppLogLevel.Information, "DataSubmission", "SendAllNewHeadCount", "HeadCount Guid = " + hcDTO.Guid + " with lines = " + hcLinesDTO.Count, "");
                 // A head count without lines is deleted locally instead of sent, and the method
                 // then returns, so any later head counts wait for the next run.
@@ -531,9 +531,9 @@ namespace Provider
         {
             HeadCountLineDAL headCountLineDAL = new HeadCountLineDAL(App.DB);
             HeadCountDAL headCountDAL = new HeadCountDAL(App.DB);
-            var localHeadCounts = headCountDAL.GetDTO(shiftType: 0);
+            var localHeadCounts = headCountDAL.GetDTO(0, null);
 
-            var headCountLines = headCountLineDAL.GetLinesDTO(isUploaded: true);
+            var headCountLines = headCountLineDAL.GetLinesDTO(null, true);
             // Scans all pending head counts for each line: quadratic in size, fine for small local
             // sets.
             headCountLines = headCountLines.Where(x =>

@@ -14,20 +14,20 @@ namespace Provider
 		#endregion Enums/Fields/Props etc...
 		#region Methods
 		/// <summary>
-		/// Maps a ContactTypeBLL value to an address slot. Any other type gives None (-1), which is
+		/// Maps a ContactTypeEnum value to an address slot. Any other type gives None (-1), which is
 		/// not a usable slot.
 		/// </summary>
 		public static ContactAddressEntityNameType Get(int type)
 		{
 			switch (type)
 			{
-				case ContactTypeBLL.Parent:
+				case (int)ContactTypeEnum.Parent:
 					return ContactAddressEntityNameType.Primary;
-				case ContactTypeBLL.ParentSecondary:
+				case (int)ContactTypeEnum.SecondaryParent:
 					return ContactAddressEntityNameType.Secondary;
-				case ContactTypeBLL.Emergency:
+				case (int)ContactTypeEnum.EmergencyContact1:
 					return ContactAddressEntityNameType.Emergency1;
-				case ContactTypeBLL.Emergency2:
+				case (int)ContactTypeEnum.EmergencyContact2:
 					return ContactAddressEntityNameType.Emergency2;
 				default:
 					return ContactAddressEntityNameType.None;

@@ -117,7 +117,7 @@ namespace Provider
             return result;
         }
 
-        public IList<HeadCountModel> GetList(string actionName, DateTime selectedDate, int siteId, int? id, string hcGuid, bool? isdirty)
+        public IList<HeadCountModel> GetList(string actionName, DateTime selectedDate, int siteId, int? id = null, string hcGuid = null, bool? isdirty = null)
         {
             var hcDAL = new HeadCountDAL(App.DB);
             var hcLineDAL = new HeadCountLineDAL(App.DB);

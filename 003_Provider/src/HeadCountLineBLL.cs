@@ -88,16 +88,16 @@ namespace Provider
             var prevBy = model.HeadCountBy;
             if(! isAccounted)
             {
-                model.Status = (int)HeadCountLineStatusType.Unaccounted;
+                model.Status = (int)HeadCountStatus.Unaccounted;
                 model.Notes = "";
             }
             else if (isAccounted && string.IsNullOrEmpty(model.Notes))
             {
-                model.Status = (int)HeadCountLineStatusType.Accounted;
+                model.Status = (int)HeadCountStatus.Accounted;
             }
             else
             {
-                model.Status = (int)HeadCountLineStatusType.Noted;
+                model.Status = (int)HeadCountStatus.Absent;
             }
             model.HeadCountOn = DateTimeCenter.GetSiteTime(siteId);
             model.HeadCountBy = App.CurrentUser.DisplayName;

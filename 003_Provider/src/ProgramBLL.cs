@@ -284,16 +284,16 @@ namespace Provider
         {
             switch (session.TypeId)
             {
-                case (int) AttendanceProgramTypes.Regular:
+                case (int) ProgramTypeEnum.Regular:
                     // Regular sessions take their Id from ProgramCategoryId and their name from
                     // SptName, as in GetRegularSessions.
                     return childAttendData.Where(x => x.ProgramCategoryId == session.Id && x.SptName == session.SessionName).Select(x => x).ToList();
-                case (int)AttendanceProgramTypes.Activity:
-                case (int)AttendanceProgramTypes.Other:
+                case (int)ProgramTypeEnum.Holiday:
+                case (int)ProgramTypeEnum.Camp:
                     // Activity and Other sessions match on SessionName, not SptName, as in
                     // GetOtherSessions.
                     return childAttendData.Where(x => x.SptId == session.Id && x.SessionName == session.SessionName).Select(x => x).ToList();
-                case (int)AttendanceProgramTypes.Class:
+                case (int)ProgramTypeEnum.Class:
                     return childAttendData.Where(x => x.SptId == session.Id && x.SptName == session.SessionName).Select(x => x).ToList();
             }
 
@@ -308,12 +308,12 @@ namespace Provider
         {
             switch (program.TypeId)
             {
-                case (int) AttendanceProgramTypes.Regular:
+                case (int) ProgramTypeEnum.Regular:
                     return GetRegularSessions(program, attendanceList);
-                case (int)AttendanceProgramTypes.Class:
+                case (int)ProgramTypeEnum.Class:
                     return GetClassSessions(program, attendanceList);
-                case (int)AttendanceProgramTypes.Activity:
-                case (int)AttendanceProgramTypes.Other:
+                case (int)ProgramTypeEnum.Holiday:
+                case (int)ProgramTypeEnum.Camp:
                     return GetOtherSessions(program, attendanceList);
             }
 
@@ -448,7 +448,7 @@ namespace Provider
             // The grouping key includes the sign-in and sign-out method ids. Records in the same
             // category with different methods therefore produce separate programs that share one
             // Id. A null type or method id becomes 0.
-            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) AttendanceProgramTypes.Regular)
+            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) ProgramTypeEnum.Regular)
                 .GroupBy(x => new
                     {x.ProgramCategoryTypeId, x.ProgramCategoryId, x.ProgramCategoryCode, x.ProgramCategoryName, x.SignInMethodId, x.SignOutMethodId})
                 .Select(g => new ProgramModel()
@@ -467,9 +467,9 @@ namespace Provider
         {
             // For non-Regular types the program is the SptId/SptName pair, not the program
             // category.
-            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) AttendanceProgramTypes.Activity ||
-                                             x.ProgramCategoryTypeId == (int)AttendanceProgramTypes.Class ||
-                                             x.ProgramCategoryTypeId == (int)AttendanceProgramTypes.Other)
+            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) ProgramTypeEnum.Holiday ||
+                                             x.ProgramCategoryTypeId == (int)ProgramTypeEnum.Class ||
+                                             x.ProgramCategoryTypeId == (int)ProgramTypeEnum.Camp)
                 .GroupBy(x => new
                 {
                     x.ProgramCategoryTypeId, x.SptId, x.SptName, x.SignInMethodId, x.SignOutMethodId
@@ -491,7 +491,7 @@ namespace Provider
         /// </summary>
         public IList<ProgramModel> GetRegularPrograms(IEnumerable<AttendanceModel> attendanceList, string action, int rollCallStatus)
         {
-            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) AttendanceProgramTypes.Regular)
+            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) ProgramTypeEnum.Regular)
                 .GroupBy(x => new
                     {x.ProgramCategoryTypeId, x.ProgramCategoryId, x.ProgramCategoryCode, x.ProgramCategoryName, x.SignInMethodId, x.SignOutMethodId})
                 .Select(g => new ProgramModel()
@@ -514,9 +514,9 @@ namespace Provider
         /// </summary>
         public IList<ProgramModel> GetOtherPrograms(IEnumerable<AttendanceModel> attendanceList, string action, int rollCallStatus)
         {
-            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) AttendanceProgramTypes.Activity ||
-                                             x.ProgramCategoryTypeId == (int)AttendanceProgramTypes.Class ||
-                                             x.ProgramCategoryTypeId == (int)AttendanceProgramTypes.Other)
+            return attendanceList.Where(x => x.ProgramCategoryTypeId == (int) ProgramTypeEnum.Holiday ||
+                                             x.ProgramCategoryTypeId == (int)ProgramTypeEnum.Class ||
+                                             x.ProgramCategoryTypeId == (int)ProgramTypeEnum.Camp)
                 .GroupBy(x => new
                     {x.ProgramCategoryTypeId, x.SptId, x.SptName, x.SignInMethodId, x.SignOutMethodId})
                 .Select(g => new ProgramModel()
