@@ -60,7 +60,7 @@ namespace Provider
         {
             get
             {
-                    return new Command(async delegate
+                    return new Command(async delegate ()
                 {
                     if (!App.Instance.IsConnected())
                     {
@@ -78,7 +78,7 @@ namespace Provider
         public ICommand OnLongPressedSyncCommand
         {
             get {
-                return new Command( async delegate
+                return new Command( async delegate ()
                 {
                     // Blocks a second menu while one is open. Every path through the menu sets
                     // this back to true.
@@ -239,7 +239,7 @@ namespace Provider
         {
             get
             {
-                return new Command(delegate
+                return new Command(delegate ()
                 {
                     OnAttendanceStatusClicked?.Invoke(this, new EventArgs());
                 });

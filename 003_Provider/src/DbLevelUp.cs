@@ -305,6 +305,7 @@ namespace Provider
                     database.CreateTable<ChildNote>();
                 else
                     DatabaseUpgradeIfNecessary(database, currentVersion, "ChildNote");
+                database.CreateTable<EntityQueue>();
                 // Set DatabaseVersion (last version in Constants.cs)
                 if (currentVersion < Constants.DatabaseLastVersion)
                     UpdateDatabaseVersion(database, Constants.DatabaseLastVersion);
