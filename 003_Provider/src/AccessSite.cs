@@ -42,7 +42,7 @@ namespace Provider
             }
         }
         /// <summary>
-        /// Key has a private setter, so it can only come from the two ids.
+        /// Key comes from the two ids; its public setter makes it a stored column.
         /// </summary>
         [SQLite.PrimaryKey]
         public string Key
@@ -51,7 +51,7 @@ namespace Provider
             {
                 return key;
             }
-            private set
+            set
             {
                 key = value;
             }

@@ -44,7 +44,7 @@ namespace Provider
         public string Key
         {
 		    get { return key; }
-		    private set
+		    set
 		    {
 			    key = value;
 		    }

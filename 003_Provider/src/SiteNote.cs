@@ -48,7 +48,7 @@ namespace Provider
         public string Key
         {
             get { return key; }
-            private set
+            set
             {
                 key = value;
             }

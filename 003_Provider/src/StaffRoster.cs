@@ -49,7 +49,7 @@ namespace Provider
             {
                 return key;
             }
-            // Unlike the note models, this setter is public, so a caller can assign a Key that
+            // The setter is public (as sqlite-net needs for a column), so a caller can assign a Key that
             // disagrees with SiteId and Id. A later Id or SiteId assignment overwrites it.
             set
             {
