@@ -55,6 +55,15 @@ namespace Provider
             return site != null ? site.Name : "";
         }
 
+        /// <summary>
+        /// Deletes the row of a stored item, such as a tapped SiteReference; an item that was never
+        /// stored deletes nothing.
+        /// </summary>
+        public int Remove(object item)
+        {
+            return siteDAL.Delete(item);
+        }
+
         public AccessSite Get(int siteId, int userId)
         {
             return siteDAL.Get(siteId, userId);
