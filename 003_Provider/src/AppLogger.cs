@@ -79,7 +79,7 @@ namespace Provider
         #endregion
 
         #region Public Functions
-        public void AddLog(AppLogLevel level, string className, string methodName, string message, string stackTrace)
+        public void AddLog(AppLogLevel level, string className, string methodName, string message, string stackTrace = "")
         {
             // Module combines both names; for example, "Home" and "Load" give "Class = Home,
             // Method = Load".

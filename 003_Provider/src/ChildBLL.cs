@@ -269,7 +269,7 @@ namespace Provider
         /// Inner join: only children that have a contact row for contactId at the current site are
         /// kept.
         /// </summary>
-        public IList<ChildModel> GetByContact(IList<ChildModel> children, int contactId, bool? isActive) {
+        public IList<ChildModel> GetByContact(IList<ChildModel> children, int contactId, bool? isActive = null) {
             ChildDAL childDAL = new ChildDAL(App.DB);
             var childrenContact = childDAL.GetChildrenByContact(contactId, isActive);
 

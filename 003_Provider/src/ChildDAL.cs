@@ -120,7 +120,7 @@ namespace Provider
         /// A null childId returns medical rows for every child at the site; each nullable filter is
         /// bound twice.
         /// </summary>
-        public IList<ChildMedicalModel> GetAllMedical(int? childId, bool? isActive = null)
+        public IList<ChildMedicalModel> GetAllMedical(int? childId = null, bool? isActive = null)
         {
             lock (Database.locker)
             {

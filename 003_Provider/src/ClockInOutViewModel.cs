@@ -104,7 +104,7 @@ namespace Provider
 		{
 			get
 			{
-				return new Command(async delegate
+				return new Command(async () =>
 				{
                     if (this.roster.ClockingStatus.Equals(ClockInOut.Status.None))
                     {

@@ -255,6 +255,26 @@ namespace Provider
 		/// </summary>
 		public static int FromAge = 0;
 		public static int ToAge = 20;
+
+		/// <summary>
+		/// The server's data packages whose first download EntityBLL.IsInitial checks.
+		/// </summary>
+		public enum Entity
+		{
+			fEntity, Global_Account, Global_Entity, Global_Site, Global_User, Site_Child, Site_Group,
+			Site_Permission, Site_Provider, Site_User, Global_ChildGroup, Global_AccountGroup,
+			Site_Classroom, Global_Role, LayoutFloor
+		}
+
+		/// <summary>
+		/// Entity.DownloadStatus values; they are the EntityStatusType codes EntityDAL filters on.
+		/// </summary>
+		public enum DownloadStatus
+		{
+			Start = (int)EntityStatusType.Downloading,
+			Completed = (int)EntityStatusType.Done,
+			Failed = (int)EntityStatusType.Error
+		}
 	}
 	#endregion Constants
 }

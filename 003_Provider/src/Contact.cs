@@ -16,7 +16,7 @@ namespace Provider
         public string Key
         {
             get { return key; }
-            private set { key = value; }
+            set { key = value; }
         }
 
         /// <summary>

@@ -282,7 +282,7 @@ namespace Provider
         {
             var programBLL = new ProgramBLL();
 
-            var unfilteredList = await DataManager.Instance.GetChildList(session, date);
+            var unfilteredList = await DataManager.Instance.GetChildList(session, date, "");
             var attendanceList = ApplyFilter(DataManager.Instance.GetAttendances(), filter);
 
             var childList = unfilteredList;

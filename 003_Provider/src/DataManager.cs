@@ -350,7 +350,7 @@ namespace Provider
 			}
 		}
 
-		public IList<AttendanceModel> GetAttendances(string action, int? schoolId = null)
+		public IList<AttendanceModel> GetAttendances(string action = "", int? schoolId = null)
 		{
 			if (!schoolId.HasValue)
 			{

@@ -18,11 +18,11 @@ namespace Provider
         {
             get
             {
-                if (CrossDeviceInfo.Current.Platform == Platform.Android)
+                if (CrossDeviceInfo.Current.Platform == Plugin.DeviceInfo.Abstractions.Platform.Android)
                 {
                     return ListViewCachingStrategy.RecycleElement;
                 }
-                if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+                if (CrossDeviceInfo.Current.Platform == Plugin.DeviceInfo.Abstractions.Platform.iOS)
                 {
                     return ListViewCachingStrategy.RetainElement;
                 }

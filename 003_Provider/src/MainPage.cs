@@ -33,7 +33,7 @@ namespace Provider
                                                     AppResources.labelMissingSignature,
                                                     AppResources.labelChildInfo,
                                                     AppResources.labelStaff,
-                                                    AppResources.labelRenneza,
+                                                    AppResources.labelOscar,
                                                     AppResources.labelData,
                                                     AppResources.labelSetting,
                                                     AppResources.labelSmsEmergency};
@@ -65,7 +65,7 @@ namespace Provider
                 { actions[9] , new string[] { UserPermissionOption.SignIn, UserPermissionOption.SignOut } },
                 { actions[10] , new string[] { UserPermissionOption.ChildManagement} },
                 { actions[11] , new string[] { UserPermissionOption.Staff} },
-                { actions[12] , new string[] { UserPermissionOption.Renneza} },
+                { actions[12] , new string[] { UserPermissionOption.Oscar} },
                 { actions[13] , new string[] { UserPermissionOption.Data} },
                 { actions[14] , new string[] { UserPermissionOption.Settings} },
                 { actions[15] , new string[] { UserPermissionOption.SmsEmergency} }
@@ -399,10 +399,10 @@ namespace Provider
             {
                 return new String[]
                 {
-                        AppResources.labelRennezaTracking,
-                        Constants.LinkRennezaForms,
-                        AppResources.labelRennezaReview,
-                        Constants.LinkRennezaReview
+                        AppResources.labelOscarTracking,
+                        Constants.LinkOscarForms,
+                        AppResources.labelOscarReview,
+                        Constants.LinkOscarReview
                 };
             }
             else if (actions[13].Equals(action))

@@ -52,7 +52,7 @@ namespace Provider
         /// The site comes from App.CurrentSite, not from an argument. Null filters are skipped,
         /// since each value is bound twice for "? IS NULL OR".
         /// </summary>
-        public IList<ParentModel> GetParents(int? id, int? contactId, bool? hasMissingSignature, bool? isActive = null)
+        public IList<ParentModel> GetParents(int? id = null, int? contactId = null, bool? hasMissingSignature = null, bool? isActive = null)
         {
             lock (Database.locker)
             {

@@ -56,7 +56,7 @@ namespace Provider
             {
                 // The parent is messaged only when ParentMobile has non-whitespace text. The
                 // parent is still included when the level is higher.
-                if (level >= SmsNotification.Level.Parent)
+                if (level >= SmsNotification.Level.ParentAndGuardianOne)
                 {
                     if (!string.IsNullOrWhiteSpace(child.ParentMobile))
                     {
@@ -79,7 +79,7 @@ namespace Provider
 
                 }
 
-                if (level >= SmsNotification.Level.ParentAndSecondaryContact)
+                if (level >= SmsNotification.Level.ParentAndGuardianOneAndTwo)
                 {
                     // Only contacts typed as SecondaryParent are messaged here. Contacts of any
                     // other type are left out at this level.
@@ -104,7 +104,7 @@ namespace Provider
                     }
                 }
 
-                if (level >= SmsNotification.Level.ParentSecondaryAndEmergencyContact)
+                if (level >= SmsNotification.Level.ParentAndGuardianAndEmergency)
                 {
                     // Emergency contacts are added only at the highest level, on top of the parent
                     // and secondary contacts.

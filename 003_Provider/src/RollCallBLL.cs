@@ -18,6 +18,29 @@ namespace Provider
 		}
 
 		/// <summary>
+		/// Roll-call action ids (RollCallTransaction.ActionId), as ActionTypeEnum numbers them.
+		/// The parent sign-in/out actions after a driver leg are not written here and have ids of
+		/// their own.
+		/// </summary>
+		public enum ActionType
+		{
+			OnSite_Absent = (int)ActionTypeEnum.Absent,
+			Pickup_Absent = (int)ActionTypeEnum.PickupAbsent,
+			Delivery_Absent = (int)ActionTypeEnum.DeliveryAbsent,
+			OnSite_ParentOverride_Absent = 33,
+			Pickup_ParentOverride_Absent = 34,
+			Delivery_ParentOverride_Absent = 35,
+			Pickup_ParentSignedOut = 36,
+			Pickup_ParentOverride_ParentSignedOut = 37,
+			Pickup_DriverMarkedAbsent_ParentSignedOut = 38,
+			OnSite_NoPickUp_ParentSignedOut = 39,
+			OnSite_NoPickUp_ParentOverride_ParentSignedOut = 40,
+			OnSite_NoDelivery_ParentSignedIn = 41,
+			OnSite_NoDelivery_ParentOverride_ParentSignedIn = 42,
+			Delivery_DriverMarkedAbsent_ParentSignedIn = 43
+		}
+
+		/// <summary>
 		/// Gets the action taken from.
 		/// </summary>
 		/// <returns>The action taken from.</returns>

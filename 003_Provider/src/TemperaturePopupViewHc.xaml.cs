@@ -10,12 +10,12 @@ namespace Provider
 {
 	public partial class TemperaturePopupViewHc : PopupPage
 	{
-		private HeadCountLineViewModel headcountLineViewModel;
+		private Version1.HeadCountLineViewModel headcountLineViewModel;
 		private Decimal? decimalTemp;
     private IAsyncRefreshable _context;
     
 
-		public TemperaturePopupViewHc(HeadCountLineViewModel selectedHeadcountLine, IAsyncRefreshable context, bool readOnly = false)
+		public TemperaturePopupViewHc(Version1.HeadCountLineViewModel selectedHeadcountLine, IAsyncRefreshable context, bool readOnly = false)
 		{
 			InitializeComponent();
 			headcountLineViewModel = selectedHeadcountLine;
