@@ -80,9 +80,8 @@ namespace Provider
             {
                 return new Command(async obj =>
                 {
-                    // This pops from the popup stack, but the page itself is pushed with
-                    // Navigation.PushAsync by ChildrenSummaryPage.
-                    await PopupNavigation.Instance.PopAsync(true);
+                    // ChildrenSummaryPage pushes this page with Navigation.PushAsync.
+                    await Navigation.PopAsync(true);
                 });
             }
         }

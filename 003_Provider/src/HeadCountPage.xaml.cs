@@ -58,7 +58,7 @@ namespace Provider
         {
             get
             {
-                var baseBll = new BLL.BaseBLL();
+                var baseBll = new BaseBLL();
                 return baseBll.IsCurrentDate(selectedDate, Settings.CurrentSiteId);
             }
         }
