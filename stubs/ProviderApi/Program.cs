@@ -121,10 +121,7 @@ api.MapGet("/User/StaffInfo", (HttpContext ctx) =>
 {
     var user = User(ctx);
     var info = (JsonObject)user.DeepClone();
-    info.Remove("Password");
-    info.Remove("Sites");
-    info.Remove("UpdatedOn");
-    info.Remove("IsActive");
+    foreach (var key in new[] { "Password", "Sites", "UpdatedOn", "IsActive", "Installation" }) info.Remove(key);
     info["AccesssSites"] = new JsonArray(V<int[]>(user["Sites"]).Select(id => store.Find("Sites", id)).OfType<JsonObject>()
         .Select(s => (JsonNode)new JsonObject { ["Id"] = I(s["Id"]), ["UserId"] = I(user["Id"]), ["Name"] = S(s["Name"]), ["TypeId"] = I(s["TypeId"]) }).ToArray());
     return info;
@@ -158,8 +155,8 @@ foreach (var (route, table) in new[] { ("ChildProfiles", "Children"), ("Contacts
             o["HasMissingSignature"] = store.MissingSignatureIds.Any(id => store.Find("Children", I(store.AttendanceById(id)!["ChildId"]))?["ParentId"] is JsonNode p && I(p) == I(row["Id"]));
         return o;
     })));
-// {2}: the day the parent notes must be in force on (when it is a date).
-api.MapGet("/Mobile/ParentNotes/{siteId:int}/{since}/{day}", (int siteId, string since, string day) =>
+// {1}: the day the parent notes must be in force on (when it is a date).
+api.MapGet("/Mobile/ParentNotes/{siteId:int}/{day}/{since}", (int siteId, string day, string since) =>
     Rows(store.Pull("ParentNotes", siteId, since).Where(n => Since(day) is not DateTime d || !(D(n["NoteDate"]) > d) && !(D(n["ExpiryDate"]) < d.Date))));
 api.MapGet("/Mobile/FeederSchools/{siteId:int}", (int siteId) => Rows(store.Pull("FeederSchools", siteId, null)));
 api.MapGet("/Mobile/ServerCommands/{siteId:int}/{userId:int}", (int siteId, int userId) =>
@@ -321,10 +318,25 @@ api.MapPost("/Mobile/QuickBooking", (JsonObject b) => Book(I(b["SiteId"]), V<int
 api.MapPost("/Mobile/QuickBookingHoliday", (JsonObject b) =>
     Book(I(b["SiteId"]), V<int[]>(b["ChildIds"]), (b["Sessions"] as JsonArray ?? new JsonArray()).Select(s => I(s!["SessionId"]))));
 
-// Push registration (notification hub stand-in): remembers whether the user's device is registered.
-app.MapMethods("/notifapi/v1/Notification/InstallWithNotificationHub/false", new[] { "GET", "POST" }, (HttpContext ctx) => { User(ctx)["PushInstalled"] = true; return true; });
-app.MapMethods("/notifapi/v1/Notification/UninstallWithNotificationHub/false", new[] { "GET", "POST" }, (HttpContext ctx) => { User(ctx)["PushInstalled"] = false; return true; });
-app.MapMethods("/notifapi/v1/Notification/CheckWithNotificationHub", new[] { "GET", "POST" }, (HttpContext ctx) => V<bool>(User(ctx)["PushInstalled"]));
+// Push registration (notification hub stand-in): keeps each user's installation; Check records a
+// test notification to it.
+app.MapPost("/notifapi/v1/Notification/InstallWithNotificationHub/false", (HttpContext ctx, JsonObject installation) =>
+{
+    User(ctx)["Installation"] = installation.DeepClone();
+    return Done();
+});
+app.MapPost("/notifapi/v1/Notification/UninstallWithNotificationHub/false", (HttpContext ctx) =>
+{
+    User(ctx).Remove("Installation");
+    return Done();
+});
+app.MapPost("/notifapi/v1/Notification/CheckWithNotificationHub", (HttpContext ctx) =>
+{
+    if (User(ctx)["Installation"] is not JsonObject installation)
+        return Results.BadRequest(new { Message = "This device is not registered for notifications." });
+    store.Add("Notifications", new { UserId = I(User(ctx)["Id"]), Installation = installation, Message = "Test notification" });
+    return Done();
+});
 
 // The app's signature containers, in the blob storage the app is pointed at.
 if (Environment.GetEnvironmentVariable("PROVIDER_STORAGE") is string storage)
