@@ -136,7 +136,7 @@ namespace Provider
             {
                 HeadCountDAL headCountDAL = new HeadCountDAL(App.DB);
                 HeadCountLineDAL headCountLineDAL = new HeadCountLineDAL(App.DB);
-                // Shift type 0 is the same filter the head count upload uses, so the check matches
+                // Id 0 (not yet on the server) is the same filter the head count upload uses, so the check matches
                 // what UploadAll would send.
                 var headCounts = headCountDAL.Get(null, 0, null, null);
                 if (headCounts.Count > 0)
@@ -433,7 +433,7 @@ namespace Provider
         }
 
         /// <summary>
-        /// Posts each unsent head count (shift type 0) with its lines, and deletes the local head
+        /// Posts each unsent head count (Id 0) with its lines, and deletes the local head
         /// count and lines on success. Failures leave the records for retry and make the result
         /// false.
         /// </summary>
