@@ -183,8 +183,8 @@ namespace Provider
 
             var actionTakenFrom = rollCallBLL.GetActionTakenFrom(actionName);
             // On-site events take the child's actual sign-in or sign-out time when that status
-            // applies; Value throws if the time is null. Pickup and delivery events, and parent
-            // sign-outs after pickup, use the current site time.
+            // applies, or the current site time when there is none (an absence clears it). Pickup
+            // and delivery events, and parent sign-outs after pickup, use the current site time.
             if (actionTakenFrom == RollCallBLL.ActionTakenFrom.OnSite)
             {
                 if (actionTypeId == (int)RollCallBLL.ActionType.Pickup_ParentSignedOut
@@ -198,11 +198,11 @@ namespace Provider
                     var status = rollCallBLL.GetStatusFromActionName(actionName);
                     if (status == RollCallBLL.Status.SignedIn)
                     {
-                        rollCall.HappenedOn = attendance.ActualStart.Value;
+                        rollCall.HappenedOn = attendance.ActualStart ?? today;
                     }
                     else if (status == RollCallBLL.Status.SignedOut)
                     {
-                        rollCall.HappenedOn = attendance.ActualEnd.Value;
+                        rollCall.HappenedOn = attendance.ActualEnd ?? today;
                     }
                     else
                     {
