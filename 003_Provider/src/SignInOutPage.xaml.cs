@@ -179,7 +179,7 @@ namespace Provider
                     case 1140: //By Roster
                         if (ActionNameType.IsActionSignIn(ActionName))
                         {
-                            await new RollCallBLL().SignIn(ActionName, Program.TypeId, methodId, SelectedRollCall.Child);
+                            await new RollCallBLL().SignIn(ActionName, Program.TypeId, methodId, SelectedRollCall.Child, null);
 
                             // The child leaves the pending list only after the sign-in call
                             // returns.
@@ -187,7 +187,7 @@ namespace Provider
                         }
                         else if (ActionNameType.IsActionSignOut(ActionName))
                         {
-                            await new RollCallBLL().SignOut(ActionName, Program.TypeId, methodId, SelectedRollCall.Child);
+                            await new RollCallBLL().SignOut(ActionName, Program.TypeId, methodId, SelectedRollCall.Child, null);
                             RemoveRollCall(new List<ChildModel>() { SelectedRollCall.Child });
                         }
                         break;
