@@ -46,13 +46,13 @@ namespace Provider.Host
             lines.Add(new[] { 10, 10 + (n * 7) % 60, 190, 70 - (n * 11) % 60 });
         }
 
-        /// <summary>Loads what a web view shows: the TokenWebView's host and URL with its cookies and token, or a PDF's address.</summary>
+        /// <summary>Loads what a web view shows: the TokenWebView's URL (WebViewPage builds it from HostUrl) with its cookies and token, or a PDF's address.</summary>
         public static string Load(WebView view)
         {
             string address;
             if (view is TokenWebView token)
             {
-                address = (token.HostUrl ?? "") + token.Url;
+                address = token.Url;
             }
             else if (view is PdfWebView pdf)
             {
