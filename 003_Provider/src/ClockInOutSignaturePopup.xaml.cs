@@ -70,7 +70,7 @@ namespace Provider
 
             // Refreshes the top page of the navigation stack, so the roster behind the popup shows
             // the new status before the popup closes.
-            var current = Navigation.NavigationStack[Navigation.NavigationStack.Count - 1];
+            var current = Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 1];
             if (current is IAsyncRefreshable)
             {
                 await(current as IAsyncRefreshable).RefreshAsync();
@@ -82,7 +82,7 @@ namespace Provider
         async void OnCancel(object sender, EventArgs e)
         {
             // Cancel also refreshes the page underneath before closing.
-            var current = Navigation.NavigationStack[Navigation.NavigationStack.Count - 1];
+            var current = Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 1];
             if (current is IAsyncRefreshable)
             {
                 await (current as IAsyncRefreshable).RefreshAsync();
