@@ -30,11 +30,13 @@ namespace Provider.Host
             public Action<string> Answer;
         }
 
+        private static readonly PropertyInfo platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
         private static readonly MethodInfo cellTapped = typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
         private readonly List<Control> controls = new List<Control>();
         private readonly List<Dialog> dialogs = new List<Dialog>();
         private List<Page> shown = new List<Page>();
+        private readonly HashSet<NavigationPage> animated = new HashSet<NavigationPage>();
         private readonly int quietMs;
 
         public App App { get; private set; }
@@ -142,7 +144,8 @@ namespace Provider.Host
                 case "wait":
                     return "";
             }
-            if (p.Length < 2 || !int.TryParse(p[1], out var number) || number < 1 || number > controls.Count)
+            var number = p.Length < 2 ? 0 : Find(p[1]);
+            if (number < 1 || number > controls.Count)
                 return "usage: tap N | type N TEXT | pick N ROW | sign N | back | answer TEXT | sleep | resume | wait SECONDS | quit";
             var c = controls[number - 1];
             switch (p[0])
@@ -158,6 +161,14 @@ namespace Provider.Host
             return "unknown command " + p[0];
         }
 
+        /// <summary>A control by its number, or the first one whose line shows the text.</summary>
+        private int Find(string what)
+        {
+            if (int.TryParse(what, out var number)) return number;
+            var line = Render().Split('\n').FirstOrDefault(l => l.Contains("] ") && l.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0);
+            return line == null ? 0 : int.Parse(line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1));
+        }
+
         private string Tap(Control c)
         {
             switch (c.Target)
@@ -171,6 +182,7 @@ namespace Provider.Host
                 case EntryCell cell: cell.SendCompleted(); break;
                 case Cell cell: cellTapped.Invoke(cell, null); break;
                 case Button button: button.SendClicked(); break;
+                case ImageButton imageButton: ((IButtonController)imageButton).SendClicked(); break;
                 case Switch s: s.IsToggled = !s.IsToggled; break;
                 case CheckBox box: box.IsChecked = !box.IsChecked; break;
                 case SearchBar bar: bar.OnSearchButtonPressed(); break;
@@ -240,6 +252,12 @@ namespace Provider.Host
                 var changed = Ui.Invoke(() =>
                 {
                     var now = Visible();
+                    // A renderer's push animates: the app's await of PushAsync ends a moment later, not at once.
+                    foreach (INavigationPageController nav in now.OfType<NavigationPage>().Where(x => animated.Add(x)))
+                        nav.PushRequested += (s, a) => a.Task = a.Animated ? System.Threading.Tasks.Task.Delay(20).ContinueWith(t => true) : null;
+                    // A page shows its alerts only once a renderer has taken it on.
+                    foreach (var page in now.Concat(now.SelectMany(x => x.Navigation.NavigationStack)).Where(x => x != null && !(bool)platformEnabled.GetValue(x)).ToList())
+                        platformEnabled.SetValue(page, true);
                     var gone = shown.Where(x => !now.Contains(x)).ToList();
                     var come = now.Where(x => !shown.Contains(x)).ToList();
                     shown = now;

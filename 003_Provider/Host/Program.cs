@@ -9,7 +9,7 @@ namespace Provider.Host
         {
             var data = Environment.GetEnvironmentVariable("PROVIDER_DATA") ?? "provider-data";
             var host = new AppHost(data);
-            Console.WriteLine("commands: tap N | type N TEXT | pick N ROW | sign N | back | answer TEXT | sleep | resume | wait SECONDS | quit");
+            Console.WriteLine("commands (N: a number, or a word its line shows): tap N | type N TEXT | pick N ROW | sign N | back | answer TEXT | sleep | resume | wait SECONDS | quit");
             while (true)
             {
                 Console.Write(host.Screen);

@@ -12,7 +12,8 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
 var app = builder.Build();
-var store = new Store(app.Configuration["Seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+var seedPath = app.Configuration["Seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
+var store = new Store(seedPath);
 var mediaFolder = app.Configuration["Media"] ?? Path.Combine(AppContext.BaseDirectory, "media");
 var gate = new SemaphoreSlim(1);
 
@@ -108,6 +109,8 @@ app.MapGet("/Media/{**path}", (string path) =>
 
 // Recorded SMS, for tests.
 app.MapGet("/stub/sms", () => Rows(store.Rows("Sms")));
+// For tests: back to the seed, as on a fresh start.
+app.MapPost("/stub/reset", () => { store = new Store(seedPath); return Results.Ok(); });
 
 var api = app.MapGroup("/api/v1");
 api.MapGet("/Mobile", () => Results.Text("\"alive\"", "application/json"));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Provider.Host;
 using Xunit;
@@ -15,11 +16,30 @@ namespace Provider.Tests
         public AppHost Host { get; private set; }
         public string Data { get; }
 
+        /// <summary>The backend stand-in the app talks to (PROVIDER_ROOT, set by .ci/run).</summary>
+        public static readonly string Root = Environment.GetEnvironmentVariable("PROVIDER_ROOT");
+
+        /// <summary>A first start on a new data folder, against the stand-in's seed; with a folder, a restart.</summary>
         public TestApp(string data = null)
         {
+            if (data == null)
+            {
+                using (var client = new HttpClient()) client.PostAsync(Root + "/stub/reset", null).Result.EnsureSuccessStatusCode();
+            }
             Data = data ?? Path.Combine(Path.GetTempPath(), "provider-test-" + Guid.NewGuid().ToString("N"));
             Host = new AppHost(Data);
         }
+
+        /// <summary>A seed user logged in on a new device, its site initialised, at home.</summary>
+        public static TestApp AtHome(string user = "manager", string password = "manager123", string site = "Hillside")
+        {
+            var app = new TestApp().LogIn(user, password);
+            app.Tap(site).Answer("OK").Answer("Yes");
+            Assert.IsType<MainPage>(app.Top);
+            return app;
+        }
+
+        public TestApp LogIn(string user, string password) => Type("Username", user).Type("Password", password).Tap("(Log In)");
 
         /// <summary>Stops the app and starts it again on the same data folder.</summary>
         public TestApp Restart()
@@ -35,7 +55,13 @@ namespace Provider.Tests
         /// <summary>The number of the first control whose line holds the text.</summary>
         public int Find(string text)
         {
-            var line = Screen.Split('\n').FirstOrDefault(l => Regex.IsMatch(l, @"\[\d+\]") && l.Contains(text));
+            // Work the app hands to other threads can outlast the host's quiet wait: look again for a while.
+            string line = null;
+            for (var i = 0; i < 100 && line == null; i++)
+            {
+                if (i > 0) System.Threading.Thread.Sleep(200);
+                line = Screen.Split('\n').FirstOrDefault(l => Regex.IsMatch(l, @"\[\d+\]") && l.Contains(text));
+            }
             Assert.True(line != null, "no control shows '" + text + "' on:\n" + Screen);
             return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
         }
@@ -51,6 +77,10 @@ namespace Provider.Tests
 
         public TestApp Type(string text, string value) => Run("type " + Find(text) + " " + value);
 
-        public TestApp Answer(string text) => Run("answer " + text);
+        public TestApp Answer(string text)
+        {
+            for (var i = 0; i < 100 && !Screen.Contains(">>> "); i++) System.Threading.Thread.Sleep(200);
+            return Run("answer " + text);
+        }
     }
 }

@@ -5,5 +5,12 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
+        /// <summary>
+        /// Back closes the popup unless the popup handles it (PopupNavigation, not the app's modal stack).
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
     }
 }
