@@ -62,7 +62,7 @@ namespace Provider
             // An empty path means the image was not saved, so clocking is not attempted.
             if (string.IsNullOrEmpty(filepath))
             {
-                await DisplayAlert(AppResources.alert, AppResources.alertSaveSignatureFailed, AppResources.alertOk);
+                await DisplayAlert(AppResources.alert, String.Format(AppResources.alertSaveSignatureFailed, string.Empty), AppResources.alertOk);
                 return;
             }
 

@@ -556,7 +556,7 @@ namespace Provider
 
                 if (result.IsSuccess)
                 {
-                    headCountLineDAL.DeleteAll(headCountLines);
+                    headCountLineDAL.DeleteAll(headCountLines.Select(x => x.HeadCountLineModel.GetDBHeadCountLine()).ToList());
                     return true;
                 }
             }
