@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -59,7 +60,7 @@ namespace Provider
             {
                 return;
             }
-            if(signable.SelectedRollCall.Child.HasUnauthorized.Value)
+            if(signable.SelectedRollCall.Child.HasUnauthorized.Value && !layout.Children.OfType<Button>().Any())
             {
                 Button button = new Button();
                 button.Text = "Show Unauthorized Pickup";
@@ -78,8 +79,7 @@ namespace Provider
                         };
                     await Navigation.PushModalAsync(keypad);
                 });
-                // Each call where HasUnauthorized is true appends another button to the layout,
-                // and OnActionResult calls this method again.
+                // Added once: OnActionResult calls this method again.
                 layout.Children.Add(button);
             }
         }

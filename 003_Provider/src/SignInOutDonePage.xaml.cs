@@ -231,18 +231,15 @@ namespace Provider
             }
             else
             {
-                // Each space-separated word is checked in turn, but result is overwritten each
-                // time, so only the last word decides the match. For example, "ann lee" matches
-                // any name containing "lee". A trailing space leaves an empty last word, which
-                // matches every name.
+                // Every space-separated word must appear in the name, as on the sign-in page.
                 string[] words = e.NewTextValue.ToLower().Split(' ');
                 childListView.ItemsSource = new ObservableCollection<RollCallViewModel>(
                     childList.Models.Where(x =>
                     {
-                        var result = false;
+                        var result = true;
                         foreach (string word in words)
                         {
-                            result = x.Child.DisplayName.ToLower().Contains(word);
+                            result = result && x.Child.DisplayName.ToLower().Contains(word);
                         }
                         return result;
                     }).ToList()

@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text.Json.Nodes;
+using Microsoft.WindowsAzure.Storage;
+using Xunit;
+
+namespace Provider.Tests
+{
+    /// <summary>P5 (sign in/out on site) and P12 (missing signatures), against the stand-in and Azurite.</summary>
+    public class SignInOutTests
+    {
+        /// <summary>The stand-in's rows at an API path, read with the app's own token.</summary>
+        static JsonArray Api(string path)
+        {
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", App.CurrentUser.AccessToken);
+                return (JsonArray)JsonNode.Parse(client.GetStringAsync(TestApp.Root + "/api/v1/Mobile/" + path).Result);
+            }
+        }
+
+        /// <summary>Leo's (child 102, booked every day) After School attendance today on the stand-in.</summary>
+        static JsonNode Leo() => Api("Attendances/1/" + DateTime.Now.ToString("yyyy-MM-dd"))
+            .First(a => (int)a["ChildId"] == 102 && (string)a["SptName"] == "After School");
+
+        static string[] Blobs() => CloudStorageAccount.Parse(AzureStorage.ConnectionString).CreateCloudBlobClient()
+            .GetContainerReference("parent-signature-image").ListBlobsSegmentedAsync(null).Result.Results.Select(b => b.Uri.ToString()).ToArray();
+
+        /// <summary>Home → tile → After School → Leo found by name on the pending tab.</summary>
+        static TestApp OpenLeo(TestApp app, string tile)
+        {
+            return app.Tap(tile).Tap("After School |").Type("search", "Leo");
+        }
+
+        [Fact]
+        public void P5_RollCallTickUndoAndAbsentWithReasonReachTheStandIn()
+        {
+            var app = OpenLeo(TestApp.AtHome(), "ic_sign_in").Tap("ic_check");
+            Assert.Equal(1, (int)Leo()["RollCallStatus"]);
+            Assert.Equal("manager", (string)Leo()["SignedInBy"]);
+
+            app.Tap("tab Accounted").Type("search", "leo brown").Tap("ic_undo");
+            Assert.Null(Leo()["RollCallStatus"]);
+
+            app.Tap("tab Unaccounted").Type("search", "Leo B").Tap("ic_absent").Type("entry", "Flu").Tap("Confirm");
+            Assert.Equal(3, (int)Leo()["RollCallStatus"]);
+            Assert.Equal("Flu", (string)Leo()["AbsentReason"]);
+            Assert.Contains("Flu", app.Tap("tab Accounted").Screen);
+        }
+
+        [Fact]
+        public void P5_SignOutByContactSignatureUploadsSignatureThenRollCall()
+        {
+            var app = OpenLeo(TestApp.AtHome(), "ic_sign_in").Tap("ic_check").Run("back").Run("back");
+            var before = Blobs();
+            OpenLeo(app, "ic_sign_out").Tap("ic_check").Tap("Sarah Brown");
+            Assert.IsType<SignaturePage>(app.Top);
+            app.Run("sign " + app.Find("signature pad")).Tap("Submit").Answer("No");
+
+            Assert.Equal(5, (int)Leo()["RollCallStatus"]);
+            Assert.Equal("Sarah Brown", (string)Leo()["SignedBy"]);
+            Assert.Single(Blobs().Except(before));
+        }
+
+        [Fact]
+        public void P12_ParentSignsForMissingSignatures()
+        {
+            var app = TestApp.AtHome().Tap("ic_signature").Type("search", "sarah");
+            var before = Blobs();
+            app.Tap("Sarah Brown");
+            app.Run("sign " + app.Find("signature pad")).Tap("Submit");
+
+            Assert.IsType<MissingSignature.ParentListPage>(app.Top);
+            Assert.DoesNotContain("Sarah Brown", app.Screen);
+            Assert.Empty(Api("MissingSignatures/1"));
+            Assert.Single(Blobs().Except(before));
+        }
+    }
+}
