@@ -102,9 +102,10 @@ namespace Provider
             UserModel UserModel = SaveOrReplaceToken(token);
             UserDTO userDTO = await DownloadUser(UserModel);
             // Role 9 is rejected the same way as a failed download, and the current user is
-            // cleared.
+            // cleared; a refused user is not kept on the device.
             if (userDTO == null || userDTO.RoleId == 9)
             {
+                if (userDTO != null) RemoveUser(UserModel.Id);
                 App.CurrentUser = null;
                 return false;
             }
