@@ -127,13 +127,12 @@ namespace Provider
                 childListView.ItemsSource = new ObservableCollection<ChildSummaryViewModel>(
                     childrenSummaries.Where(x =>
                     {
-                        bool isMatch = false;
-                        // isMatch is overwritten on every pass, so only the last word decides the
-                        // match. For example, "amy room2" matches on "room2" alone.
+                        bool isMatch = true;
+                        // Every word must match the name or the classroom.
                         foreach (var word in words)
                         {
-                            isMatch = x.Name.ToLower().Contains(word)
-                                || (x.Classroom != null && x.Classroom.ToLower().Contains(word));
+                            isMatch = isMatch && (x.Name.ToLower().Contains(word)
+                                || (x.Classroom != null && x.Classroom.ToLower().Contains(word)));
                         }
                         return isMatch;
                     }).ToList());

@@ -1,0 +1,28 @@
+using Xunit;
+
+namespace Provider.Tests
+{
+    public class SummaryTests
+    {
+        [Fact]
+        public void P9_DailySummaryCountsSiteNotesChildrenAndNotes()
+        {
+            var app = TestApp.AtHome();
+            app.Tap("ic_sign_in").Tap("After School").Tap("ic_check.png").Run("back").Run("back");
+            app.Tap("ic_daily_summary");
+            Assert.Matches(@"After School \| Expected \d \| Present 1 ", app.Screen);
+            Assert.Contains("Fire drill at 4 pm.", app.Tap("Site Notes").Screen);
+
+            app.Tap("Summary").Tap("View All").Tap("Filter:").Answer("Medical");
+            Assert.DoesNotContain("Leo Brown", app.Screen);
+            app.Tap("Filter:").Answer("No Filter").Type("search", "leo room");
+            Assert.DoesNotContain("Chen", app.Screen);
+            Assert.DoesNotContain("Ava", app.Screen);
+
+            app.Tap("Leo Brown").Tap("Child Notes").Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
+            Assert.Contains("Plays football at pick-up.", app.Screen);
+            app.Run("back").Tap("OK");
+            Assert.IsType<ChildrenSummaryPage>(app.Top);
+        }
+    }
+}
