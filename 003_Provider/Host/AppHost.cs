@@ -263,6 +263,7 @@ namespace Provider.Host
                     shown = now;
                     gone.ForEach(x => x.SendDisappearing());
                     come.ForEach(x => x.SendAppearing());
+                    come.OfType<ImageCropPage>().ToList().ForEach(Renderers.Crop);
                     return gone.Count + come.Count > 0;
                 });
                 if (!changed) break;

@@ -1,5 +1,6 @@
-// Renderer stand-ins: what the device renderers of SignaturePad, TokenWebView and PdfWebView would do.
-// No renderer runs here; strokes come from the console's `sign` command, and web views print and fetch what they load.
+// Renderer stand-ins: what the device renderers of SignaturePad, TokenWebView, PdfWebView and ImageCropPage would do.
+// No renderer runs here; strokes come from the console's `sign` command, web views print and fetch what they load,
+// and the crop page keeps the whole picture.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,6 +45,14 @@ namespace Provider.Host
             strokes.TryGetValue(pad, out var lines);
             var n = lines.Count;
             lines.Add(new[] { 10, 10 + (n * 7) % 60, 190, 70 - (n * 11) % 60 });
+        }
+
+        /// <summary>The crop page's renderer: the user accepts the whole picture as the crop, and the page closes with it.</summary>
+        public static void Crop(ImageCropPage page)
+        {
+            page.croppedImage = page.Image;
+            page.DidCrop = true;
+            Application.Current.MainPage.Navigation.PopModalAsync();
         }
 
         /// <summary>Loads what a web view shows: the TokenWebView's URL (WebViewPage builds it from HostUrl) with its cookies and token, or a PDF's address.</summary>
