@@ -34,7 +34,7 @@ namespace Provider.Tests
         public static TestApp AtHome(string user = "manager", string password = "manager123", string site = "Hillside")
         {
             var app = new TestApp().LogIn(user, password);
-            app.Tap(site).Answer("OK").Answer("Yes");
+            app.Tap(site).Answer("OK").Answer("Yes").Find("ic_setting.png");
             Assert.IsType<MainPage>(app.Top);
             return app;
         }

@@ -1,0 +1,30 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using Xunit;
+
+namespace Provider.Tests
+{
+    public class BookingTests
+    {
+        [Fact]
+        public void P11_QuickBookingOfExistingChildrenIntoARegularSession()
+        {
+            var app = TestApp.AtHome();
+            app.Tap("ic_add_booking").Answer("Express Booking").Answer("Existing Child Booking").Tap("(Book)");
+            Assert.Contains("Please add children to book", app.Screen);
+            app.Answer("Cancel").Tap("(Add)").Tap("ASC Late").Tap("toolbar OK");
+            app.Run("tap " + (app.Find("(X)") + 1)).Tap("Ava Brown").Tap("Mia Chen").Tap("toolbar OK").Tap("(Book)").Answer("OK");
+
+            // The stand-in's next attendance pull for today gives both children the booked session.
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + App.CurrentUser.AccessToken);
+                var day = DateTimeCenter.GetDeviceDate().ToString("yyyyMMdd");
+                var pulled = JsonDocument.Parse(client.GetStringAsync(TestApp.Root + "/api/v1/Mobile/Attendances/1/" + day).Result).RootElement.EnumerateArray();
+                var booked = pulled.Where(a => a.GetProperty("SessionId").GetInt32() == 46).Select(a => a.GetProperty("ChildId").GetInt32());
+                Assert.Equal(new[] { 101, 103 }, booked.OrderBy(x => x));
+            }
+        }
+    }
+}
