@@ -35,16 +35,18 @@ namespace Provider.Tests
         }
 
         [Fact]
-        public void P5_RollCallTickUndoAndAbsentWithReasonReachTheStandIn()
+        public void P5_RollCallTemperatureTickUndoAndAbsentWithReasonReachTheStandIn()
         {
-            var app = OpenLeo(TestApp.AtHome(), "ic_sign_in").Tap("ic_check");
+            var app = OpenLeo(TestApp.AtHome(), "ic_sign_in").Tap("ic_action_t_normal").Tap("(+)").Tap("Submit")
+                .Type("search", "Leo B").Tap("ic_check");
             Assert.Equal(1, (int)Leo()["RollCallStatus"]);
+            Assert.Equal(36.9m, (decimal)Leo()["SignInTemperature"]);
             Assert.Equal("manager", (string)Leo()["SignedInBy"]);
 
             app.Tap("tab Accounted").Type("search", "leo brown").Tap("ic_undo");
             Assert.Null(Leo()["RollCallStatus"]);
 
-            app.Tap("tab Unaccounted").Type("search", "Leo B").Tap("ic_absent").Type("entry", "Flu").Tap("Confirm");
+            app.Tap("tab Unaccounted").Type("search", "leo").Tap("ic_absent").Type("entry", "Flu").Tap("Confirm");
             Assert.Equal(3, (int)Leo()["RollCallStatus"]);
             Assert.Equal("Flu", (string)Leo()["AbsentReason"]);
             Assert.Contains("Flu", app.Tap("tab Accounted").Screen);
