@@ -77,16 +77,15 @@ namespace Provider
 			}
 			else
 			{
-				// Search is case-insensitive and split on single spaces. For "ann lee", only the
-				// last word decides the match, since each word overwrites the result.
+				// Search is case-insensitive and split on single spaces; every word must match.
 				string[] wordsToSearch = e.NewTextValue.ToLower().Split(' ');
 
 				childListView.ItemsSource = childList.Where(x =>
 				{
-					var result = false;
+					var result = true;
 					foreach (string wordToSearch in wordsToSearch)
 					{
-						result = x.DisplayName.ToLower().Contains(wordToSearch);
+						result = result && x.DisplayName.ToLower().Contains(wordToSearch);
 					}
 					return result;
 

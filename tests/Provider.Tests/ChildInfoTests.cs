@@ -17,7 +17,9 @@ namespace Provider.Tests
             File.WriteAllBytes(Path.Combine(pick, "face.png"), photo);
             Environment.SetEnvironmentVariable("PROVIDER_MEDIA_PICK", pick);
             var app = TestApp.AtHome();
-            app.Tap("ic_child_management").Type("search", "ava").Tap("Ava Brown");
+            app.Tap("ic_child_management").Type("search", "ava brown");
+            Assert.DoesNotContain("Leo Brown", app.Screen);
+            app.Tap("Ava Brown");
             foreach (var digit in "1111") app.Tap("(" + digit + ")");
             Assert.IsType<KeyPadPage>(app.Top);
             foreach (var digit in "1234") app.Tap("(" + digit + ")");
