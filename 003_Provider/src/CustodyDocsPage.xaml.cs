@@ -25,6 +25,9 @@ namespace Provider
         private async void Document_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             var documentModel = e.SelectedItem as ChildContactDocModel;
+            if (documentModel == null) return;
+            // Cleared so that the same document opens again on the next tap.
+            docListView.SelectedItem = null;
             var storage = MediaStorage.GetInstance(MediaStorage.Type.ChildContactDoc);
             if (storage.IsFileExist(documentModel.FileName))
             {

@@ -32,6 +32,8 @@ namespace Provider.Tests
             Assert.Contains("ChildDoc/blank.pdf  -> file of 329 bytes", app.Screen);
             app.Run("back").Tap("tab Unauthorized").Tap("Mark Smith").Tap("Custody order");
             Assert.Contains("ChildContactDoc/blank.pdf  -> file of 329 bytes", app.Screen);
+            app.Run("back").Tap("Custody order");
+            Assert.IsType<PdfViewerPage>(app.Top);
 
             app.Run("back").Run("back").Tap("tab Child Contacts").Tap("toolbar Add Pickup").Type("First Name", "Kim").Type("Last Name", "Lee");
             app.Tap("Relationship").Tap("(tap) Friend").Tap("toolbar OK").Type("Mobile", "0215550999").Tap("toolbar Save").Answer("Yes").Answer("Gallery");
