@@ -1,15 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Provider.Tests
 {
     public class LoginTests
     {
+        /// <summary>Taps the keypad's digits.</summary>
+        public static TestApp Pin(TestApp app, string pin)
+        {
+            foreach (var digit in pin) app.Tap("(" + digit + ")");
+            return app;
+        }
+
         [Fact]
         public void P1_LogInChooseSiteInitialiseAndReachHome()
         {
             var app = TestApp.AtHome();
             Assert.Equal("manager", App.CurrentUser.Username);
             Assert.True(DataDownload.Instance.IsSiteInitialized(1));
+        }
+
+        [Fact]
+        public void P1_WrongPasswordAndRole9AreRefusedAndKeepNoUser()
+        {
+            var app = new TestApp().LogIn("manager", "wrong");
+            Assert.Contains(AppResources.errorLoginFailed, app.Screen);
+            app.LogIn("parent", "parent123");
+            Assert.Contains(AppResources.errorLoginFailed, app.Screen);
+            Assert.IsType<LoginPage>(app.Restart().Top);
+        }
+
+        [Fact]
+        public void P1_FirstLoginSetsThePinAndItsCancelRemovesTheUser()
+        {
+            var app = new TestApp().LogIn("newstaff", "newstaff123");
+            Assert.IsType<KeyPadPage>(app.Top);
+            app.Tap("(Cancel)");
+            Assert.Empty(new UserBLL().Get());
+            Pin(app.LogIn("newstaff", "newstaff123"), "4321");
+            Assert.IsType<SiteListPage>(app.Top);
+            Assert.Equal("4321", new UserBLL().Get().Single().PinCode);
+            // The stand-in keeps the PIN: a login on another device asks for none.
+            app.Host.Stop();
+            app = new TestApp(Path.Combine(Path.GetTempPath(), "provider-test-" + Guid.NewGuid().ToString("N"))).LogIn("newstaff", "newstaff123");
+            Assert.IsType<SiteListPage>(app.Top);
+        }
+
+        [Fact]
+        public void P2_StoredUsersOpenWithTheirPinAreAddedAndRemoved()
+        {
+            var app = TestApp.AtHome().Restart();
+            Assert.IsType<UserListPage>(app.Top);
+            Pin(app.Tap("manager"), "1111");
+            Assert.IsType<KeyPadPage>(app.Top);
+            Assert.IsType<MainPage>(Pin(app, "1234").Top);
+            app = app.Restart().Tap("+").LogIn("newstaff", "newstaff123");
+            Assert.IsType<MainPage>(Pin(app, "5678").Top);
+            app = app.Restart();
+            Assert.Equal(2, new UserBLL().Get().Count);
+            app.Tap("(Remove)");
+            Assert.Equal("newstaff", new UserBLL().Get().Single().Username);
+            Assert.DoesNotContain("manager", app.Screen);
+        }
+
+        [Fact]
+        public void P3_SitesAreSearchedAndTheClockCheckedBeforeInitialising()
+        {
+            var app = new TestApp().LogIn("manager", "manager123").Type("search", "River");
+            Assert.DoesNotContain("Hillside", app.Screen);
+            // A device clock twelve hours off the site's: the site is not entered.
+            Environment.SetEnvironmentVariable("TZ", TimeZoneInfo.Local.BaseUtcOffset.Hours > 0 ? "Etc/GMT+12" : "Etc/GMT-12");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                app.Tap("Riverbank").Answer("OK");
+                Assert.Contains(AppResources.alertTimeInconsistentHeading, app.Screen);
+                app.Answer("OK");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", null);
+                TimeZoneInfo.ClearCachedData();
+            }
+            Assert.False(DataDownload.Instance.IsSiteInitialized(2));
+            app.Tap("Riverbank").Answer("OK").Answer("Yes");
+            Assert.True(app.Top is MainPage, app.Screen);
+            Assert.True(DataDownload.Instance.IsSiteInitialized(2));
+            Assert.Equal(new[] { "Isla", "Noah" }, new ChildBLL().GetAllWithNoFilter().Select(x => x.FirstName).OrderBy(x => x));
+            // An initialised site opens straight home.
+            Assert.IsType<MainPage>(Pin(app.Restart().Tap("manager"), "1234").Top);
         }
     }
 }
