@@ -69,6 +69,12 @@ namespace Provider.Host
                     Answer = text => a.SetResult(text == a.Cancel ? null : text),
                 }));
                 App = new App();
+                // A new main page takes the whole screen: a renderer drops the modal pages that were over the old one.
+                App.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(App.MainPage))
+                        while (App.MainPage.Navigation.ModalStack.Count > 0) App.MainPage.Navigation.PopModalAsync(false);
+                };
                 App.SendStart();
             });
             Settle();
