@@ -131,10 +131,15 @@ namespace Provider.Host
 
         public string GetNotificationToken()
         {
-            if (!System.IO.File.Exists(File)) ForceRenewTokenForAndroid();
+            if (!System.IO.File.Exists(File)) System.IO.File.WriteAllText(File, Guid.NewGuid().ToString("N"));
             return System.IO.File.ReadAllText(File);
         }
 
-        public void ForceRenewTokenForAndroid() => System.IO.File.WriteAllText(File, Guid.NewGuid().ToString("N"));
+        /// <summary>A new token, which the platform's token service then registers with the hub, as Android's does.</summary>
+        public void ForceRenewTokenForAndroid()
+        {
+            System.IO.File.Delete(File);
+            _ = NotificationUtil.Instance.Install();
+        }
     }
 }
