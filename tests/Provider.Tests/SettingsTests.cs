@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Provider.Tests
+{
+    public class SettingsTests
+    {
+        /// <summary>The toasts the app shows while the action runs (the host prints them).</summary>
+        static string Toasts(Action action)
+        {
+            var was = Console.Out;
+            var shown = new StringWriter();
+            Console.SetOut(shown);
+            try { action(); } finally { Console.SetOut(was); }
+            return shown.ToString();
+        }
+
+        static string StandInPin()
+        {
+            using (var client = new HttpClient())
+            {
+                var token = client.PostAsync(TestApp.Root + "/Token", new StringContent("grant_type=password&Username=manager&Password=manager123")).Result.Content.ReadAsStringAsync().Result;
+                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + JObject.Parse(token)["access_token"]);
+                return (string)JObject.Parse(client.GetStringAsync(TestApp.Root + "/api/v1/User/StaffInfo").Result)["PinCode"];
+            }
+        }
+
+        [Fact]
+        public void P16_PinChangeAndOptionsPersistAcrossRestart_LogOutAndResetClear()
+        {
+            var app = TestApp.AtHome().Tap("ic_setting").Tap("Switch User");
+            Assert.IsType<UserListPage>(app.Top);
+            app.Run("back").Tap("Switch Site");
+            Assert.IsType<SiteListPage>(app.Top);
+            app.Run("back").Tap("Change PIN");
+            string Change(string old, string pin, string confirm) =>
+                Toasts(() => app.Run("type 4 " + old).Run("type 5 " + pin).Run("type 6 " + confirm).Tap("(Change)"));
+            Assert.Contains(AppResources.errorOldPinNotMatched, Change("1111", "5678", "5678"));
+            Assert.Contains(AppResources.errorPinNotMatch, Change("1234", "5678", "5679"));
+            Assert.Contains(AppResources.errorDigitRequired, Change("1234", "", "5678"));
+            Assert.Contains(AppResources.messagePinChanged, Change("1234", "5678", "5678"));
+            Assert.Equal("5678", StandInPin());
+
+            app.Run("back").Tap("Auto Lock").Tap("30 seconds").Tap("Sign Out:").Run("back");
+            app.Tap("Sign In:").Tap("Pickup Options").Answer("By Classroom");
+            app.Tap("Set up").Answer("OK").Tap("Notification Check").Answer("OK");
+            Assert.DoesNotContain("ALERT", app.Screen);
+
+            app = app.Restart().Tap("manager").Tap("(5)").Tap("(6)").Tap("(7)").Tap("(8)").Tap("ic_setting");
+            foreach (var shown in new[] { "Auto Lock | 30 seconds", "Sign In: switch on", "Sign Out: switch off", "Pickup Options | By Classroom", "Drop Off Options | By Program" })
+                Assert.Contains(shown, app.Screen);
+            Assert.Contains("Sign Out: switch on", app.Tap("Auto Lock").Screen);
+
+            app.Run("back").Tap("Log Out").Answer("OK");
+            Assert.IsType<LoginPage>(app.Top);
+            Assert.Empty(new UserBLL().Get());
+            app.LogIn("manager", "manager123").Tap("Hillside").Answer("OK").Tap("ic_setting").Tap("Reset").Answer("Yes");
+            Assert.IsType<LoginPage>(app.Top);
+            Assert.False(DataDownload.Instance.IsSiteInitialized(1));
+            Assert.Equal(0, Settings.CurrentSiteId);
+        }
+
+        [Fact]
+        public void P18_FilterNarrowsTheChildrenListsAndClearingRestoresThem()
+        {
+            var app = TestApp.AtHome();
+            string Children() => app.Tap("ic_sign_in").Tap("row: After School").Screen;
+            app.Tap("ic_filter").Tap("(tap) Gender").Answer("Female").Tap("Done");
+            var female = Children();
+            Assert.Contains("Ava Brown", female);
+            Assert.DoesNotContain("Leo Brown", female);
+            app.Run("back").Run("back").Tap("ic_filter").Tap("(tap) Gender").Answer("None").Tap("(tap) Group").Tap("Seniors").Tap("Done");
+            var seniors = Children();
+            Assert.Contains("Leo Brown", seniors);
+            Assert.DoesNotContain("Ava Brown", seniors);
+            app.Run("back").Run("back").Tap("ic_filter").Tap("(tap) Group").Tap("No Group").Tap("Done");
+            var all = Children();
+            Assert.Contains("Ava Brown", all);
+            Assert.Contains("Leo Brown", all);
+        }
+
+        [Fact]
+        public void P19_AppLocksAfterTimeout_PinUnlocks_SwitchUserLeaves()
+        {
+            var app = TestApp.AtHome();
+            Settings.LockTimeout = 2;
+            app.Tap("ic_sign_in").Run("wait 4");
+            Assert.IsType<KeyPadPage>(app.Top);
+            app.Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
+            Assert.IsType<ProgramPage>(app.Top);
+            app.Run("wait 4").Tap("Switch User");
+            Assert.IsType<UserListPage>(app.Top);
+        }
+    }
+}
