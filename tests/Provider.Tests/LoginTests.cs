@@ -71,6 +71,7 @@ namespace Provider.Tests
             var app = new TestApp().LogIn("manager", "manager123").Type("search", "River");
             Assert.DoesNotContain("Hillside", app.Screen);
             // A device clock twelve hours off the site's: the site is not entered.
+            var zone = Environment.GetEnvironmentVariable("TZ");
             Environment.SetEnvironmentVariable("TZ", TimeZoneInfo.Local.BaseUtcOffset.Hours > 0 ? "Etc/GMT+12" : "Etc/GMT-12");
             TimeZoneInfo.ClearCachedData();
             try
@@ -81,7 +82,7 @@ namespace Provider.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("TZ", null);
+                Environment.SetEnvironmentVariable("TZ", zone);
                 TimeZoneInfo.ClearCachedData();
             }
             Assert.False(DataDownload.Instance.IsSiteInitialized(2));
