@@ -27,7 +27,7 @@ namespace Provider.Tests
                 using (var client = new HttpClient()) client.PostAsync(Root + "/stub/reset", null).Result.EnsureSuccessStatusCode();
             }
             Data = data ?? Path.Combine(Path.GetTempPath(), "provider-test-" + Guid.NewGuid().ToString("N"));
-            Host = new AppHost(Data);
+            Host = new AppHost(Data, 400);
         }
 
         /// <summary>A seed user logged in on a new device, its site initialised, at home.</summary>
