@@ -251,6 +251,7 @@ namespace Provider
                         {
                             staffDAL.SaveOrUpdate(roster);
                         }
+                        new StaffBLL().SetRosterDirty(true);
                         return Task.FromResult(true);
                     }, siteId, a ?? Today(siteId), b ?? Mark(staffDAL.GetStaffProfileMaxUpdatedOn(siteId)), c);
                 case DownloadType.DynamicField:

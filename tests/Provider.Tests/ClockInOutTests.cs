@@ -1,0 +1,35 @@
+using System.Threading;
+using Xunit;
+
+namespace Provider.Tests
+{
+    public class ClockInOutTests
+    {
+        /// <summary>Waits for the app's background upload to empty its clocking queue.</summary>
+        static void Uploaded()
+        {
+            for (var i = 0; i < 50 && new StaffBLL().GetClockInOutTransaction().Count > 0; i++) Thread.Sleep(200);
+            Assert.Empty(new StaffBLL().GetClockInOutTransaction());
+        }
+
+        [Fact]
+        public void P8_ClockInAndOutBySignatureUploadsAndViewAllShowsIt()
+        {
+            var app = TestApp.AtHome().Tap("ic_roster.png");
+            app.Tap("Tom Reid");
+            Assert.Contains("Kate Reid", app.Screen);
+            app.Run("back").Tap("(Clock In)");
+            app.Run("sign " + app.Find("signature pad")).Tap("(+)").Tap("Submit");
+            Uploaded();
+            app.Tap("(Clock Out)").Run("sign " + app.Find("signature pad")).Tap("Submit");
+            Assert.Contains("(Closed)", app.Screen);
+            Uploaded();
+            app.Tap("View all");
+            Assert.Matches(@"\| [^|]*\d[^|]* - [^|]*\d[^|]* \| 36\.9 / --", app.Screen.Split("Tom Reid")[1]);
+
+            // Data downloaded afresh (a reset device, the stand-in back at its seed) shows the new roster, not the last one shown.
+            app.Host.Stop();
+            Assert.Matches(@"Tom Reid[^\n]*\n\s*\[\d+\] \(Clock In\)", TestApp.AtHome().Tap("ic_roster.png").Screen);
+        }
+    }
+}
