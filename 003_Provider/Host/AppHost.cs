@@ -193,6 +193,7 @@ namespace Provider.Host
                 case CheckBox box: box.IsChecked = !box.IsChecked; break;
                 case SearchBar bar: bar.OnSearchButtonPressed(); break;
                 case Entry entry: entry.SendCompleted(); break;
+                case View view when !view.IsEnabled: return "disabled";
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view);
                     break;
@@ -447,7 +448,7 @@ namespace Provider.Host
             var pad = new string(' ', depth * 2);
             if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
-                sb.AppendLine(pad + Number(e) + "(tap) " + (e is Image image ? "<" + Source(image.Source) + "> " : "") + string.Join(" | ", Texts(e)));
+                sb.AppendLine(pad + Number(e) + "(tap) " + (e is Image image ? "<" + Source(image.Source) + "> " : "") + string.Join(" | ", Texts(e)) + (view.IsEnabled ? "" : " disabled"));
                 return;
             }
             if (e is Label || e is Image || e is ActivityIndicator) return;

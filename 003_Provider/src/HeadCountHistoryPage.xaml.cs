@@ -169,10 +169,11 @@ namespace Provider
             }
             else
             {
-                // Cache is current: device records plus the cached list are shown together.
+                // Cache is current: device records plus the cached server counts (Id > 0) are shown
+                // together; the cache's own device records would show them twice.
                 if (selectedDate.Equals(this.rawData.Date) && this.rawData.ModelList != null)
                 {
-                    localHeadCounts.AddRange(rawData.ModelList);
+                    localHeadCounts.AddRange(rawData.ModelList.Where(x => x.Id > 0));
                     this.hcListView.ItemsSource = localHeadCounts.OrderByDescending(x => x.HeadCountOn).Select(x => new HeadCountViewModel(x));
 
                     this.rawData.IsDirty = false;
