@@ -261,7 +261,13 @@ namespace Provider.Host
                     var now = Visible();
                     // A renderer's push animates: the app's await of PushAsync ends a moment later, not at once.
                     foreach (INavigationPageController nav in now.OfType<NavigationPage>().Where(x => animated.Add(x)))
-                        nav.PushRequested += (s, a) => a.Task = a.Animated ? System.Threading.Tasks.Task.Delay(20).ContinueWith(t => true) : null;
+                        nav.PushRequested += (s, a) =>
+                        {
+                            if (!a.Animated) return;
+                            var animation = new System.Threading.Tasks.TaskCompletionSource<bool>();
+                            Ui.Enqueue(() => animation.SetResult(true));
+                            a.Task = animation.Task;
+                        };
                     // A page shows its alerts only once a renderer has taken it on.
                     foreach (var page in now.Concat(now.SelectMany(x => x.Navigation.NavigationStack)).Where(x => x != null && !(bool)platformEnabled.GetValue(x)).ToList())
                         platformEnabled.SetValue(page, true);

@@ -86,12 +86,12 @@ namespace Provider.Tests
         public void P19_AppLocksAfterTimeout_PinUnlocks_SwitchUserLeaves()
         {
             var app = TestApp.AtHome();
-            Settings.LockTimeout = 2;
-            app.Tap("ic_sign_in").Run("wait 4");
+            Settings.LockTimeout = 5;
+            app.Tap("ic_sign_in").Run("wait 7");
             Assert.IsType<KeyPadPage>(app.Top);
             app.Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
             Assert.IsType<ProgramPage>(app.Top);
-            app.Run("wait 4").Tap("Switch User");
+            app.Run("wait 7").Tap("Switch User");
             Assert.IsType<UserListPage>(app.Top);
         }
     }
