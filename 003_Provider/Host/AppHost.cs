@@ -68,6 +68,7 @@ namespace Provider.Host
                     Answers = new[] { a.Accept, a.Cancel },
                     Answer = text => a.SetResult(text == a.Cancel ? null : text),
                 }));
+                Platform.Generation++;
                 App = new App();
                 // A new main page takes the whole screen: a renderer drops the modal pages that were over the old one.
                 App.PropertyChanged += (s, e) =>

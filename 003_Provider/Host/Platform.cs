@@ -83,12 +83,16 @@ namespace Provider.Host
         public void QuitApplication() => Environment.Exit(0);
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
 
+        /// <summary>Which start of the app this is: a restart ends the timers of the one before, as a new process would.</summary>
+        public static int Generation { get; set; }
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
+            var generation = Generation;
             timer = new Timer(_ => Ui.Enqueue(() =>
             {
-                if (!callback()) timer.Dispose();
+                if (generation != Generation || !callback()) timer.Dispose();
             }, quiet: true), null, interval, interval);
         }
     }

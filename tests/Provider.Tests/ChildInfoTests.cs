@@ -21,9 +21,9 @@ namespace Provider.Tests
             Assert.DoesNotContain("Leo Brown", app.Screen);
             app.Tap("Ava Brown");
             foreach (var digit in "1111") app.Tap("(" + digit + ")");
-            Assert.IsType<KeyPadPage>(app.Top);
+            app.Expect<KeyPadPage>();
             foreach (var digit in "1234") app.Tap("(" + digit + ")");
-            Assert.IsType<ChildProfilePage>(app.Top);
+            app.Expect<ChildProfilePage>();
 
             // Documents not on the device yet are downloaded, then shown.
             File.Delete(Path.Combine(app.Data, "ChildDoc", "blank.pdf"));
@@ -33,7 +33,7 @@ namespace Provider.Tests
             app.Run("back").Tap("tab Unauthorized").Tap("Mark Smith").Tap("Custody order");
             Assert.Contains("ChildContactDoc/blank.pdf  -> file of 329 bytes", app.Screen);
             app.Run("back").Tap("Custody order");
-            Assert.IsType<PdfViewerPage>(app.Top);
+            app.Expect<PdfViewerPage>();
 
             app.Run("back").Run("back").Tap("tab Child Contacts").Tap("toolbar Add Pickup").Type("First Name", "Kim").Type("Last Name", "Lee");
             app.Tap("Relationship").Tap("(tap) Friend").Tap("toolbar OK").Type("Mobile", "0215550999").Tap("toolbar Save").Answer("Yes").Answer("Gallery");

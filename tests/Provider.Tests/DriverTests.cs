@@ -40,12 +40,12 @@ namespace Provider.Tests
             Assert.NotNull(Leo()["PickupSignOutOn"]);
 
             app.Run("back").Tap("(View)");
-            Assert.IsType<SchoolDetailPage>(app.Top);
+            app.Expect<SchoolDetailPage>();
             Assert.Contains("Main gate", app.Screen);
             app.Run("back").Run("back").Tap("ic_setting").Tap("Pickup Options").Answer("By Classroom").Run("back");
             Assert.Contains("All Classrooms", app.Tap("ic_driver_pickup").Answer("Pickup").Screen);
             app.Run("back").Tap("ic_driver_pickup").Answer("Head Count");
-            Assert.IsType<HeadCountHistoryPage>(app.Top);
+            app.Expect<HeadCountHistoryPage>();
         }
     }
 }

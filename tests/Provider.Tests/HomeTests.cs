@@ -24,7 +24,7 @@ namespace Provider.Tests
             {
                 Assert.Contains(opens, app.Tap(tile).Screen);
                 app.Run(opens == "SHEET" ? "answer Cancel" : "back");
-                Assert.IsType<MainPage>(app.Top);
+                app.Expect<MainPage>();
             }
             Assert.Contains("/Mobile/OscarReviewDate  -> 200", app.Tap("ic_renneza").Answer("OSCAR Review").Screen);
         }

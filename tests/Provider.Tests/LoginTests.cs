@@ -29,35 +29,35 @@ namespace Provider.Tests
             Assert.Contains(AppResources.errorLoginFailed, app.Screen);
             app.LogIn("parent", "parent123");
             Assert.Contains(AppResources.errorLoginFailed, app.Screen);
-            Assert.IsType<LoginPage>(app.Restart().Top);
+            app.Restart().Expect<LoginPage>();
         }
 
         [Fact]
         public void P1_FirstLoginSetsThePinAndItsCancelRemovesTheUser()
         {
             var app = new TestApp().LogIn("newstaff", "newstaff123");
-            Assert.IsType<KeyPadPage>(app.Top);
+            app.Expect<KeyPadPage>();
             app.Tap("(Cancel)");
             Assert.Empty(new UserBLL().Get());
             Pin(app.LogIn("newstaff", "newstaff123"), "4321");
-            Assert.IsType<SiteListPage>(app.Top);
+            app.Expect<SiteListPage>();
             Assert.Equal("4321", new UserBLL().Get().Single().PinCode);
             // The stand-in keeps the PIN: a login on another device asks for none.
             app.Host.Stop();
             app = new TestApp(Path.Combine(Path.GetTempPath(), "provider-test-" + Guid.NewGuid().ToString("N"))).LogIn("newstaff", "newstaff123");
-            Assert.IsType<SiteListPage>(app.Top);
+            app.Expect<SiteListPage>();
         }
 
         [Fact]
         public void P2_StoredUsersOpenWithTheirPinAreAddedAndRemoved()
         {
             var app = TestApp.AtHome().Restart();
-            Assert.IsType<UserListPage>(app.Top);
+            app.Expect<UserListPage>();
             Pin(app.Tap("manager"), "1111");
-            Assert.IsType<KeyPadPage>(app.Top);
-            Assert.IsType<MainPage>(Pin(app, "1234").Top);
+            app.Expect<KeyPadPage>();
+            Pin(app, "1234").Expect<MainPage>();
             app = app.Restart().Tap("+").LogIn("newstaff", "newstaff123");
-            Assert.IsType<MainPage>(Pin(app, "5678").Top);
+            Pin(app, "5678").Expect<MainPage>();
             app = app.Restart();
             Assert.Equal(2, new UserBLL().Get().Count);
             app.Tap("(Remove)");
@@ -91,7 +91,7 @@ namespace Provider.Tests
             Assert.True(DataDownload.Instance.IsSiteInitialized(2));
             Assert.Equal(new[] { "Isla", "Noah" }, new ChildBLL().GetAllWithNoFilter().Select(x => x.FirstName).OrderBy(x => x));
             // An initialised site opens straight home.
-            Assert.IsType<MainPage>(Pin(app.Restart().Tap("manager"), "1234").Top);
+            Pin(app.Restart().Tap("manager"), "1234").Expect<MainPage>();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Provider.Tests
             app.Type("search", "").Run("tap " + Regex.Matches(app.Screen, @"\[(\d+)\] \(X\)").Last().Groups[1].Value);
             Assert.Equal(16, Regex.Matches(app.Screen, @"\(X\)").Count);
             app.Tap("Send").Answer("OK");
-            Assert.IsType<ChildNotePage>(app.Top);
+            app.Expect<ChildNotePage>();
             var leo = app.Host.Ui.Invoke(() => App.DB.GetDatabase().Table<Attendance>().First(a => a.ChildId == 102));
             Assert.True(leo.IsMarkedAbsent == true && leo.Description == "Sick");
             app.Run("back").Tap("ic_daily_summary").Run("type " + app.Find("date") + " " + Day(1));

@@ -32,9 +32,9 @@ namespace Provider.Tests
         public void P16_PinChangeAndOptionsPersistAcrossRestart_LogOutAndResetClear()
         {
             var app = TestApp.AtHome().Tap("ic_setting").Tap("Switch User");
-            Assert.IsType<UserListPage>(app.Top);
+            app.Expect<UserListPage>();
             app.Run("back").Tap("Switch Site");
-            Assert.IsType<SiteListPage>(app.Top);
+            app.Expect<SiteListPage>();
             app.Run("back").Tap("Change PIN");
             string Change(string old, string pin, string confirm) =>
                 Toasts(() => app.Run("type 4 " + old).Run("type 5 " + pin).Run("type 6 " + confirm).Tap("(Change)"));
@@ -55,10 +55,10 @@ namespace Provider.Tests
             Assert.Contains("Sign Out: switch on", app.Tap("Auto Lock").Screen);
 
             app.Run("back").Tap("Log Out").Answer("OK");
-            Assert.IsType<LoginPage>(app.Top);
+            app.Expect<LoginPage>();
             Assert.Empty(new UserBLL().Get());
             app.LogIn("manager", "manager123").Tap("Hillside").Answer("OK").Tap("ic_setting").Tap("Reset").Answer("Yes");
-            Assert.IsType<LoginPage>(app.Top);
+            app.Expect<LoginPage>();
             Assert.False(DataDownload.Instance.IsSiteInitialized(1));
             Assert.Equal(0, Settings.CurrentSiteId);
         }
@@ -88,11 +88,11 @@ namespace Provider.Tests
             var app = TestApp.AtHome();
             Settings.LockTimeout = 5;
             app.Tap("ic_sign_in").Run("wait 7");
-            Assert.IsType<KeyPadPage>(app.Top);
+            app.Expect<KeyPadPage>();
             app.Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
-            Assert.IsType<ProgramPage>(app.Top);
+            app.Expect<ProgramPage>();
             app.Run("wait 7").Tap("Switch User");
-            Assert.IsType<UserListPage>(app.Top);
+            app.Expect<UserListPage>();
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Provider.Tests
             var app = OpenLeo(TestApp.AtHome(), "ic_sign_in").Tap("ic_check").Run("back").Run("back");
             var before = Blobs();
             OpenLeo(app, "ic_sign_out").Tap("ic_check").Tap("Sarah Brown");
-            Assert.IsType<SignaturePage>(app.Top);
+            app.Expect<SignaturePage>();
             app.Run("sign " + app.Find("signature pad")).Tap("Submit").Answer("No");
 
             Assert.Equal(5, (int)Leo()["RollCallStatus"]);
@@ -74,7 +74,7 @@ namespace Provider.Tests
             app.Tap("Sarah Brown");
             app.Run("sign " + app.Find("signature pad")).Tap("Submit");
 
-            Assert.IsType<MissingSignature.ParentListPage>(app.Top);
+            app.Expect<MissingSignature.ParentListPage>();
             Assert.DoesNotContain("Sarah Brown", app.Screen);
             Assert.Empty(Api("MissingSignatures/1"));
             Assert.Single(Blobs().Except(before));

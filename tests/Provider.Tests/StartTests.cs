@@ -8,7 +8,7 @@ namespace Provider.Tests
         public void FirstStartShowsLoginAndItsOwnMessage()
         {
             var app = new TestApp();
-            Assert.IsType<LoginPage>(app.Top);
+            app.Expect<LoginPage>();
             app.Tap("(Log In)");
             Assert.Contains(AppResources.errorUserAndPassEmpty, app.Screen);
         }

@@ -22,7 +22,7 @@ namespace Provider.Tests
             app.Tap("Leo Brown").Tap("Child Notes").Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
             Assert.Contains("Plays football at pick-up.", app.Screen);
             app.Run("back").Tap("OK");
-            Assert.IsType<ChildrenSummaryPage>(app.Top);
+            app.Expect<ChildrenSummaryPage>();
         }
     }
 }

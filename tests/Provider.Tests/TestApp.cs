@@ -34,9 +34,7 @@ namespace Provider.Tests
         public static TestApp AtHome(string user = "manager", string password = "manager123", string site = "Hillside")
         {
             var app = new TestApp().LogIn(user, password);
-            app.Tap(site).Answer("OK").Answer("Yes").Find("ic_setting.png");
-            Assert.IsType<MainPage>(app.Top);
-            return app;
+            return app.Tap(site).Answer("OK").Answer("Yes").Expect<MainPage>();
         }
 
         public TestApp LogIn(string user, string password) => Type("Username", user).Type("Password", password).Tap("(Log In)");
@@ -51,6 +49,14 @@ namespace Provider.Tests
         public string Screen => Host.Screen;
 
         public Xamarin.Forms.Page Top => Host.Top;
+
+        /// <summary>Waits a while for a page of the type to come on top (work off the UI thread can outlast the host's wait).</summary>
+        public TestApp Expect<T>() where T : Xamarin.Forms.Page
+        {
+            for (var i = 0; i < 100 && !(Top is T); i++) System.Threading.Thread.Sleep(200);
+            Assert.IsType<T>(Top);
+            return this;
+        }
 
         /// <summary>The number of the first control whose line holds the text.</summary>
         public int Find(string text)
