@@ -8,7 +8,7 @@ namespace Provider.Tests
         /// <summary>Waits for the app's background upload to empty its clocking queue.</summary>
         static void Uploaded()
         {
-            for (var i = 0; i < 50 && new StaffBLL().GetClockInOutTransaction().Count > 0; i++) Thread.Sleep(200);
+            TestApp.Until(() => new StaffBLL().GetClockInOutTransaction().Count == 0);
             Assert.Empty(new StaffBLL().GetClockInOutTransaction());
         }
 

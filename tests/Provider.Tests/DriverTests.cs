@@ -13,7 +13,7 @@ namespace Provider.Tests
         /// <summary>Leo's (child 102, booked every day, driver pickup allowed) After School attendance today on the stand-in.</summary>
         static JsonNode Leo()
         {
-            for (var i = 0; i < 50 && new AttendanceBLL().GetRollCallList().Count > 0; i++) System.Threading.Thread.Sleep(200);
+            TestApp.Until(() => new AttendanceBLL().GetRollCallList().Count == 0);
             using (var client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", App.CurrentUser.AccessToken);

@@ -50,10 +50,16 @@ namespace Provider.Tests
 
         public Xamarin.Forms.Page Top => Host.Top;
 
-        /// <summary>Waits a while for a page of the type to come on top (work off the UI thread can outlast the host's wait).</summary>
+        /// <summary>Work the app hands to other threads can outlast the host's quiet wait: look again for a while.</summary>
+        public static void Until(Func<bool> done)
+        {
+            for (var i = 0; i < 100 && !done(); i++) System.Threading.Thread.Sleep(200);
+        }
+
+        /// <summary>Waits for a page of the type to come on top.</summary>
         public TestApp Expect<T>() where T : Xamarin.Forms.Page
         {
-            for (var i = 0; i < 100 && !(Top is T); i++) System.Threading.Thread.Sleep(200);
+            Until(() => Top is T);
             Assert.IsType<T>(Top);
             return this;
         }
@@ -61,13 +67,8 @@ namespace Provider.Tests
         /// <summary>The number of the first control whose line holds the text.</summary>
         public int Find(string text)
         {
-            // Work the app hands to other threads can outlast the host's quiet wait: look again for a while.
             string line = null;
-            for (var i = 0; i < 100 && line == null; i++)
-            {
-                if (i > 0) System.Threading.Thread.Sleep(200);
-                line = Screen.Split('\n').FirstOrDefault(l => Regex.IsMatch(l, @"\[\d+\]") && l.Contains(text));
-            }
+            Until(() => (line = Screen.Split('\n').FirstOrDefault(l => Regex.IsMatch(l, @"\[\d+\]") && l.Contains(text))) != null);
             Assert.True(line != null, "no control shows '" + text + "' on:\n" + Screen);
             return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
         }
@@ -85,7 +86,7 @@ namespace Provider.Tests
 
         public TestApp Answer(string text)
         {
-            for (var i = 0; i < 100 && !Screen.Contains(">>> "); i++) System.Threading.Thread.Sleep(200);
+            Until(() => Screen.Contains(">>> "));
             return Run("answer " + text);
         }
     }
