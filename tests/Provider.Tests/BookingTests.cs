@@ -12,7 +12,7 @@ namespace Provider.Tests
         {
             var app = TestApp.AtHome();
             app.Tap("ic_add_booking").Answer("Express Booking").Answer("Existing Child Booking").Tap("(Book)");
-            Assert.Contains("Please add children to book", app.Screen);
+            app.Shows("Please add children to book");
             app.Answer("Cancel").Tap("(Add)").Tap("ASC Late").Tap("toolbar OK");
             app.Run("tap " + (app.Find("(X)") + 1)).Tap("Ava Brown").Tap("Mia Chen").Tap("toolbar OK").Tap("(Book)").Answer("OK");
 

@@ -29,9 +29,9 @@ namespace Provider.Tests
             File.Delete(Path.Combine(app.Data, "ChildDoc", "blank.pdf"));
             File.Delete(Path.Combine(app.Data, "ChildContactDoc", "blank.pdf"));
             app.Tap("tab Medical").Tap("Asthma action plan");
-            Assert.Contains("ChildDoc/blank.pdf  -> file of 329 bytes", app.Screen);
+            app.Shows("ChildDoc/blank.pdf  -> file of 329 bytes");
             app.Run("back").Tap("tab Unauthorized").Tap("Mark Smith").Tap("Custody order");
-            Assert.Contains("ChildContactDoc/blank.pdf  -> file of 329 bytes", app.Screen);
+            app.Shows("ChildContactDoc/blank.pdf  -> file of 329 bytes");
             app.Run("back").Tap("Custody order");
             app.Expect<PdfViewerPage>();
 

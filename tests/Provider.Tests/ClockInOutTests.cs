@@ -17,12 +17,12 @@ namespace Provider.Tests
         {
             var app = TestApp.AtHome().Tap("ic_roster.png");
             app.Tap("Tom Reid");
-            Assert.Contains("Kate Reid", app.Screen);
+            app.Shows("Kate Reid");
             app.Run("back").Tap("(Clock In)");
             app.Run("sign " + app.Find("signature pad")).Tap("(+)").Tap("Submit");
             Uploaded();
             app.Tap("(Clock Out)").Run("sign " + app.Find("signature pad")).Tap("Submit");
-            Assert.Contains("(Closed)", app.Screen);
+            app.Shows("(Closed)");
             Uploaded();
             app.Tap("View all");
             Assert.Matches(@"\| [^|]*\d[^|]* - [^|]*\d[^|]* \| 36\.9 / --", app.Screen.Split("Tom Reid")[1]);

@@ -31,7 +31,7 @@ namespace Provider.Tests
             var app = Sheet(TestApp.AtHome(), "Pickup").Tap("ic_absent").Type("entry", "Sick").Tap("Confirm");
             Assert.Equal(3, (int)Leo()["PickupStatus"]);
             Assert.Equal("Sick", (string)Leo()["NoPickUpReason"]);
-            Assert.Contains("Sick", app.Tap("tab Accounted").Screen);
+            app.Tap("tab Accounted").Shows("Sick");
 
             app.Tap("ic_undo").Tap("tab Unaccounted").Type("search", "Leo B").Tap("ic_check");
             Assert.Equal(1, (int)Leo()["PickupStatus"]);
@@ -41,9 +41,9 @@ namespace Provider.Tests
 
             app.Run("back").Tap("(View)");
             app.Expect<SchoolDetailPage>();
-            Assert.Contains("Main gate", app.Screen);
+            app.Shows("Main gate");
             app.Run("back").Run("back").Tap("ic_setting").Tap("Pickup Options").Answer("By Classroom").Run("back");
-            Assert.Contains("All Classrooms", app.Tap("ic_driver_pickup").Answer("Pickup").Screen);
+            app.Tap("ic_driver_pickup").Answer("Pickup").Shows("All Classrooms");
             app.Run("back").Tap("ic_driver_pickup").Answer("Head Count");
             app.Expect<HeadCountHistoryPage>();
         }

@@ -44,18 +44,18 @@ namespace Provider.Tests
             app.Tap("(tap) Group").Tap("Seniors").Tap("(0)").Answer("6").Tap("(tap) Gender").Answer("Male").Tap("(tap) After School |").Tap("toolbar Create");
             Assert.Contains("Bus check", new SiteReferenceBLL().Get(ReferenceTypeEnum.OnSiteHeadCountName).Select(x => x.Reference));
             app.Tap("ic_action_t_normal").Tap("(+)").Tap("Submit").Tap("ic_check").Tap("tab Accounted");
-            Assert.Contains("Leo Brown | 36.9", app.Screen);
+            app.Shows("Leo Brown | 36.9");
             app.Tap("ic_undo").Tap("tab Unaccounted").Type("search", "leo b").Tap("ic_absent").Type("entry", "Sick").Tap("Confirm");
             var line = new HeadCountLineBLL().GetList(new HeadCountBLL().GetList("Sign Out", today, 1).Single().Guid).Single();
             Assert.Equal(("Sick", 36.9m, 2), (line.Notes, line.Temperature.Value, line.Status));
 
             app.Run("back").Tap("ic_filter").Run("back");
             Assert.Single(app.Screen.Split('\n'), l => l.Contains("Bus check | After School Care | After School, Seniors, Age 5 to 20, Male"));
-            Assert.Contains("Accounted 1 | Unaccounted 0 | Total 1", app.Screen);
+            app.Shows("Accounted 1 | Unaccounted 0 | Total 1");
             app.Tap("Hall check").Tap("ic_check");
             Assert.True((bool)Api("HeadCountLinesByGuid/today")[0]["IsAccounted"]);
             app.Run("back").Type("date", today.AddDays(-1).ToString("yyyy-MM-dd")).Tap("Hall check");
-            Assert.Contains("<ic_check.png>  disabled", app.Screen);
+            app.Shows("<ic_check.png>  disabled");
             Assert.DoesNotContain("toolbar Add", app.Screen);
         }
     }

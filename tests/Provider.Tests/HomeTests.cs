@@ -9,7 +9,7 @@ namespace Provider.Tests
         public void P4_HomeShowsThePermittedTilesAndEachOpensItsPage()
         {
             var app = LoginTests.Pin(new TestApp().LogIn("newstaff", "newstaff123"), "1234").Tap("Hillside").Answer("OK").Answer("Yes");
-            Assert.Contains("Head Count", app.Screen);
+            app.Shows("Head Count");
             Assert.DoesNotContain("Booking", app.Screen);
             Assert.DoesNotContain("OSCAR", app.Screen);
             app = TestApp.AtHome();
@@ -22,11 +22,11 @@ namespace Provider.Tests
                 ("ic_staff", "/Staff/RosterStaff?isMobile=true  -> 200"), ("ic_renneza", "SHEET"), ("ic_data", "(DownloadPage)"),
                 ("ic_setting", "(SettingPage)"), ("ic_emergency", "(SmsNotificationPage)") })
             {
-                Assert.Contains(opens, app.Tap(tile).Screen);
+                app.Tap(tile).Shows(opens);
                 app.Run(opens == "SHEET" ? "answer Cancel" : "back");
                 app.Expect<MainPage>();
             }
-            Assert.Contains("/Mobile/OscarReviewDate  -> 200", app.Tap("ic_renneza").Answer("OSCAR Review").Screen);
+            app.Tap("ic_renneza").Answer("OSCAR Review").Shows("/Mobile/OscarReviewDate  -> 200");
         }
 
         [Fact]
@@ -35,9 +35,9 @@ namespace Provider.Tests
             var app = TestApp.AtHome();
             new EntityBLL().Update(1, DataDownload.GetEntityId(DataDownload.DownloadType.ChildProfile), false);
             app.Tap("ic_data");
-            Assert.Contains("Child Profile\n  Failed", app.Screen);
+            app.Shows("Child Profile\n  Failed");
             app.Tap("(Download)");
-            Assert.Contains("Child Profile\n  Completed " + DateTime.Now.ToString("yyyy-MM-dd"), app.Screen);
+            app.Shows("Child Profile\n  Completed " + DateTime.Now.ToString("yyyy-MM-dd"));
             Assert.Equal((int)Constants.DownloadStatus.Completed, DataDownload.Instance.GetStatus(1, DataDownload.DownloadType.ChildProfile).DownloadStatus);
         }
     }

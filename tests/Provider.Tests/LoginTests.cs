@@ -26,9 +26,9 @@ namespace Provider.Tests
         public void P1_WrongPasswordAndRole9AreRefusedAndKeepNoUser()
         {
             var app = new TestApp().LogIn("manager", "wrong");
-            Assert.Contains(AppResources.errorLoginFailed, app.Screen);
+            app.Shows(AppResources.errorLoginFailed);
             app.LogIn("parent", "parent123");
-            Assert.Contains(AppResources.errorLoginFailed, app.Screen);
+            app.Shows(AppResources.errorLoginFailed);
             app.Restart().Expect<LoginPage>();
         }
 
@@ -77,7 +77,7 @@ namespace Provider.Tests
             try
             {
                 app.Tap("Riverbank").Answer("OK");
-                Assert.Contains(AppResources.alertTimeInconsistentHeading, app.Screen);
+                app.Shows(AppResources.alertTimeInconsistentHeading);
                 app.Answer("OK");
             }
             finally

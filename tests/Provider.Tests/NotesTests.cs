@@ -14,7 +14,7 @@ namespace Provider.Tests
             var app = TestApp.AtHome();
             app.Tap("ic_add_note").Answer("Child Notes").Tap("(tap) ALL").Run("tap " + (app.Find("(tap) SUN") + 1));
             app.Run("type " + (app.Find("End Date") + 1) + " " + Day(6)).Type("editor", "Sick").Tap("Mark Absent").Tap("Next");
-            Assert.Contains(AppResources.errorNoChildren, app.Screen);
+            app.Shows(AppResources.errorNoChildren);
             app.Answer("OK").Tap("(tap) No children").Tap("Ava Brown").Tap("Leo Brown").Tap("OK").Tap("Next");
             Assert.Equal(17, Regex.Matches(app.Screen, @"\(X\)").Count);
             Assert.Equal(7, Regex.Matches(app.Type("search", "leo").Screen, @"\(X\)").Count);
@@ -34,7 +34,7 @@ namespace Provider.Tests
             var app = TestApp.AtHome();
             app.Tap("ic_add_note").Answer("Site Notes").Tap("(tap) ALL").Run("type " + (app.Find("End Date") + 1) + " " + Day(2));
             app.Type("editor", "Parents evening").Tap("Save").Answer("OK").Run("back").Tap("ic_daily_summary").Tap("Site Notes");
-            Assert.Contains("Parents evening", app.Run("type " + app.Find("date") + " " + Day(2)).Screen);
+            app.Run("type " + app.Find("date") + " " + Day(2)).Shows("Parents evening");
             Assert.DoesNotContain("Parents evening", app.Run("type " + app.Find("date") + " " + Day(3)).Screen);
         }
     }

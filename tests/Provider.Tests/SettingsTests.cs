@@ -51,8 +51,8 @@ namespace Provider.Tests
 
             app = app.Restart().Tap("manager").Tap("(5)").Tap("(6)").Tap("(7)").Tap("(8)").Tap("ic_setting");
             foreach (var shown in new[] { "Auto Lock | 30 seconds", "Sign In: switch on", "Sign Out: switch off", "Pickup Options | By Classroom", "Drop Off Options | By Program" })
-                Assert.Contains(shown, app.Screen);
-            Assert.Contains("Sign Out: switch on", app.Tap("Auto Lock").Screen);
+                app.Shows(shown);
+            app.Tap("Auto Lock").Shows("Sign Out: switch on");
 
             app.Run("back").Tap("Log Out").Answer("OK");
             app.Expect<LoginPage>();

@@ -49,7 +49,7 @@ namespace Provider.Tests
             app.Tap("tab Unaccounted").Type("search", "leo").Tap("ic_absent").Type("entry", "Flu").Tap("Confirm");
             Assert.Equal(3, (int)Leo()["RollCallStatus"]);
             Assert.Equal("Flu", (string)Leo()["AbsentReason"]);
-            Assert.Contains("Flu", app.Tap("tab Accounted").Screen);
+            app.Tap("tab Accounted").Shows("Flu");
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace Provider.Tests
             // A blank message is refused.
             app.Host.Ui.Invoke(() => ((Page)app.Top).FindByName<Editor>("MessageBody").Text = "  ");
             app.Tap("(Done)");
-            Assert.Contains("Message cannot be emptied", app.Screen);
+            app.Shows("Message cannot be emptied");
             app.Answer("OK");
 
             // Emptying it brings the site's template back, which is sent.

@@ -10,7 +10,7 @@ namespace Provider.Tests
             var app = new TestApp();
             app.Expect<LoginPage>();
             app.Tap("(Log In)");
-            Assert.Contains(AppResources.errorUserAndPassEmpty, app.Screen);
+            app.Shows(AppResources.errorUserAndPassEmpty);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Provider.Tests
             app.Tap("ic_sign_in").Tap("After School").Tap("ic_check.png").Run("back").Run("back");
             app.Tap("ic_daily_summary");
             Assert.Matches(@"After School \| Expected \d \| Present 1 ", app.Screen);
-            Assert.Contains("Fire drill at 4 pm.", app.Tap("Site Notes").Screen);
+            app.Tap("Site Notes").Shows("Fire drill at 4 pm.");
 
             app.Tap("Summary").Tap("View All").Tap("Filter:").Answer("Medical");
             Assert.DoesNotContain("Leo Brown", app.Screen);
@@ -20,7 +20,7 @@ namespace Provider.Tests
             Assert.DoesNotContain("Ava", app.Screen);
 
             app.Tap("Leo Brown").Tap("Child Notes").Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
-            Assert.Contains("Plays football at pick-up.", app.Screen);
+            app.Shows("Plays football at pick-up.");
             app.Run("back").Tap("OK");
             app.Expect<ChildrenSummaryPage>();
         }

@@ -35,14 +35,14 @@ namespace Provider.Tests
             app.Tap("ic_sign_out.png").Tap("After School").Type("search", "Leo").Tap("ic_check.png").Tap("Sarah Brown");
             app.Run("sign " + app.Find("signature pad")).Tap("Submit").Answer("No").Run("back").Run("back");
             Status(2);
-            Assert.Contains("(ic_cloud_uploaded.png)", app.Screen);
+            app.Shows("(ic_cloud_uploaded.png)");
             var files = new[] { MediaStorage.Type.Signature, MediaStorage.Type.StaffSignature }
                 .Select(t => Path.GetFileName(MediaStorage.GetInstance(t).GetAllFiles().Single())).ToList();
 
             Environment.SetEnvironmentVariable("PROVIDER_STORAGE", storage);
             app.Tap("ic_cloud");
             Status(0);
-            Assert.Contains("(ic_cloud.png)", app.Screen);
+            app.Shows("(ic_cloud.png)");
             var blobs = CloudStorageAccount.Parse(storage).CreateCloudBlobClient();
             Assert.True(blobs.GetContainerReference("parent-signature-image").GetBlockBlobReference(files[0]).ExistsAsync().Result);
             Assert.True(blobs.GetContainerReference("staff-signature-image").GetBlockBlobReference(files[1]).ExistsAsync().Result);

@@ -64,6 +64,14 @@ namespace Provider.Tests
             return this;
         }
 
+        /// <summary>Waits for the screen to show the text.</summary>
+        public TestApp Shows(string text)
+        {
+            Until(() => Screen.Contains(text));
+            Assert.Contains(text, Screen);
+            return this;
+        }
+
         /// <summary>The number of the first control whose line holds the text.</summary>
         public int Find(string text)
         {
