@@ -25,6 +25,9 @@ namespace Provider.Tests
             if (data == null)
             {
                 using (var client = new HttpClient()) client.PostAsync(Root + "/stub/reset", null).Result.EnsureSuccessStatusCode();
+                // A new device is a new process: the app's in-memory staff filter starts empty.
+                App.CurrentFilter.Basic = null;
+                App.CurrentFilter.Group = null;
             }
             Data = data ?? Path.Combine(Path.GetTempPath(), "provider-test-" + Guid.NewGuid().ToString("N"));
             Host = new AppHost(Data, 400);
