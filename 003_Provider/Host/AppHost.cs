@@ -20,7 +20,6 @@ namespace Provider.Host
             public object Target;
             public ListView List;
             public int Group = -1, Index;
-            public Cell Cell;
         }
 
         private class Dialog
@@ -322,9 +321,9 @@ namespace Provider.Host
 
         private static string Describe(Page page) => (string.IsNullOrEmpty(page.Title) ? "" : page.Title + " ") + "(" + page.GetType().Name + ")";
 
-        private string Number(object target, ListView list = null, int group = -1, int index = 0, Cell cell = null)
+        private string Number(object target, ListView list = null, int group = -1, int index = 0)
         {
-            controls.Add(new Control { Target = target, List = list, Group = group, Index = index, Cell = cell });
+            controls.Add(new Control { Target = target, List = list, Group = group, Index = index });
             return "[" + controls.Count + "] ";
         }
 
@@ -416,7 +415,7 @@ namespace Provider.Host
                     for (var i = 0; i < group.Count; i++)
                     {
                         var cell = group[i];
-                        WalkCell(cell, Number(cell, list, g, i, cell), sb, depth + 1);
+                        WalkCell(cell, Number(cell, list, g, i), sb, depth + 1);
                     }
                 }
             }
@@ -425,7 +424,7 @@ namespace Provider.Host
                 for (var i = 0; i < items.Count; i++)
                 {
                     var cell = items[i];
-                    WalkCell(cell, Number(cell, list, -1, i, cell), sb, depth + 1);
+                    WalkCell(cell, Number(cell, list, -1, i), sb, depth + 1);
                 }
             }
             if (items.Count == 0) sb.AppendLine(pad + "(empty list)");
