@@ -75,9 +75,13 @@ namespace Observer.Client
 
         private string GetDateFromResponse(dynamic dynamicObject)
         {
-            // Reads only the first element of the array, so an empty array makes the index fail.
+            // Reads only the first element of the array; a customer with no events gets an empty date.
             // Formats with the round-trip "o" specifier, so the JSON value has to arrive as a
             // date-bearing token that accepts a format string.
+            if (dynamicObject.Count == 0)
+            {
+                return string.Empty;
+            }
             return dynamicObject[0]["_eventDate"].ToString("o");
         }
     }
