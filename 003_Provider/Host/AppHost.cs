@@ -236,7 +236,8 @@ namespace Provider.Host
             var modals = App.MainPage.Navigation.ModalStack;
             if (modals.Count > 0)
             {
-                if (!modals.Last().SendBackButtonPressed()) App.MainPage.Navigation.PopModalAsync(false);
+                // A page that does not handle back (the keypad) stays: the activity takes it and the app goes to sleep.
+                if (!modals.Last().SendBackButtonPressed()) App.SendSleep();
                 return "";
             }
             // The platform's back button: the sign-in/out tabs check the exit PIN in OnNativeBackButtonPressed.

@@ -61,7 +61,7 @@ namespace Provider {
 							}    
 							
 							// A user without a PIN must set one; cancelling removes the user that
-							// was just signed in.
+							// was just signed in and puts back the earlier one.
 							if (string.IsNullOrWhiteSpace(App.CurrentUser.PinCode)) {
 								AppLogger.Instance.AddLog(AppLogLevel.Information, "LoginPage", "OnLoginButtonClicked", "PIN Code Empty", "");
 								var page = new KeyPadPage(App.CurrentUser.PinCode, isUpdate: true);
@@ -70,6 +70,7 @@ namespace Provider {
 								};
 								page.OnCancel = () => {
 									userBLL.RemoveUser(App.CurrentUser.Id);
+									ResetUser();
 								};
 								SelectedUser = App.CurrentUser;
 								await Navigation.PushModalAsync(page);
@@ -79,6 +80,7 @@ namespace Provider {
 						}
 					}
 					else {
+						ResetUser();
 						messageLabel.Text = AppResources.errorLoginFailed;
 						passwordEntry.Text = string.Empty;
 					}

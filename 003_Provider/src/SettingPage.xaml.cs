@@ -142,8 +142,9 @@ namespace Provider
                     if (userBLL.Get().Count <= 1)
                     {
                         // Logout the whole Site if this is the last User
+                        // The uninstall goes first: it needs the user's token and the site.
+                        await NotificationUtil.Instance.Uninstall();
                         await userBLL.LogOutSite();
-                        NotificationUtil.Instance.Uninstall();
                         App.GlobalLayout.IsStatusVisible = false;
                         Application.Current.MainPage = new LoginPage();
                     }

@@ -37,6 +37,8 @@ namespace Provider.Tests
         {
             var app = new TestApp().LogIn("newstaff", "newstaff123");
             app.Expect<KeyPadPage>();
+            // The keypad does not handle back: it stays (the app goes to sleep), so no user is left without a PIN.
+            app.Run("back").Expect<KeyPadPage>();
             app.Tap("(Cancel)");
             Assert.Empty(new UserBLL().Get());
             Pin(app.LogIn("newstaff", "newstaff123"), "4321");

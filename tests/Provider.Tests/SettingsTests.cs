@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -18,14 +19,26 @@ namespace Provider.Tests
             return shown.ToString();
         }
 
+        /// <summary>A client signed in to the stand-in as the manager.</summary>
+        static HttpClient Manager()
+        {
+            var client = new HttpClient();
+            var token = client.PostAsync(TestApp.Root + "/Token", new StringContent("grant_type=password&Username=manager&Password=manager123")).Result.Content.ReadAsStringAsync().Result;
+            client.DefaultRequestHeaders.Add("Authorization", "Bearer " + JObject.Parse(token)["access_token"]);
+            return client;
+        }
+
         static string StandInPin()
         {
-            using (var client = new HttpClient())
-            {
-                var token = client.PostAsync(TestApp.Root + "/Token", new StringContent("grant_type=password&Username=manager&Password=manager123")).Result.Content.ReadAsStringAsync().Result;
-                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + JObject.Parse(token)["access_token"]);
+            using (var client = Manager())
                 return (string)JObject.Parse(client.GetStringAsync(TestApp.Root + "/api/v1/User/StaffInfo").Result)["PinCode"];
-            }
+        }
+
+        /// <summary>Whether the stand-in still holds the manager's push installation (its check answers).</summary>
+        static bool StandInInstalled()
+        {
+            using (var client = Manager())
+                return client.PostAsync(TestApp.Root + "/notifapi/v1/Notification/CheckWithNotificationHub", new StringContent("{}")).Result.IsSuccessStatusCode;
         }
 
         [Fact]
@@ -33,7 +46,12 @@ namespace Provider.Tests
         {
             var app = TestApp.AtHome().Tap("ic_setting").Tap("Switch User");
             app.Expect<UserListPage>();
-            app.Run("back").Tap("Switch Site");
+            // A refused log-in and a cancelled PIN set-up from Switch User put back the user who was signed in.
+            app.Tap("+").LogIn("parent", "parent123").Shows(AppResources.errorLoginFailed);
+            app.Run("back").Tap("+").LogIn("newstaff", "newstaff123").Expect<KeyPadPage>();
+            app.Tap("(Cancel)").Run("back").Run("back").Run("back").Tap("ic_setting").Shows("Mere Walker | manager");
+            Assert.Equal("manager", new UserBLL().Get().Single().Username);
+            app.Tap("Switch Site");
             app.Expect<SiteListPage>();
             app.Run("back").Tap("Change PIN");
             string Change(string old, string pin, string confirm) =>
@@ -48,6 +66,7 @@ namespace Provider.Tests
             app.Tap("Sign In:").Tap("Pickup Options").Answer("By Classroom");
             app.Tap("Set up").Answer("OK").Tap("Notification Check").Answer("OK");
             Assert.DoesNotContain("ALERT", app.Screen);
+            Assert.True(StandInInstalled());
 
             app = app.Restart().Tap("manager").Tap("(5)").Tap("(6)").Tap("(7)").Tap("(8)").Tap("ic_setting");
             foreach (var shown in new[] { "Auto Lock | 30 seconds", "Sign In: switch on", "Sign Out: switch off", "Pickup Options | By Classroom", "Drop Off Options | By Program" })
@@ -57,6 +76,8 @@ namespace Provider.Tests
             app.Run("back").Tap("Log Out").Answer("OK");
             app.Expect<LoginPage>();
             Assert.Empty(new UserBLL().Get());
+            TestApp.Until(() => !StandInInstalled());
+            Assert.False(StandInInstalled());
             app.LogIn("manager", "manager123").Tap("Hillside").Answer("OK").Tap("ic_setting").Tap("Reset").Answer("Yes");
             app.Expect<LoginPage>();
             Assert.False(DataDownload.Instance.IsSiteInitialized(1));
@@ -89,6 +110,7 @@ namespace Provider.Tests
             Settings.LockTimeout = 5;
             app.Tap("ic_sign_in").Run("wait 7");
             app.Expect<KeyPadPage>();
+            app.Run("back").Expect<KeyPadPage>();
             app.Tap("(1)").Tap("(2)").Tap("(3)").Tap("(4)");
             app.Expect<ProgramPage>();
             app.Run("wait 7").Tap("Switch User");
