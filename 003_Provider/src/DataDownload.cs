@@ -214,11 +214,13 @@ namespace Provider
                 case DownloadType.Attendance:
                 case DownloadType.DailyAttendance:
                     // Attendance merges the changes since the newest stored row; DailyAttendance
-                    // pulls the whole day again.
+                    // pulls the whole day again. A row with a roll call still to upload keeps the
+                    // device's state.
                     var since = type == DownloadType.Attendance ? new AttendanceDAL().GetMaxUpdatedOn(siteId) : MinDate;
                     return await Pull<AttendanceDTO>(Constants.PathPullAttendance, async l =>
                     {
-                        var saved = Ok(await new AttendanceBLL().Save(siteId, l.Select(x => x.GetAttendance(siteId)).ToList()));
+                        var unsent = new AttendanceBLL().GetRollCallList().Select(x => x.AttendanceId).ToList();
+                        var saved = Ok(await new AttendanceBLL().Save(siteId, l.Where(x => !unsent.Contains(x.AttendanceId)).Select(x => x.GetAttendance(siteId)).ToList()));
                         DataManager.IsAttendanceDirty = true;
                         return saved;
                     }, siteId, a ?? Today(siteId), b ?? Mark(since), c);

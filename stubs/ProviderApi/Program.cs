@@ -305,7 +305,7 @@ IResult Book(int siteId, int[]? childIds, IEnumerable<int> sessionIds)
             {
                 var booking = (JsonObject)session["Booking"]!.DeepClone();
                 foreach (var key in new[] { "SessionId", "SessionName", "ProgramId", "ProgramName" }) booking[key] = session[key]!.DeepClone();
-                Merge(booking, new { Id = store.NextId("Bookings"), SiteId = siteId, ChildId = childId, BookingStatus = "Pending" });
+                Merge(booking, new { Id = store.NextId("Bookings"), SiteId = siteId, ChildId = childId, BookingStatus = "Pending", IsActive = true });
                 store.T("Bookings").Add(booking);
             }
     }

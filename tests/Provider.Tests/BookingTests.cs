@@ -25,6 +25,8 @@ namespace Provider.Tests
                 var booked = pulled.Where(a => a.GetProperty("SessionId").GetInt32() == 46).Select(a => a.GetProperty("ChildId").GetInt32());
                 Assert.Equal(new[] { 101, 103 }, booked.OrderBy(x => x));
             }
+            // After a sync the booked session is on the sign-in list.
+            app.Run("back").Tap("ic_cloud").Tap("ic_sign_in").Shows("After School Late | Accounted 0 | Unaccounted 2");
         }
     }
 }

@@ -43,6 +43,9 @@ namespace Provider.Tests
             app.Tap("ic_cloud");
             Status(0);
             app.Shows("(ic_cloud.png)");
+            // The sync's merge kept the device's roll calls that were still to be sent: Leo stays signed out.
+            app.Tap("ic_sign_out.png").Shows("After School | Accounted 1 | Unaccounted 0");
+            app.Run("back");
             var blobs = CloudStorageAccount.Parse(storage).CreateCloudBlobClient();
             Assert.True(blobs.GetContainerReference("parent-signature-image").GetBlockBlobReference(files[0]).ExistsAsync().Result);
             Assert.True(blobs.GetContainerReference("staff-signature-image").GetBlockBlobReference(files[1]).ExistsAsync().Result);
