@@ -71,6 +71,7 @@ namespace Provider
 
             // The basic filter is always overwritten, even when the group filter did not change.
             App.CurrentFilter.Basic = basicFilter;
+            App.GlobalLayout.LeftButtonImageSource = null;
             await Navigation.PopAsync();
         }
     }

@@ -81,7 +81,8 @@ namespace Provider
             }
             else
             {
-                Basic = basic;
+                // A copy: the caller's filter changes only when the page applies it.
+                Basic = new BasicFilter { SiteId = basic.SiteId, UserId = basic.UserId, Key = basic.Key, FromAge = basic.FromAge, ToAge = basic.ToAge, GenderId = basic.GenderId };
             }
             Group = groupF;
         }

@@ -58,11 +58,11 @@ namespace Provider
             var words = e.NewTextValue.ToLower().Split(' ');
             this.hcLineListView.ItemsSource = query.Where(x =>
             {
-                bool contain = false;
+                bool contain = true;
                 foreach (var word in words)
                 {
-                    // Only the last word decides the match, as each iteration overwrites contain.
-                    contain = x.ChildName.ToLower().Contains(word);
+                    // Every word must match.
+                    contain = contain && x.ChildName.ToLower().Contains(word);
                 }
                 return contain;
             }).ToList();

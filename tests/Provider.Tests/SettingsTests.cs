@@ -90,7 +90,13 @@ namespace Provider.Tests
             var app = TestApp.AtHome();
             string Children() => app.Tap("ic_sign_in").Tap("row: After School").Screen;
             app.Tap("ic_filter").Tap("(tap) Gender").Answer("Female").Tap("Done");
+            app.Shows("(ic_filter_enabled.png)");
             var female = Children();
+            Assert.Contains("Ava Brown", female);
+            Assert.DoesNotContain("Leo Brown", female);
+            // Back from the filter page drops the edit.
+            app.Run("back").Run("back").Tap("ic_filter").Tap("(tap) Gender").Answer("Male").Run("back");
+            female = Children();
             Assert.Contains("Ava Brown", female);
             Assert.DoesNotContain("Leo Brown", female);
             app.Run("back").Run("back").Tap("ic_filter").Tap("(tap) Gender").Answer("None").Tap("(tap) Group").Tap("Seniors").Tap("Done");
@@ -98,6 +104,7 @@ namespace Provider.Tests
             Assert.Contains("Leo Brown", seniors);
             Assert.DoesNotContain("Ava Brown", seniors);
             app.Run("back").Run("back").Tap("ic_filter").Tap("(tap) Group").Tap("No Group").Tap("Done");
+            app.Shows("(ic_filter.png)");
             var all = Children();
             Assert.Contains("Ava Brown", all);
             Assert.Contains("Leo Brown", all);
