@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -25,11 +26,13 @@ namespace Provider.Tests
             app.Shows("(Closed)");
             Uploaded();
             app.Tap("View all");
-            Assert.Matches(@"\| [^|]*\d[^|]* - [^|]*\d[^|]* \| 36\.9 / --", app.Screen.Split("Tom Reid")[1]);
+            var clocked = @"\| [^|]*\d[^|]* - [^|]*\d[^|]* \| 36\.9 / --";
+            TestApp.Until(() => app.Screen.Split("Tom Reid") is var parts && parts.Length > 1 && Regex.IsMatch(parts[1], clocked));
+            Assert.Matches(clocked, app.Screen.Split("Tom Reid")[1]);
 
             // Data downloaded afresh (a reset device, the stand-in back at its seed) shows the new roster, not the last one shown.
             app.Host.Stop();
-            Assert.Matches(@"Tom Reid[^\n]*\n\s*\[\d+\] \(Clock In\)", TestApp.AtHome().Tap("ic_roster.png").Screen);
+            TestApp.AtHome().Tap("ic_roster.png").ShowsMatch(@"Tom Reid[^\n]*\n\s*\[\d+\] \(Clock In\)");
         }
     }
 }

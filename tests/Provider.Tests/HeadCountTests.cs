@@ -49,10 +49,11 @@ namespace Provider.Tests
             var line = new HeadCountLineBLL().GetList(new HeadCountBLL().GetList("Sign Out", today, 1).Single().Guid).Single();
             Assert.Equal(("Sick", 36.9m, 2), (line.Notes, line.Temperature.Value, line.Status));
 
-            app.Run("back").Tap("ic_filter").Run("back");
+            app.Run("back").Tap("ic_filter").Run("back").Shows("Bus check | After School Care");
             Assert.Single(app.Screen.Split('\n'), l => l.Contains("Bus check | After School Care | After School, Seniors, Age 5 to 20, Male"));
             app.Shows("Accounted 1 | Unaccounted 0 | Total 1");
             app.Tap("Hall check").Tap("ic_check");
+            TestApp.Until(() => (bool)Api("HeadCountLinesByGuid/today")[0]["IsAccounted"]);
             Assert.True((bool)Api("HeadCountLinesByGuid/today")[0]["IsAccounted"]);
             app.Run("back").Type("date", today.AddDays(-1).ToString("yyyy-MM-dd")).Tap("Hall check");
             app.Shows("<ic_check.png>  disabled");

@@ -89,7 +89,7 @@ namespace Provider.Tests
             }
             Assert.False(DataDownload.Instance.IsSiteInitialized(2));
             app.Tap("Riverbank").Answer("OK").Answer("Yes");
-            Assert.True(app.Top is MainPage, app.Screen);
+            app.Expect<MainPage>();
             Assert.True(DataDownload.Instance.IsSiteInitialized(2));
             Assert.Equal(new[] { "Isla", "Noah" }, new ChildBLL().GetAllWithNoFilter().Select(x => x.FirstName).OrderBy(x => x));
             // An initialised site opens straight home.

@@ -16,6 +16,7 @@ namespace Provider.Tests
             app.Run("type " + (app.Find("End Date") + 1) + " " + Day(6)).Type("editor", "Sick").Tap("Mark Absent").Tap("Next");
             app.Shows(AppResources.errorNoChildren);
             app.Answer("OK").Tap("(tap) No children").Tap("Ava Brown").Tap("Leo Brown").Tap("OK").Tap("Next");
+            TestApp.Until(() => Regex.Matches(app.Screen, @"\(X\)").Count == 17);
             Assert.Equal(17, Regex.Matches(app.Screen, @"\(X\)").Count);
             Assert.Equal(7, Regex.Matches(app.Type("search", "leo").Screen, @"\(X\)").Count);
             app.Type("search", "").Run("tap " + Regex.Matches(app.Screen, @"\[(\d+)\] \(X\)").Last().Groups[1].Value);
@@ -25,7 +26,7 @@ namespace Provider.Tests
             var leo = app.Host.Ui.Invoke(() => App.DB.GetDatabase().Table<Attendance>().First(a => a.ChildId == 102));
             Assert.True(leo.IsMarkedAbsent == true && leo.Description == "Sick");
             app.Run("back").Tap("ic_daily_summary").Run("type " + app.Find("date") + " " + Day(1));
-            Assert.Matches(@"After School \| .* Marked absent [12] ", app.Screen);
+            app.ShowsMatch(@"After School \| .* Marked absent [12] ");
         }
 
         [Fact]

@@ -39,14 +39,17 @@ namespace Provider.Tests
         {
             var app = OpenLeo(TestApp.AtHome(), "ic_sign_in").Tap("ic_action_t_normal").Tap("(+)").Tap("Submit")
                 .Type("search", "Leo B").Tap("ic_check");
+            TestApp.Until(() => (int?)Leo()["RollCallStatus"] == 1);
             Assert.Equal(1, (int)Leo()["RollCallStatus"]);
             Assert.Equal(36.9m, (decimal)Leo()["SignInTemperature"]);
             Assert.Equal("manager", (string)Leo()["SignedInBy"]);
 
             app.Tap("tab Accounted").Type("search", "leo brown").Tap("ic_undo");
+            TestApp.Until(() => Leo()["RollCallStatus"] == null);
             Assert.Null(Leo()["RollCallStatus"]);
 
             app.Tap("tab Unaccounted").Type("search", "leo").Tap("ic_absent").Type("entry", "Flu").Tap("Confirm");
+            TestApp.Until(() => (int?)Leo()["RollCallStatus"] == 3);
             Assert.Equal(3, (int)Leo()["RollCallStatus"]);
             Assert.Equal("Flu", (string)Leo()["AbsentReason"]);
             app.Tap("tab Accounted").Shows("Flu");
@@ -61,6 +64,7 @@ namespace Provider.Tests
             app.Expect<SignaturePage>();
             app.Run("sign " + app.Find("signature pad")).Tap("Submit").Answer("No");
 
+            TestApp.Until(() => (int?)Leo()["RollCallStatus"] == 5);
             Assert.Equal(5, (int)Leo()["RollCallStatus"]);
             Assert.Equal("Sarah Brown", (string)Leo()["SignedBy"]);
             Assert.Single(Blobs().Except(before));
@@ -75,6 +79,7 @@ namespace Provider.Tests
             app.Run("sign " + app.Find("signature pad")).Tap("Submit");
 
             app.Expect<MissingSignature.ParentListPage>();
+            TestApp.Until(() => !app.Screen.Contains("Sarah Brown") && Api("MissingSignatures/1").Count == 0);
             Assert.DoesNotContain("Sarah Brown", app.Screen);
             Assert.Empty(Api("MissingSignatures/1"));
             Assert.Single(Blobs().Except(before));

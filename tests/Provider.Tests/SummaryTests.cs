@@ -11,11 +11,10 @@ namespace Provider.Tests
             app.Tap("ic_sign_in").Tap("After School").Tap("ic_check.png").Run("back").Run("back");
             app.Tap("ic_head_count").Tap("toolbar Add").Tap("(tap) ").Type("entry", "Pool").Tap("Confirm")
                 .Tap("(tap) After School |").Tap("toolbar Create").Run("back").Run("back");
-            app.Tap("ic_daily_summary");
-            Assert.Matches(@"After School \| Expected \d \| Present 1 ", app.Screen);
+            app.Tap("ic_daily_summary").ShowsMatch(@"After School \| Expected \d \| Present 1 ");
             app.Tap("Site Notes").Shows("Fire drill at 4 pm.");
             // A head count of the day, read-only: every searched word must match.
-            app.Tap("tab Head Count").Tap("Pool").Type("search", "zzz ava");
+            app.Tap("tab Head Count").Tap("Pool").Shows("Ava Brown").Type("search", "zzz ava");
             Assert.DoesNotContain("Ava", app.Screen);
             app.Type("search", "ava b").Shows("Ava Brown");
             app.Run("back");

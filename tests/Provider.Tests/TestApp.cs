@@ -75,6 +75,14 @@ namespace Provider.Tests
             return this;
         }
 
+        /// <summary>Waits for the screen to match the pattern.</summary>
+        public TestApp ShowsMatch(string pattern)
+        {
+            Until(() => Regex.IsMatch(Screen, pattern));
+            Assert.Matches(pattern, Screen);
+            return this;
+        }
+
         /// <summary>The number of the first control whose line holds the text.</summary>
         public int Find(string text)
         {
