@@ -29,13 +29,16 @@ namespace Provider.Tests
         public void P6_PickupAbsentUndoGetOnGetOffSchoolDetailClassroomsAndHeadCount()
         {
             var app = Sheet(TestApp.AtHome(), "Pickup").Tap("ic_absent").Type("entry", "Sick").Tap("Confirm");
+            TestApp.Until(() => (int?)Leo()["PickupStatus"] == 3);
             Assert.Equal(3, (int)Leo()["PickupStatus"]);
             Assert.Equal("Sick", (string)Leo()["NoPickUpReason"]);
             app.Tap("tab Accounted").Shows("Sick");
 
             app.Tap("ic_undo").Tap("tab Unaccounted").Type("search", "Leo B").Tap("ic_check");
+            TestApp.Until(() => (int?)Leo()["PickupStatus"] == 1);
             Assert.Equal(1, (int)Leo()["PickupStatus"]);
             Sheet(app.Run("back").Run("back"), "Drop Off").Tap("ic_check");
+            TestApp.Until(() => (int?)Leo()["PickupStatus"] == 5 && Leo()["PickupSignOutOn"] != null);
             Assert.Equal(5, (int)Leo()["PickupStatus"]);
             Assert.NotNull(Leo()["PickupSignOutOn"]);
 

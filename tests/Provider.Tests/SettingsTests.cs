@@ -9,14 +9,17 @@ namespace Provider.Tests
 {
     public class SettingsTests
     {
-        /// <summary>The toasts the app shows while the action runs (the host prints them).</summary>
-        static string Toasts(Action action)
+        /// <summary>The toasts the app shows after the action, until the toast comes (the host prints them; an answer from the stand-in may come late).</summary>
+        static string Toasts(Action action, string toast)
         {
             var was = Console.Out;
             var shown = new StringWriter();
             Console.SetOut(shown);
-            try { action(); } finally { Console.SetOut(was); }
-            return shown.ToString();
+            // Console's writer is synchronized on itself: read under the same lock as the app's writes.
+            var synced = Console.Out;
+            string Shown() { lock (synced) return shown.ToString(); }
+            try { action(); TestApp.Until(() => Shown().Contains(toast)); } finally { Console.SetOut(was); }
+            return Shown();
         }
 
         /// <summary>A client signed in to the stand-in as the manager.</summary>
@@ -54,12 +57,12 @@ namespace Provider.Tests
             app.Tap("Switch Site");
             app.Expect<SiteListPage>();
             app.Run("back").Tap("Change PIN");
-            string Change(string old, string pin, string confirm) =>
-                Toasts(() => app.Run("type 4 " + old).Run("type 5 " + pin).Run("type 6 " + confirm).Tap("(Change)"));
-            Assert.Contains(AppResources.errorOldPinNotMatched, Change("1111", "5678", "5678"));
-            Assert.Contains(AppResources.errorPinNotMatch, Change("1234", "5678", "5679"));
-            Assert.Contains(AppResources.errorDigitRequired, Change("1234", "", "5678"));
-            Assert.Contains(AppResources.messagePinChanged, Change("1234", "5678", "5678"));
+            void Change(string old, string pin, string confirm, string toast) => Assert.Contains(toast,
+                Toasts(() => app.Run("type 4 " + old).Run("type 5 " + pin).Run("type 6 " + confirm).Tap("(Change)"), toast));
+            Change("1111", "5678", "5678", AppResources.errorOldPinNotMatched);
+            Change("1234", "5678", "5679", AppResources.errorPinNotMatch);
+            Change("1234", "", "5678", AppResources.errorDigitRequired);
+            Change("1234", "5678", "5678", AppResources.messagePinChanged);
             Assert.Equal("5678", StandInPin());
 
             app.Run("back").Tap("Auto Lock").Tap("30 seconds").Tap("Sign Out:").Run("back");
