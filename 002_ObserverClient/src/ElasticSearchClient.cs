@@ -59,13 +59,14 @@ namespace Observer.Client
 
         private void GetRequest(Request request)
         {
-            var client = new HttpClient();
+            // Disposed after each lookup, with its response, so sockets do not pile up over a batch.
+            using var client = new HttpClient();
             var serviceAddress = ConfigurationManager.AppSettings["ElasticSearchAddress"];
             // The configured address is a format string, and {0} is replaced by the customer id.
             var elasticSearchRequest = string.Format(serviceAddress, request.CustomerId);
             // Blocks on each call, so OnNext returns only after the lookup and parse finish, and
             // responses are added in request order.
-            HttpResponseMessage response = client.GetAsync(elasticSearchRequest).Result;
+            using HttpResponseMessage response = client.GetAsync(elasticSearchRequest).Result;
             var result = response.Content.ReadAsStringAsync().Result;
             dynamic jArray = JArray.Parse(result);
             dynamic returnValue = GetDateFromResponse(jArray);
