@@ -123,8 +123,8 @@ namespace Provider
             get
             {
                 SiteBLL siteBLL = new SiteBLL();
-                // When CurrentSite returns the placeholder, this reads the setting for site Id 0.
-                return siteBLL.GetSetting(CurrentSite.Id);
+                // When CurrentSite returns the placeholder or no site, this reads the setting for site Id 0.
+                return siteBLL.GetSetting(CurrentSite?.Id ?? 0);
             }
         }
 

@@ -51,6 +51,7 @@ namespace Provider
             log.DevicePlatform = DeviceType.GetValue(deviceInfo.Platform);
             log.DeviceVersion = deviceInfo.Version;
             log.DeviceVersionNumber = deviceInfo.VersionNumber.ToString();
+            log.AppVersion = Constants.AppVersion;
         }
 
         private void AddOtherInfo(AppLog log, AppLogLevel level, string message, string stackTrace)

@@ -20,12 +20,11 @@ namespace Provider
         }
 
         /// <summary>
-        /// Because the second clause compares one value against two different constants with ||, it
-        /// is always true, so the result depends only on rollCallStatus being at or above SignIn.
+        /// At or above SignIn, but neither SignInDone nor SignOutDone.
         /// </summary>
         public bool IsSignIn(int rollCallStatus)
         {
-            if (rollCallStatus >= (int)RollCallType.SignIn && (rollCallStatus != (int)RollCallType.SignInDone || rollCallStatus != (int)RollCallType.SignOutDone))
+            if (rollCallStatus >= (int)RollCallType.SignIn && rollCallStatus != (int)RollCallType.SignInDone && rollCallStatus != (int)RollCallType.SignOutDone)
             {
                 return true;
             }

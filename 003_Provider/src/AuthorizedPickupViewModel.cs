@@ -145,6 +145,8 @@ namespace Provider
             pickupDTO.Note = this.Note;
             pickupDTO.IsCYFs = this.IsCYFs;
             pickupDTO.CYFsInfo = this.CYFsInfo;
+            pickupDTO.IsInCustody = this.ChildContact.IsInCustody;
+            pickupDTO.CustodyInfo = this.ChildContact.CustodyInfo;
 
             pickupDTO.IsApplyToAll = this.IsApplyToAll;
 

@@ -135,11 +135,9 @@ namespace Provider
                 }
                 return false;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                // Only the blob name is logged, at Information level; the exception detail is
-                // dropped.
-                AppLogger.Instance.AddLog(AppLogLevel.Information, "AzureStorage", "UploadAsync", "File Path = " + name, "");
+                AppLogger.Instance.AddLog(AppLogLevel.Error, "AzureStorage", "UploadAsync", "File Path = " + name + ": " + ex.Message, ex.StackTrace);
                 return false;
             }
         }

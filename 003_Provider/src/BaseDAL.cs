@@ -68,9 +68,7 @@ namespace Provider
             {
                 var connection = dbProvider.GetDatabase();
                 var query = String.Format("DELETE FROM \"{0}\" WHERE IsActive = 0", connection.GetMapping(typeof(T)).TableName);
-                // ExecuteScalar reads the first column of a DELETE result, so the returned int
-                // does not give the deleted row count.
-                return connection.ExecuteScalar<int>(query);
+                return connection.Execute(query);
             }
         }
 

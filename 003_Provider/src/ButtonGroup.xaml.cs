@@ -81,6 +81,8 @@ namespace Provider
 
             var platformView = GetPlatformGrid();
             platformView.Children.Clear();
+            platformView.RowDefinitions.Clear();
+            platformView.ColumnDefinitions.Clear();
 
             // This walks the ButtonNames property, not the buttonName parameter; the setter passes
             // the same list.

@@ -11,9 +11,9 @@ namespace Provider
     {
 
         /// <summary>
-        /// Age in whole years: subtract the leap days counted from the birth year up to, but not
-        /// including, today's year, then divide by 365. For example, born 2000-03-01 with today
-        /// 2010-03-01: 3652 days, minus 3 leap years, gives 3649, and 3649/365 = 9 years.
+        /// Age in whole years: subtract the 29 Februarys from the birthday up to and including
+        /// today's date, then divide by 365. For example, born 2000-03-01 with today 2010-03-01:
+        /// 3652 days, minus the 29 Februarys of 2004 and 2008, gives 3650, and 3650/365 = 10 years.
         /// </summary>
         public static int GetAge(this DateTime today, DateTime birthday)
         {
@@ -21,9 +21,9 @@ namespace Provider
 
 
             int leapDays = 0;
-            for (int i = birthYear; i < today.Year; i++)
+            for (int i = birthYear; i <= today.Year; i++)
             {
-                if (DateTime.IsLeapYear(i))
+                if (DateTime.IsLeapYear(i) && new DateTime(i, 2, 29) >= birthday && new DateTime(i, 2, 29) <= today.Date)
                 {
                     leapDays++;
                 }

@@ -99,11 +99,12 @@ namespace Provider
         public bool HasChildNote { get; set; }
 
         /// <summary>
-        /// Missing names become empty, so a child with only FirstName "Ann" shows "Ann ".
+        /// Missing names become empty, so a child with only FirstName "Ann" shows "Ann ". The name
+        /// is made from FirstName and LastName, so a value set here is not kept.
         /// </summary>
         public string DisplayName {
             get { return string.Format("{0} {1}", FirstName ?? string.Empty, LastName ?? string.Empty); }
-            set { DisplayName = value; }
+            set { }
         }
 
         public string ParentName {

@@ -80,8 +80,10 @@ namespace Provider
             var stackLayout = (StackLayout)sender;
             var vm = stackLayout.BindingContext as StaffViewModel;
 
-            // Clears the cell's old grid first so a reused cell never shows two grids.
+            // Clears the cell's old grid first so a reused cell never shows two grids; a cell whose
+            // binding context was reset has nothing more to show.
             stackLayout.Children.Clear();
+            if (vm == null) return;
 
             var grid = new Grid()
             {

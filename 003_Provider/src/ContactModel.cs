@@ -52,10 +52,13 @@ namespace Provider
         /// </summary>
         public IList<DynamicFieldData> DynamicAddress { get; set; }
 
+        /// <summary>
+        /// Made from FirstName and LastName, so a value set here is not kept.
+        /// </summary>
         public string DisplayName {
 
             get { return string.Format("{0} {1}", FirstName ?? string.Empty, LastName ?? string.Empty); }
-            set { DisplayName = value; }
+            set { }
         }
 
         public string DisplayAddress {

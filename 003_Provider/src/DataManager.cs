@@ -396,7 +396,7 @@ namespace Provider
 						// allClassroom skips the classroom check but still needs the school to
 						// match and the driver permission to be present and true.
 						if ((x.Child.SchoolId == schoolId && x.AllowDriverPickup.HasValue && x.AllowDriverPickup.Value) &&
-							(allClassroom || ((!IsUnknown && x.Child.Classroom.Equals(classroomName)) || (IsUnknown && string.IsNullOrEmpty(x.Child.Classroom)))))
+							(allClassroom || ((!IsUnknown && classroomName.Equals(x.Child.Classroom)) || (IsUnknown && string.IsNullOrEmpty(x.Child.Classroom)))))
 						{
 							return true;
 						}
@@ -407,7 +407,7 @@ namespace Provider
 					list = RawList.Where(x =>
 					{
 						if ((x.Child.SchoolId == schoolId && x.AllowDriverDropOff.HasValue && x.AllowDriverDropOff.Value) &&
-							(allClassroom || ((!IsUnknown && x.Child.Classroom.Equals(classroomName)) || (IsUnknown && string.IsNullOrEmpty(x.Child.Classroom)))))
+							(allClassroom || ((!IsUnknown && classroomName.Equals(x.Child.Classroom)) || (IsUnknown && string.IsNullOrEmpty(x.Child.Classroom)))))
 						{
 							return true;
 						}
@@ -418,7 +418,7 @@ namespace Provider
 					list = RawList.Where(x =>
 					{
 						if (x.Child.SchoolId == schoolId &&
-							(allClassroom || ((!IsUnknown && x.Child.Classroom.Equals(classroomName)) || (IsUnknown && string.IsNullOrEmpty(x.Child.Classroom)))))
+							(allClassroom || ((!IsUnknown && classroomName.Equals(x.Child.Classroom)) || (IsUnknown && string.IsNullOrEmpty(x.Child.Classroom)))))
 						{
 							return true;
 						}

@@ -118,7 +118,7 @@ namespace Provider
                                     bool isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildProfile, siteId, null, null, null);
                                     if (isSucceed)
                                     {
-                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildProfile, siteId, null, null, null);
+                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildContact, siteId, null, null, null);
                                     }
                                     if (isSucceed)
                                     {
@@ -181,11 +181,15 @@ namespace Provider
 
             Task.Run(async () =>
             {
-                if (!this.isEnabled)
+                // Checked and set under a lock, so two presses cannot both start an upload.
+                lock (this)
                 {
-                    return;
+                    if (!this.isEnabled)
+                    {
+                        return;
+                    }
+                    this.isEnabled = false;
                 }
-                this.isEnabled = false;
                 if (await DataSubmission.Instance.CheckFromData())
                 {
                    await DataSubmission.Instance.UploadAll(false);

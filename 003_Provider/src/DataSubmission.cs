@@ -186,10 +186,11 @@ namespace Provider
                     }
 
                     enabled = false;
-                    // Also waits for a single-item upload that holds the semaphore.
-                    await async_mutex.WaitAsync();
-                    isLocked = true;
                 }
+                // Every run, a background fetch's too, waits for any other upload that holds the
+                // semaphore.
+                await async_mutex.WaitAsync();
+                isLocked = true;
 
                 // The indicator is a UI-bound value, so it is changed on the main thread.
                 Device.BeginInvokeOnMainThread(() =>
@@ -233,12 +234,12 @@ namespace Provider
             }
             finally
             {
-                // Only a run that took the semaphore releases it and re-enables, so background
-                // runs never release a lock they didn't take.
+                // Only a run that took the semaphore releases it, and only a foreground run
+                // re-enables, so background runs never release a lock they didn't take.
                 if (isLocked)
                 {
                     async_mutex.Release();
-                    enabled = true;
+                    if (!isBackgroundFetch) enabled = true;
                 }
             }
         }
@@ -450,12 +451,12 @@ namespace Provider
             {
                 var hcLinesDTO = headCountLineDAL.GetLinesDTO(hcDTO.Guid, null);
                 AppLogger.Instance.AddLog(AppLogLevel.Information, "DataSubmission", "SendAllNewHeadCount", "HeadCount Guid = " + hcDTO.Guid + " with lines = " + hcLinesDTO.Count, "");
-                // A head count without lines is deleted locally instead of sent, and the method
-                // then returns, so any later head counts wait for the next run.
+                // A head count without lines is deleted locally instead of sent, and the run goes
+                // on with the next one.
                 if (hcLinesDTO.Count == 0)
                 {
                     headCountDAL.Delete(hcDTO.HeadCountModel.GetDBHeadCount());
-                    return true;
+                    continue;
                 }
                 hcDTO.HeadCountLines = hcLinesDTO;
                 if (App.Instance.IsConnected())

@@ -22,26 +22,29 @@ namespace Provider
         /// Calls the action three times. The first call, with null, does the work inside the
         /// transaction. After commit it is called again with true; after a rollback it is called
         /// with false. The action must therefore branch on its argument, or the work runs again.
-        /// The action runs without taking the lock.
+        /// The transaction holds the lock, so no other thread's write joins it.
         /// </summary>
         public void QueryWithTransaction(Action<bool?> action)
         {
             var stackTrace = "";
             var message = "";
-            database.BeginTransaction();
+            lock (locker)
+            {
+                database.BeginTransaction();
 
-            try
-            {
-                action(null);
-                database.Commit();
-                action(true);
-            }
-            catch (Exception ex)
-            {
-                database.Rollback();
-                action(false);
-                stackTrace = ex.StackTrace;
-                message = ex.Message;
+                try
+                {
+                    action(null);
+                    database.Commit();
+                    action(true);
+                }
+                catch (Exception ex)
+                {
+                    database.Rollback();
+                    action(false);
+                    stackTrace = ex.StackTrace;
+                    message = ex.Message;
+                }
             }
 
             // An error is logged only when both the message and the stack trace are present.
@@ -69,46 +72,49 @@ namespace Provider
         /// <summary>
         /// Wipes every local table, resets settings, deletes stored media and removes
         /// notifications. Then the initial references are inserted again, so that table is never
-        /// left empty. The deletes run without taking the lock.
+        /// left empty. The deletes hold the lock, so no other thread writes between them.
         /// </summary>
         public async Task ClearLocalData()
         {
-            database.DeleteAll<AppUser>();
-            database.DeleteAll<AccessSite>();
-            database.DeleteAll<Attendance>();
-            database.DeleteAll<Child>();
-            database.DeleteAll<ChildContact>();
-            database.DeleteAll<ChildGroup>();
-            database.DeleteAll<ChildMedical>();
-            database.DeleteAll<DynamicFieldData>();
-            database.DeleteAll<Contact>();
-            database.DeleteAll<HeadCountLine>();
-            database.DeleteAll<HeadCount>();
-            database.DeleteAll<Parent>();
-            database.DeleteAll<ParentNote>();
-            database.DeleteAll<ChildDoc>();
-            database.DeleteAll<ChildContactDoc>();
-            database.DeleteAll<Entity>();
-            database.DeleteAll<SiteSetting>();
-            database.DeleteAll<SiteReference>();
-            database.DeleteAll<RollCallTransaction>();
-            database.DeleteAll<Permission>();
-            database.DeleteAll<AppLog>();
-            database.DeleteAll<MissingSignatureAttendance>();
-            database.DeleteAll<GroupFilter>();
-            database.DeleteAll<ChildOrgGroup>();
-            database.DeleteAll<OrgGroup>();
-            database.DeleteAll<BasicFilter>();
-            database.DeleteAll<FeederSchool>();
-            database.DeleteAll<MediaQueueData>();
-            database.DeleteAll<SiteNote>();
-            database.DeleteAll<StaffRoster>();
-            database.DeleteAll<ClockInOutTransaction>();
-            database.DeleteAll<SiteTimeZone>();
-            database.DeleteAll<SiteMediaData>();
-            database.DeleteAll<SiteUpdatedStatusData>();
-            database.DeleteAll<RollCallSignalSync>();
-            database.DeleteAll<ChildNote>();
+            lock (locker)
+            {
+                database.DeleteAll<AppUser>();
+                database.DeleteAll<AccessSite>();
+                database.DeleteAll<Attendance>();
+                database.DeleteAll<Child>();
+                database.DeleteAll<ChildContact>();
+                database.DeleteAll<ChildGroup>();
+                database.DeleteAll<ChildMedical>();
+                database.DeleteAll<DynamicFieldData>();
+                database.DeleteAll<Contact>();
+                database.DeleteAll<HeadCountLine>();
+                database.DeleteAll<HeadCount>();
+                database.DeleteAll<Parent>();
+                database.DeleteAll<ParentNote>();
+                database.DeleteAll<ChildDoc>();
+                database.DeleteAll<ChildContactDoc>();
+                database.DeleteAll<Entity>();
+                database.DeleteAll<SiteSetting>();
+                database.DeleteAll<SiteReference>();
+                database.DeleteAll<RollCallTransaction>();
+                database.DeleteAll<Permission>();
+                database.DeleteAll<AppLog>();
+                database.DeleteAll<MissingSignatureAttendance>();
+                database.DeleteAll<GroupFilter>();
+                database.DeleteAll<ChildOrgGroup>();
+                database.DeleteAll<OrgGroup>();
+                database.DeleteAll<BasicFilter>();
+                database.DeleteAll<FeederSchool>();
+                database.DeleteAll<MediaQueueData>();
+                database.DeleteAll<SiteNote>();
+                database.DeleteAll<StaffRoster>();
+                database.DeleteAll<ClockInOutTransaction>();
+                database.DeleteAll<SiteTimeZone>();
+                database.DeleteAll<SiteMediaData>();
+                database.DeleteAll<SiteUpdatedStatusData>();
+                database.DeleteAll<RollCallSignalSync>();
+                database.DeleteAll<ChildNote>();
+            }
 
             Settings.ResetDefault();
             MediaStorage.DeleteAll();
@@ -298,8 +304,9 @@ namespace Provider
                     result = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AppLogger.Instance.AddLog(AppLogLevel.Error, "Database", "SaveRollCall", ex.Message, ex.StackTrace);
                 result = false;
             }
 

@@ -30,13 +30,16 @@ namespace Provider
 
         /// <summary>
         /// Holds Database.locker for the whole pass, so no other code using that lock sees a
-        /// half-upgraded schema. Returns the open connection for the caller to use.
+        /// half-upgraded schema. The pass and its version stamp are one transaction, so a pass
+        /// that is killed or fails leaves no step half done. Returns the open connection for the
+        /// caller to use.
         /// </summary>
         public SQLiteConnection CreateTableWithUpgrades()
         {
             lock (Database.locker)
             {
                 SQLiteConnection database = DependencyService.Get<ISQLite>().GetConnection();
+                database.BeginTransaction();
 
                 // This is read once, before any table is touched. Every table is upgraded from
                 // this same starting version, even though the stamp is only written at the end.
@@ -309,6 +312,7 @@ namespace Provider
                 // Set DatabaseVersion (last version in Constants.cs)
                 if (currentVersion < Constants.DatabaseLastVersion)
                     UpdateDatabaseVersion(database, Constants.DatabaseLastVersion);
+                database.Commit();
 
                 return database;
             }
@@ -353,8 +357,8 @@ namespace Provider
 
         /// <summary>
         /// Adds the six address columns to Contact and Parent. Unlike the later steps there is no
-        /// try/catch, so a failing ALTER (for example, a column that already exists) propagates out
-        /// of CreateTableWithUpgrades and leaves user_version unchanged.
+        /// try/catch, so a failing ALTER propagates out of CreateTableWithUpgrades, whose
+        /// transaction then leaves the schema and user_version unchanged.
         /// </summary>
         public void Upgrade1To2(SQLiteConnection database, string tableName)
         {
@@ -571,11 +575,17 @@ namespace Provider
                     }
                     else if(tableName.Equals("StaffRoster"))
                     {
-                        // Both StaffRoster columns share one try block. If the first ALTER fails,
-                        // the second is never attempted, and the error is still swallowed.
+                        // The first column has its own try block, so the second is added even
+                        // when the first already exists.
                         string query = @"ALTER TABLE {0} ADD COLUMN ClockInTemperature decimal(18,1) NULL;";
                         query = string.Format(query, "StaffRoster");
-                        database.Execute(query);
+                        try
+                        {
+                            database.Execute(query);
+                        }
+                        catch (Exception)
+                        {
+                        }
 
                         query = @"ALTER TABLE {0} ADD COLUMN ClockOutTemperature decimal(18,1) NULL;";
                         query = string.Format(query, "StaffRoster");

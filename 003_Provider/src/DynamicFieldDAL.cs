@@ -41,7 +41,7 @@ namespace Provider
             lock (Database.locker)
             {
                 var dbQuery = dbProvider.GetDatabase();
-                var sql = "SELECT * FROM DynamicFieldData dField " +
+                var sql = "SELECT dField.* FROM DynamicFieldData dField " +
                     "INNER JOIN Contact c ON c.Id = dField.EntityId " +
                     "INNER JOIN ChildContact cc ON cc.ContactId = c.Id " +
                     "INNER JOIN Child child ON child.Id = cc.ChildId " +
@@ -63,7 +63,7 @@ namespace Provider
             lock (Database.locker)
             {
                 var dbQuery = dbProvider.GetDatabase();
-                var sql = "SELECT * FROM DynamicFieldData dField " +
+                var sql = "SELECT dField.* FROM DynamicFieldData dField " +
                     "INNER JOIN Parent p ON p.ContactId = dField.EntityId " +
                     "WHERE dField.SiteId = ? AND p.SiteId = ? " +
                     "AND dField.IsActive = 1 " +

@@ -34,7 +34,8 @@ namespace Provider
             if (!orgGroup.IsActive)
             {
                 filterDal.DeleteGroupFilter(orgGroup.Id, siteId);
-                if (App.CurrentFilter.Group == null)
+                // The current filter on that group is cleared too.
+                if (App.CurrentFilter.Group != null && App.CurrentFilter.Group.GroupId == orgGroup.Id)
                 {
                     App.CurrentFilter.Group = null;
                 }

@@ -101,7 +101,7 @@ namespace Provider
             {
                 var dbQuery = dbProvider.GetDatabase();
                 string sql = "DELETE FROM OrgGroup WHERE IsActive = 0";
-                return dbQuery.ExecuteScalar<int>(sql);
+                return dbQuery.Execute(sql);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Provider
             {
                 var dbQuery = dbProvider.GetDatabase();
                 string sql = "DELETE FROM GroupFilter WHERE GroupId = ? AND SiteId = ?";
-                return dbQuery.ExecuteScalar<int>(sql, groupId, siteId);
+                return dbQuery.Execute(sql, groupId, siteId);
             }
         }
 

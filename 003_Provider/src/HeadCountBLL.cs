@@ -110,10 +110,11 @@ namespace Provider
         {
             var hcDAL = new HeadCountDAL(App.DB);
             var hcLineDAL = new HeadCountLineDAL(App.DB);
-            // Filters by id, GUID and dirty flag. Only the first matching head count is used.
+            // Filters by id, GUID and dirty flag. Only the first matching head count is used; null
+            // when none matches.
             var result = hcDAL.Get(null, id, hcGuid, isdirty).FirstOrDefault();
 
-            result.HeadCountLines = hcLineDAL.GetLines(id, hcGuid, isdirty);
+            if (result != null) result.HeadCountLines = hcLineDAL.GetLines(id, hcGuid, isdirty);
             return result;
         }
 

@@ -162,7 +162,8 @@ namespace Provider
 
                     this.rawData.Date = selectedDate;
                     this.rawData.ModelList = oldHeadCounts;
-                    this.rawData.IsDirty = false;
+                    // A failed download leaves the cache dirty, so the next refresh downloads again.
+                    this.rawData.IsDirty = !serverResult.IsSuccess;
                 }
                 this.headcountLayout.IsVisible = !this.rawData.IsEmpty;
                 this.loading.IsVisible = false;

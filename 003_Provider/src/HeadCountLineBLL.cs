@@ -86,6 +86,10 @@ namespace Provider
             var hcBLL = new HeadCountBLL();
             var prevDate = model.HeadCountOn;
             var prevBy = model.HeadCountBy;
+            var prevStatus = model.Status;
+            var prevNotes = model.Notes;
+            var prevAccounted = model.IsAccounted;
+            var prevDirty = model.IsDirty;
             if(! isAccounted)
             {
                 model.Status = (int)HeadCountStatus.Unaccounted;
@@ -110,21 +114,28 @@ namespace Provider
             if(model.Id == 0)
             {
                 HeadCountModel hcModel = hcBLL.GetSingle(null, model.HeadCountGuid, null);
-                hcModel.AccountedCount = isAccounted ? (hcModel.AccountedCount + 1) : (hcModel.AccountedCount - 1);
-                await UpdateTableInDB(hcModel.GetDBHeadCount(), DataSubmission.Action.INSERT);
+                // A line whose head count is not stored has no tally to update.
+                if (hcModel != null)
+                {
+                    hcModel.AccountedCount = isAccounted ? (hcModel.AccountedCount + 1) : (hcModel.AccountedCount - 1);
+                    await UpdateTableInDB(hcModel.GetDBHeadCount(), DataSubmission.Action.INSERT);
+                }
                 await UpdateTableInDB(model.GetDBHeadCountLine(), DataSubmission.Action.INSERT);
                 return isAccounted;
             }
             else
             {
                 var result = await DataSubmission.Instance.SendSingleHeadCountLine(model);
-                // If sending fails, the previous time and author are restored and the opposite
-                // state is returned so the UI can revert. Status, IsAccounted and IsDirty stay as
-                // set above.
+                // If sending fails, the line's previous state is restored and the opposite state
+                // is returned so the UI can revert.
                 if(! result.IsSuccess)
                 {
                     model.HeadCountBy = prevBy;
                     model.HeadCountOn = prevDate;
+                    model.Status = prevStatus;
+                    model.Notes = prevNotes;
+                    model.IsAccounted = prevAccounted;
+                    model.IsDirty = prevDirty;
                     ToastUtil.ShowError(result.ErrorMessage);
                     return !isAccounted;
                 }

@@ -167,12 +167,12 @@ namespace Provider
 
         /// <summary>
         /// Stores what SetAccounted returns, so the flag follows the saved result rather than
-        /// toggle. Uses Child's SiteId, so Child must be set.
+        /// toggle. Uses Child's SiteId, or the current site for a line without its child.
         /// </summary>
         public async Task ToggleAccounted(bool toggle)
         {
             HeadCountLineBLL hclBLL = new HeadCountLineBLL();
-            HeadCountLine.IsAccounted = await hclBLL.SetAccounted(child.SiteId, HeadCountLine, toggle);
+            HeadCountLine.IsAccounted = await hclBLL.SetAccounted(child?.SiteId ?? Settings.CurrentSiteId, HeadCountLine, toggle);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

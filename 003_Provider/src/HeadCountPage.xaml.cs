@@ -145,8 +145,9 @@ namespace Provider
 
         public void Refresh()
         {
-            // Each tab shows one side of IsAccounted, sorted by first name.
-            IList<HeadCountLineViewModel> headCountLine = this.VMHeadCountLine.Where(x => IsUnAccounted ? !x.HeadCountLine.IsAccounted : x.HeadCountLine.IsAccounted).OrderBy(x => x.Child.FirstName).ToList();
+            // Each tab shows one side of IsAccounted, sorted by first name; a line without its
+            // child sorts first.
+            IList<HeadCountLineViewModel> headCountLine = this.VMHeadCountLine.Where(x => IsUnAccounted ? !x.HeadCountLine.IsAccounted : x.HeadCountLine.IsAccounted).OrderBy(x => x.Child?.FirstName).ToList();
             this.hcLineListView.ItemsSource = headCountLine;
             // The accounted tab always shows its list; the unaccounted one hides it when empty so
             // the no-data message shows.
@@ -156,6 +157,8 @@ namespace Provider
 
         private void ChildSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // Nothing to filter until the lines have loaded.
+            if (this.VMHeadCountLine == null) return;
             // Filters by the same accounted side as Refresh but without the name sort.
             var query = this.VMHeadCountLine.Where(x => IsUnAccounted ? !x.HeadCountLine.IsAccounted : x.HeadCountLine.IsAccounted);
             if (string.IsNullOrEmpty(e.NewTextValue))
@@ -167,12 +170,11 @@ namespace Provider
             var words = e.NewTextValue.ToLower().Split(' ');
             this.hcLineListView.ItemsSource = query.Where(x =>
             {
-                bool contain = false;
+                bool contain = true;
                 foreach (var word in words)
                 {
-                    // Each word overwrites the result, so only the last word decides the match;
-                    // "ann smi" matches on "smi" alone.
-                    contain = x.ChildName.ToLower().Contains(word);
+                    // Every word must match.
+                    contain = contain && x.ChildName.ToLower().Contains(word);
                 }
                 return contain;
             }).ToList();

@@ -41,7 +41,7 @@ namespace Provider
             {
                 var child = children.Where(c => c.Id == x.ChildId).FirstOrDefault();
                 return new HeadCountLineViewModel(x.HeadCountGuid, child, x);
-            }).OrderBy(x => x.Child.FirstName).ToList();
+            }).OrderBy(x => x.Child?.FirstName).ToList();
             this.VMHeadCountLine = list;
             // An empty count hides the list entirely.
             hcLineListView.IsVisible = list.Count() > 0 ? true : false;
@@ -49,6 +49,8 @@ namespace Provider
         private void ChildSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
             var query = VMHeadCountLine;
+            // Nothing to filter until the lines have loaded.
+            if (query == null) return;
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
                 this.hcLineListView.ItemsSource = query;

@@ -107,7 +107,8 @@ namespace Provider
 
         /// <summary>
         /// async void, so callers do not wait for it and cannot catch its errors. Builds lines for
-        /// the current tab only, sorted by the child's first name.
+        /// the current tab only, sorted by the child's first name; a line without its child sorts
+        /// first.
         /// </summary>
         public async void Refresh()
         {
@@ -117,7 +118,7 @@ namespace Provider
             {
                 ChildModel childModel = children.Where(c => c.Id == x.ChildId).FirstOrDefault();
                 return new HeadCountLineViewModel(x.HeadCountGuid, childModel, x);
-            }).OrderBy(x => x.Child.FirstName).ToList();
+            }).OrderBy(x => x.Child?.FirstName).ToList();
         }
     }
 }

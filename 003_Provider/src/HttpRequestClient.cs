@@ -215,8 +215,8 @@ namespace Provider {
 						case HttpStatusCode.Unauthorized:
 							if (await RefreshToken()) {
 								client.DefaultRequestHeaders.Authorization = currentAccessToken;
-								// The same StringContent instance is sent again for the retry.
-								response = await client.PostAsync(uri, param);
+								// The first send may have disposed its content, so the retry sends a new one.
+								response = await client.PostAsync(uri, new StringContent(jsonObj ?? string.Empty, Encoding.UTF8, "application/json"));
 								if (response.IsSuccessStatusCode) {
 									var responseStr = await response.Content.ReadAsStringAsync();
 									result.IsSuccess = true;
@@ -279,6 +279,7 @@ namespace Provider {
 				}
 				catch (Exception e) {
 					AppLogger.Instance.AddLog(AppLogLevel.Error, "HttpRequestClient", "PostRequest", e.Message, e.StackTrace);
+					throw;
 				}
 				if (response.IsSuccessStatusCode) {
 					var token = JsonConvert.DeserializeObject<TokenDTO>(await response.Content.ReadAsStringAsync());

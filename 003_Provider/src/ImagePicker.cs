@@ -122,8 +122,8 @@ namespace Provider
         }
 
         /// <summary>
-        /// Reads the whole stream in one Read call. A zero-byte read reports an empty array and
-        /// then falls through to report the buffer too, so listeners can receive two calls.
+        /// Reads the whole stream in one Read call. A zero-byte read reports an empty array,
+        /// otherwise the buffer is reported.
         /// </summary>
         private void GetDirectImageData(MediaFile file)
         {
@@ -135,8 +135,10 @@ namespace Provider
                 {
                     OnImagePicked?.OnActionResult(this, new byte[] { });
                 }
-
-                OnImagePicked?.OnActionResult(this, croppedImage);
+                else
+                {
+                    OnImagePicked?.OnActionResult(this, croppedImage);
+                }
             }
         }
 

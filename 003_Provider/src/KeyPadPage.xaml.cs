@@ -148,8 +148,9 @@ namespace Provider {
 		}
 
 		protected override bool OnBackButtonPressed() {
-			// Returning false lets the platform handle hardware back.
-			return false;
+			// The app-lock screen keeps hardware back, as it cannot be dismissed unless
+			// IsCancellable is set; elsewhere returning false lets the platform handle it.
+			return lockType == UnLockType.UnlockApplication && !IsCancellable;
 		}
 	}
 }

@@ -95,6 +95,7 @@ namespace Provider {
 			catch (Exception ex) {
 				AppLogger.Instance.AddLog(AppLogLevel.Error, "LoginPage", "OnLoginButtonClicked", "Exception thrown at login", ex.ToString());
 				AppLogger.Instance.AddLog(AppLogLevel.Error, "LoginPage", "OnLoginButtonClicked", ex.Message, ex.StackTrace);
+				ResetUser();
 				messageLabel.Text = AppResources.errorLoginError;
 				passwordEntry.Text = string.Empty;
 				indicator.IsVisible = false;

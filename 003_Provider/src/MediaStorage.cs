@@ -144,6 +144,9 @@ namespace Provider
                     catch (Exception e)
                     {
                         AppLogger.Instance.AddLog(AppLogLevel.Error, nameof(MediaStorage), nameof(SaveFile), e.Message, e.StackTrace);
+                        // A partly written file would pass for the saved media on the next run.
+                        fileHandler.Dispose();
+                        File.Delete(fullPath);
                         return null;
                     }
                 }

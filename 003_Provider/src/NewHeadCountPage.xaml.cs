@@ -182,8 +182,9 @@ namespace Provider
         }
 
         /// <summary>
-        /// The cell is added before loading and gets its view only after LoadData finishes. The
-        /// current selection goes to the new view, and the program it returns replaces it.
+        /// The cell is added before loading and gets its view only after LoadData finishes, so a
+        /// cell still loading has no view to clear. The current selection goes to the new view, and
+        /// the program it returns replaces it.
         /// </summary>
         async Task LoadProgramUI()
         {
@@ -191,7 +192,7 @@ namespace Provider
             {
                 foreach (ViewCell cell in programSection)
                 {
-                    ((cell.View as ProgramView).Content as StackLayout).Children.Clear();
+                    ((cell.View as ProgramView)?.Content as StackLayout)?.Children.Clear();
                 }
             }
             programSection.Clear();

@@ -8,7 +8,7 @@ namespace Provider
 		/// <summary>
 		/// Binds two-way by default, so the address can flow back to the source.
 		/// </summary>
-		public static readonly BindableProperty UriProperty = BindableProperty.Create ("Uri", typeof(string), typeof(string), default(string),  BindingMode.TwoWay);
+		public static readonly BindableProperty UriProperty = BindableProperty.Create ("Uri", typeof(string), typeof(PdfWebView), default(string),  BindingMode.TwoWay);
 		public string Uri
 		{
 			get{ return (string)GetValue (UriProperty); }

@@ -656,9 +656,8 @@ namespace Provider
 			// UNDO
 			foreach (AttendanceModel attendance in attendanceList)
 			{
-				// A null RollCallStatus is not less than 5 in C#'s lifted comparison, so an
-				// unaccounted record is not rejected by this check.
-				if (attendance.RollCallStatus < 5)
+				// A null RollCallStatus counts as 0, so an unaccounted record is rejected too.
+				if ((attendance.RollCallStatus ?? 0) < 5)
 				{	// undo not allowed
 					result.ErrorMessage = AppResources.rollcallInvalid;
 					result.IsSuccess = false;
@@ -669,8 +668,7 @@ namespace Provider
 				attendance.ActualEndKeyedBy = null;
 				attendance.SignedBy = null;
 				// Undo of a sign-out subtracts 4, so a status of 5 through 8 goes back to 1
-				// through 4. The check above rejects anything below 5, but a null status compares
-				// false against 5, passes the check and stays null here.
+				// through 4. The check above rejects anything below 5.
 				attendance.RollCallStatus = attendance.RollCallStatus - 4;
 			}
 
@@ -969,9 +967,9 @@ namespace Provider
 			// UNDO
 			foreach (AttendanceModel attendance in attendanceList)
 			{
-				// A null status passes this check, and subtracting 4 leaves it null.
-				if ("Pickup Sign Out Done".Equals(actionName) && attendance.PickupStatus < 5
-					|| "Drop Off Sign Out Done".Equals(actionName) && attendance.DeliveryStatus < 5)
+				// A null status counts as 0, so it is rejected too.
+				if ("Pickup Sign Out Done".Equals(actionName) && (attendance.PickupStatus ?? 0) < 5
+					|| "Drop Off Sign Out Done".Equals(actionName) && (attendance.DeliveryStatus ?? 0) < 5)
 				{	// undo not allowed
 					result.ErrorMessage = AppResources.rollcallInvalid;
 					result.IsSuccess = false;

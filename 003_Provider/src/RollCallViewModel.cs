@@ -31,7 +31,7 @@ namespace Provider
             }
             set
             {
-                DisplayName = value;
+                // Made from the child's names, so a value set here is not kept.
             }
         }
 

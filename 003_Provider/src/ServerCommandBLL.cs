@@ -54,11 +54,12 @@ namespace Provider
 
         private void SaveUpgrade(IList<ServerCommand> storedCommands, ServerCommand command)
         {
-            // Keeps at most one upgrade row by reusing the stored row and moving over the new id
-            // and version.
+            // Keeps at most one upgrade row: the stored row is deleted and saved again with the
+            // new id and version.
             var storedCommand = storedCommands.Where(x => x.Code.Equals(command.Code)).FirstOrDefault();
             if (storedCommand != null)
             {
+                commandDAL.Delete(storedCommand.Id.Value);
                 storedCommand.Id = command.Id;
                 storedCommand.Command = command.Command;
                 commandDAL.SaveOrUpdate(storedCommand);

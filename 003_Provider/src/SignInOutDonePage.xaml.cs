@@ -157,9 +157,12 @@ namespace Provider
                 {
                     var rollCallBL = new RollCallBLL();
                     var arg = new object[] { Program.TypeId, rollCall.Child };
-                    // The sign-out result is not checked, so the row is removed whatever the
-                    // outcome.
                     var result = await rollCallBL.UndoSignOut(ActionName, arg);
+                    if (!result.IsSuccess)
+                    {
+                        await DisplayAlert(AppResources.alert, result.ErrorMessage, AppResources.alertOk);
+                        return;
+                    }
                 }
                 RemoveRollCall(rollCall.Child);
             });
@@ -223,10 +226,11 @@ namespace Provider
 
         void ChildSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // Nothing to search until a refresh has set the list.
+            if (childList == null) return;
             if (String.IsNullOrEmpty(e.NewTextValue))
             {
-                // An empty search restores the full list; childList must already be set by a
-                // refresh or this line throws.
+                // An empty search restores the full list.
                 childListView.ItemsSource = childList.Models;
             }
             else

@@ -67,7 +67,7 @@ namespace Provider
         {
             InitializeComponent();
 
-            Initialize(programModel, selectedDate, actionName, methodId, schoolId, null, true, true);
+            Initialize(programModel, selectedDate, actionName, methodId, schoolId, null, true, allClassroom);
         }
 
         void Initialize(ProgramModel programModel, DateTime selectedDate, string actionName, int methodId, int? schoolId, string classroom, bool hasClassroom, bool allClassroom)

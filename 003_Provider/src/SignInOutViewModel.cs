@@ -61,9 +61,9 @@ namespace Provider
                 Model = x
             }).ToList();
 
-            // When the contact is the logged-in user's own, the current child is added; if it is
-            // already linked, it appears twice.
-            if(Contact.Id == App.CurrentUser.ContactId)
+            // When the contact is the logged-in user's own, the current child is added unless it is
+            // already linked.
+            if(Contact.Id == App.CurrentUser.ContactId && !SelectableChildren.Any(x => x.Model.Id == CurrentChild.Id))
             {
                 SelectableChildren.Add(new SelectableViewModel<ChildModel>
                 {

@@ -70,7 +70,7 @@ namespace Provider
                     }
                     else
                     {
-                        await DisplayAlert(AppResources.alert, response.ErrorMessage, AppResources.alertOk);
+                        await DisplayAlert(AppResources.alert, response?.ErrorMessage, AppResources.alertOk);
                     }
                 }
                 App.GlobalLayout.IsLoading = false;

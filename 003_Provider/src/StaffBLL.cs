@@ -48,9 +48,8 @@ namespace Provider
 
                 if (result.IsSuccess)
                 {
-                    // Each OrderBy replaces the previous sort, so the final order is by first name
-                    // only.
-                    IList<StaffModel> list = new StaffDAL(App.DB).ConvertToStaffModel(result.Data.Where(x =>  x.IsActive ).OrderBy(x => x.StartDate).OrderBy(x=>x.LastName).OrderBy( x=> x.FirstName).Select(
+                    // Sorted by start date, then last name, then first name.
+                    IList<StaffModel> list = new StaffDAL(App.DB).ConvertToStaffModel(result.Data.Where(x =>  x.IsActive ).OrderBy(x => x.StartDate).ThenBy(x=>x.LastName).ThenBy( x=> x.FirstName).Select(
                         x => x.GetStaffRosterDB()));
 
                     rosterData = new Roster { Date = day.Date, Data = new ObservableCollection<StaffModel>(list), IsDirty = false };

@@ -38,8 +38,7 @@ namespace Provider
         /// and both names. If any name or role differs between rows, the same staff member splits
         /// into separate models. Emergency contact fields come from the first row of each group.
         /// Inner grouping on every shift column, including Id, turns each distinct row into one
-        /// StaffRosterModel. UpdatedOn is parsed with no null check, so a row whose UpdatedOn is
-        /// null throws here.
+        /// StaffRosterModel. A null UpdatedOn counts as the minimum date.
         /// </summary>
         public IList<StaffModel> ConvertToStaffModel(IEnumerable<StaffRoster> rosters)
         {
@@ -132,7 +131,7 @@ namespace Provider
                         ClockOut = roster.Key.ClockOut,
                         IsActive = roster.Key.IsActive,
                         HasAttended = roster.Key.HasAttended,
-                        UpdatedOn = DateTime.Parse(roster.Key.UpdatedOn),
+                        UpdatedOn = roster.Key.UpdatedOn != null ? DateTime.Parse(roster.Key.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString),
                         UpdatedBy = roster.Key.UpdatedBy,
                         ClockInTemperature = roster.Key.ClockInTemperature,
                         ClockOutTemperature = roster.Key.ClockOutTemperature,

@@ -71,9 +71,9 @@ namespace Provider
         /// save updates it instead of inserting a duplicate.
         /// </summary>
         public IList<StaffRoster> GetUpdatedRosterDB(IList<StaffRoster> localRosters) {
-            // A row matches only when Id and SiteId agree and both the local row and this DTO are
-            // active; an inactive DTO therefore never matches.
-            var roster = localRosters.Where(x => x.Id == Id && x.SiteId == SiteId && x.IsActive && this.IsActive).Select(x => {
+            // A row matches when Id and SiteId agree, active or not, so a deactivated shift updates
+            // its local row.
+            var roster = localRosters.Where(x => x.Id == Id && x.SiteId == SiteId).Select(x => {
                 var  r = GetStaffRosterDB();
                 r.Key = x.Key;
                 return r;

@@ -32,6 +32,8 @@ namespace Provider
 			decimal displayTemp = Math.Round(decimalTemp.GetValueOrDefault(), 1);
 			this.temperature.Text = displayTemp.ToString();
 			UpdatePopColor();
+			// Read-only shows the temperature with no way to change or submit it.
+			decreaseButton.IsEnabled = increaseButton.IsEnabled = submitButton.IsEnabled = !readOnly;
 		}
 
 		private void UpdatePopColor()

@@ -39,8 +39,8 @@ namespace Provider
 
         /// <summary>
         /// Returns 0 without touching the database when userId is null or 0. Errors are logged and
-        /// also return 0. The related-row deletes run only when RemoveUser's result is not greater
-        /// than zero, and then their result is returned.
+        /// also return 0. The related-row deletes run only when RemoveUser deleted the user, and
+        /// then its count is returned.
         /// </summary>
         public int Remove(int? userId)
         {
@@ -52,7 +52,7 @@ namespace Provider
             try
             {
                 var ret = RemoveUser(userId);
-                if (ret > 0)
+                if (ret <= 0)
                 {
                     return 0;
                 }
@@ -92,7 +92,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM Permission WHERE UserId = ?;";
-                var result = db.ExecuteScalar<int>(sql, userId.Value);
+                var result = db.Execute(sql, userId.Value);
                 return result;
             }
         }
@@ -103,7 +103,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM AppUser WHERE Id = ?;";
-                var result = db.ExecuteScalar<int>(sql, userId.Value);
+                var result = db.Execute(sql, userId.Value);
                 return result;
             }
         }
@@ -114,7 +114,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM AccessSite WHERE UserId = ?;";
-                var result = db.ExecuteScalar<int>(sql, userId.Value);
+                var result = db.Execute(sql, userId.Value);
                 return result;
             }
         }
@@ -125,7 +125,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM GroupFilter WHERE UserId = ?";
-                var result = db.ExecuteScalar<int>(sql, userId.Value);
+                var result = db.Execute(sql, userId.Value);
                 return result;
             }
         }
@@ -136,7 +136,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM BasicFilter WHERE UserId = ?";
-                var result = db.ExecuteScalar<int>(sql, userId.Value);
+                var result = db.Execute(sql, userId.Value);
                 return result;
             }
         }

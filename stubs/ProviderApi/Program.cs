@@ -294,10 +294,11 @@ api.MapPost("/Mobile/UploadDebugData", (JsonObject data) =>
     return Done();
 });
 
-// Quick booking: every child into every session, as a weekly booking waiting for confirmation.
-IResult Book(int siteId, int[]? childIds, IEnumerable<int> sessionIds)
+// Quick booking: every child into every session of the endpoint's type (regular 1145, holiday 1146), as a weekly
+// booking waiting for confirmation.
+IResult Book(int siteId, int typeId, int[]? childIds, IEnumerable<int> sessionIds)
 {
-    foreach (var session in sessionIds.Select(id => store.Rows("QuickBookingSessions").FirstOrDefault(s => I(s["SiteId"]) == siteId && I(s["SessionId"]) == id)))
+    foreach (var session in sessionIds.Select(id => store.Rows("QuickBookingSessions").FirstOrDefault(s => I(s["SiteId"]) == siteId && I(s["TypeId"]) == typeId && I(s["SessionId"]) == id)))
     {
         if (session == null) return Results.BadRequest(new { Message = "Unknown session." });
         foreach (var childId in childIds ?? Array.Empty<int>())
@@ -317,9 +318,9 @@ api.MapGet("/Mobile/QuickBookingSessions/{siteId:int}", (int siteId) => Rows(sto
     o.Remove("Booking");
     return o;
 })));
-api.MapPost("/Mobile/QuickBooking", (JsonObject b) => Book(I(b["SiteId"]), V<int[]>(b["ChildIds"]), V<int[]>(b["SptIds"]) ?? Array.Empty<int>()));
+api.MapPost("/Mobile/QuickBooking", (JsonObject b) => Book(I(b["SiteId"]), 1145, V<int[]>(b["ChildIds"]), V<int[]>(b["SptIds"]) ?? Array.Empty<int>()));
 api.MapPost("/Mobile/QuickBookingHoliday", (JsonObject b) =>
-    Book(I(b["SiteId"]), V<int[]>(b["ChildIds"]), (b["Sessions"] as JsonArray ?? new JsonArray()).Select(s => I(s!["SessionId"]))));
+    Book(I(b["SiteId"]), 1146, V<int[]>(b["ChildIds"]), (b["Sessions"] as JsonArray ?? new JsonArray()).Select(s => I(s!["SessionId"]))));
 
 // Push registration (notification hub stand-in): keeps each user's installation; Check records a
 // test notification to it.

@@ -11,8 +11,8 @@ namespace Provider.Tests
     /// <summary>P7: head counts, made on the device and on the stand-in.</summary>
     public class HeadCountTests
     {
-        /// <summary>The stand-in's answer to an API call with the app's token: a head count (with Leo's line) posted as
-        /// another device would, or a GET.</summary>
+        /// <summary>The stand-in's answer to an API call with the app's token: a head count (with Leo's line, and one for
+        /// Noah, who is not on this site's list) posted as another device would, or a GET.</summary>
         static JsonNode Api(string path, JsonObject body = null)
         {
             using (var client = new HttpClient())
@@ -28,7 +28,8 @@ namespace Provider.Tests
         {
             ["Guid"] = guid, ["TypeId"] = ActionNameType.GetHeadCountTypeIdBySignOutAction("Sign Out"), ["SiteId"] = 1, ["Name"] = "Hall check",
             ["ProgramName"] = "After School Care", ["HeadCountOn"] = day.AddHours(15).ToString("s"), ["HeadCountBy"] = "Other Staff",
-            ["HeadCountLines"] = new JsonArray(new JsonObject { ["Guid"] = guid + "-leo", ["ChildId"] = 102, ["ChildName"] = "Leo Brown", ["IsAccounted"] = false, ["HeadCountOn"] = day.AddHours(15).ToString("s") })
+            ["HeadCountLines"] = new JsonArray(new JsonObject { ["Guid"] = guid + "-leo", ["ChildId"] = 102, ["ChildName"] = "Leo Brown", ["IsAccounted"] = false, ["HeadCountOn"] = day.AddHours(15).ToString("s") },
+                new JsonObject { ["Guid"] = guid + "-noah", ["ChildId"] = 104, ["ChildName"] = "Noah Patel", ["IsAccounted"] = false, ["HeadCountOn"] = day.AddHours(15).ToString("s") })
         });
 
         [Fact]
@@ -55,8 +56,13 @@ namespace Provider.Tests
             app.Tap("Hall check").Tap("ic_check");
             TestApp.Until(() => (bool)Api("HeadCountLinesByGuid/today")[0]["IsAccounted"]);
             Assert.True((bool)Api("HeadCountLinesByGuid/today")[0]["IsAccounted"]);
+            // A line whose child is not on the day's list shows and is accounted too.
+            TestApp.Until(() => !app.Screen.Contains("Leo Brown"));
+            app.Shows("Noah Patel").Tap("ic_check");
+            TestApp.Until(() => (bool)Api("HeadCountLinesByGuid/today")[1]["IsAccounted"]);
+            Assert.True((bool)Api("HeadCountLinesByGuid/today")[1]["IsAccounted"]);
             app.Run("back").Type("date", today.AddDays(-1).ToString("yyyy-MM-dd")).Tap("Hall check");
-            app.Shows("<ic_check.png>  disabled");
+            app.Shows("Noah Patel").Shows("<ic_check.png>  disabled");
             Assert.DoesNotContain("toolbar Add", app.Screen);
         }
     }

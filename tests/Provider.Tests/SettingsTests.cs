@@ -111,6 +111,8 @@ namespace Provider.Tests
             var all = Children();
             Assert.Contains("Ava Brown", all);
             Assert.Contains("Leo Brown", all);
+            // The age the filter compares counts each 29 February once: born 1 March 2000, 10 on 1 March 2010.
+            Assert.Equal((9, 10), (new DateTime(2010, 2, 28, 9, 0, 0).GetAge(new DateTime(2000, 3, 1)), new DateTime(2010, 3, 1, 9, 0, 0).GetAge(new DateTime(2000, 3, 1))));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.WindowsAzure.Storage;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Provider.Tests
@@ -61,6 +62,14 @@ namespace Provider.Tests
             app.Tap("ic_cloud");
             Status(0);
             Assert.Equal(2, Get<List<HeadCountLineDTO>>("/Mobile/HeadCountLinesByGuid/" + count.Guid).Count);
+
+            // Refresh All Attendances pulls the children's contact links too: a pickup added on another device shows.
+            new HttpRequestClient().PostJsonRequest<object>(Constants.PathNewAuthorizedPickup,
+                JsonConvert.SerializeObject(new AuthorizedPickupDTO { ChildId = 102, ParentId = 201, FirstName = "Rua", LastName = "Kahu", CanPickup = true, Relation = "Aunt" })).Wait();
+            app.Tap("(...)").Answer("Refresh All Attendances");
+            Status(0);
+            LoginTests.Pin(app.Tap("ic_child_management").Tap("Leo Brown"), "1234").Expect<ChildProfilePage>();
+            app.Tap("tab Child Contacts").Shows("Rua Kahu");
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Provider.Version1
             Child = child;
         }
 
-        public ImageSource Source { get { return Child.Source; } }
+        public ImageSource Source { get { return Child == null ? Constants.ResProfileThumbnail : Child.Source; } }
 
         public decimal? Temperature { get { return hcLine.Temperature; } set { hcLine.Temperature = value; } }
 
@@ -97,7 +97,7 @@ namespace Provider.Version1
         {
             var before = hcLine.IsAccounted;
             // The stored flag takes whatever SetAccounted returns, not the requested toggle.
-            hcLine.IsAccounted = await new HeadCountLineBLL().SetAccounted(Child.SiteId, hcLine, toggle);
+            hcLine.IsAccounted = await new HeadCountLineBLL().SetAccounted(Child?.SiteId ?? Settings.CurrentSiteId, hcLine, toggle);
             var changed = hcLine.IsAccounted == before ? false : true;
             return changed;
         }

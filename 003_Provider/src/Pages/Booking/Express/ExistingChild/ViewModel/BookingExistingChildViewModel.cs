@@ -252,9 +252,8 @@ namespace Provider.Pages.Booking.Express.ExistingChild.ViewModel
                             var itemToRemove = SessionGroup
                             .Where(item =>
                             {
-                                // Removal here matches on SessionId alone, unlike preselection,
-                                // which also checks ProgramId.
-                                if (((ItemViewModel<QuickBookingSessionModel>)item).Model.SessionId == x.SessionId)
+                                // Matches on SessionId and ProgramId, as preselection does.
+                                if (((ItemViewModel<QuickBookingSessionModel>)item).Model.SessionId == x.SessionId && ((ItemViewModel<QuickBookingSessionModel>)item).Model.ProgramId == x.ProgramId)
                                     return true;
                                 return false;
                             })
@@ -295,32 +294,32 @@ namespace Provider.Pages.Booking.Express.ExistingChild.ViewModel
                     else
                     {
                         var bookingBll = new BookingBLL();
-                        var session = (ItemViewModel<QuickBookingSessionModel>)SessionGroup.FirstOrDefault();
                         CommonResult<string> result = null;
-                        // The booking endpoint is picked from the first session's TypeId; all
-                        // sessions go to that one endpoint.
-                        if (session.Model.TypeId == 1145)
+                        // Each session goes to the endpoint of its own TypeId; the holiday sessions
+                        // are sent only when the regular ones were booked. A session of neither
+                        // type is not booked.
+                        if (SessionGroup.Any(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model.TypeId == 1145))
                         {
                             var childIds = ChildrenGroup.Select(x => ((ItemViewModel<ChildModel>)x).Model.Id).ToArray();
-                            var sptIds = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model.SessionId).ToArray();
+                            var sptIds = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model).Where(x => x.TypeId == 1145).Select(x => x.SessionId).ToArray();
                             // This path sends only session ids, while the holiday path below sends
                             // the full session models.
                             result = await bookingBll.UploadQuickBooking(SiteId, childIds, sptIds);
                         }
-                        else if (session.Model.TypeId == 1146)
+                        if (SessionGroup.Any(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model.TypeId == 1146) && (result == null || result.IsSuccess))
                         {
                             var childIds = ChildrenGroup.Select(x => ((ItemViewModel<ChildModel>)x).Model.Id).ToArray();
-                            var sessions = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model).ToList();
+                            var sessions = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model).Where(x => x.TypeId == 1146).ToList();
                             result = await bookingBll.UploadQuickBookingHoliday(SiteId, childIds, sessions);
                         }
 
-                        if (result.IsSuccess)
+                        if (result != null && result.IsSuccess)
                         {
                             await Application.Current.MainPage.DisplayAlert(AppResources.alert, "Booking Success", AppResources.alertOk);
                         }
                         else
                         {
-                            await Application.Current.MainPage.DisplayAlert(AppResources.alert, "Booking Failed - " + result.ErrorMessage, AppResources.alertCancel);
+                            await Application.Current.MainPage.DisplayAlert(AppResources.alert, "Booking Failed - " + result?.ErrorMessage, AppResources.alertCancel);
                         }
                     }
 
