@@ -185,9 +185,9 @@ namespace Provider
 
             var desc = new List<string>();
 
-            // The session name is always added, even when null, so the description can start with
-            // an empty part before the first ", ".
-            desc.Add(sessionName);
+            // A missing session name is left out, so the description never starts with ", ".
+            if (!string.IsNullOrEmpty(sessionName))
+                desc.Add(sessionName);
 
             if (! string.IsNullOrEmpty(orgGroupName))
                 desc.Add(orgGroupName);
