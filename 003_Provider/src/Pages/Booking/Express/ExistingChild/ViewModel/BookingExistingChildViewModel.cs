@@ -295,21 +295,21 @@ namespace Provider.Pages.Booking.Express.ExistingChild.ViewModel
                     {
                         var bookingBll = new BookingBLL();
                         CommonResult<string> result = null;
+                        var childIds = ChildrenGroup.Select(x => ((ItemViewModel<ChildModel>)x).Model.Id).ToArray();
+                        var selected = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model).ToList();
                         // Each session goes to the endpoint of its own TypeId; the holiday sessions
                         // are sent only when the regular ones were booked. A session of neither
                         // type is not booked.
-                        if (SessionGroup.Any(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model.TypeId == 1145))
+                        if (selected.Any(x => x.TypeId == 1145))
                         {
-                            var childIds = ChildrenGroup.Select(x => ((ItemViewModel<ChildModel>)x).Model.Id).ToArray();
-                            var sptIds = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model).Where(x => x.TypeId == 1145).Select(x => x.SessionId).ToArray();
+                            var sptIds = selected.Where(x => x.TypeId == 1145).Select(x => x.SessionId).ToArray();
                             // This path sends only session ids, while the holiday path below sends
                             // the full session models.
                             result = await bookingBll.UploadQuickBooking(SiteId, childIds, sptIds);
                         }
-                        if (SessionGroup.Any(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model.TypeId == 1146) && (result == null || result.IsSuccess))
+                        if (selected.Any(x => x.TypeId == 1146) && (result == null || result.IsSuccess))
                         {
-                            var childIds = ChildrenGroup.Select(x => ((ItemViewModel<ChildModel>)x).Model.Id).ToArray();
-                            var sessions = SessionGroup.Select(x => ((ItemViewModel<QuickBookingSessionModel>)x).Model).Where(x => x.TypeId == 1146).ToList();
+                            var sessions = selected.Where(x => x.TypeId == 1146).ToList();
                             result = await bookingBll.UploadQuickBookingHoliday(SiteId, childIds, sessions);
                         }
 
