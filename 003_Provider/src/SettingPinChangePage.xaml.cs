@@ -87,7 +87,7 @@ namespace Provider
 
             // Each PIN must be exactly four characters; shorter ones fail here and longer ones
             // fail in the next check.
-            if (txtNewPin.Text.Length <= 3 || txtOldPin.Text.Length <= 3 || txtConfirmPin.Text.Length <= 3)
+            if ((txtNewPin.Text?.Length ?? 0) <= 3 || (txtOldPin.Text?.Length ?? 0) <= 3 || (txtConfirmPin.Text?.Length ?? 0) <= 3)
 
 
             {

@@ -59,6 +59,8 @@ namespace Provider.Tests
             app.Run("back").Tap("Change PIN");
             void Change(string old, string pin, string confirm, string toast) => Assert.Contains(toast,
                 Toasts(() => app.Run("type 4 " + old).Run("type 5 " + pin).Run("type 6 " + confirm).Tap("(Change)"), toast));
+            // Change before any field is typed in: the digits-required message, not a crash.
+            Assert.Contains(AppResources.errorDigitRequired, Toasts(() => app.Tap("(Change)"), AppResources.errorDigitRequired));
             Change("1111", "5678", "5678", AppResources.errorOldPinNotMatched);
             Change("1234", "5678", "5679", AppResources.errorPinNotMatch);
             Change("1234", "", "5678", AppResources.errorDigitRequired);
