@@ -69,9 +69,8 @@ namespace Observer.Client
             using HttpResponseMessage response = client.GetAsync(elasticSearchRequest).Result;
             var result = response.Content.ReadAsStringAsync().Result;
             dynamic jArray = JArray.Parse(result);
-            dynamic returnValue = GetDateFromResponse(jArray);
 
-            _responses.Add(new Response { RequestTimeStamp = request.RequestTimeStamp, CustomerId = request.CustomerId, ElasticSearchTimeStamp = returnValue });
+            _responses.Add(new Response { RequestTimeStamp = request.RequestTimeStamp, CustomerId = request.CustomerId, ElasticSearchTimeStamp = GetDateFromResponse(jArray) });
         }
 
         private string GetDateFromResponse(dynamic dynamicObject)
