@@ -1,5 +1,5 @@
 // Stand-in for the provider app's REST backend, which cannot be had here. It serves the paths of
-// 003_Provider/src/Constants.cs that the app calls, with the bodies its DTOs name (property names as
+// Provider/src/Constants.cs that the app calls, with the bodies its DTOs name (property names as
 // the DTOs spell them), from the state in Store.cs; sign-in is a plain check of the seed's
 // credentials, SMS are recorded (GET /stub/sms) and not sent, web pages are plain pages.
 // Start: PROVIDER_STORAGE=UseDevelopmentStorage=true dotnet run --project stubs/ProviderApi -- --urls http://127.0.0.1:5181
