@@ -35,12 +35,12 @@ namespace Provider
         {
             var cell = (ViewCell)sender;
 
-            if (cell.Equals(Time1)) { Settings.LockTimeout = 30; }
-            else if (cell.Equals(Time2)) { Settings.LockTimeout = 60; }
-            else if (cell.Equals(Time3)) { Settings.LockTimeout = 180; }
-            else if (cell.Equals(Time4)) { Settings.LockTimeout = 600; }
-            else if (cell.Equals(Time5)) { Settings.LockTimeout = 900; }
-            else if (cell.Equals(Time6)) { Settings.LockTimeout = -1; }
+            if (cell.Equals(Time1)) { Settings.LockTimeout = AppLockTime.ThirtySeconds; }
+            else if (cell.Equals(Time2)) { Settings.LockTimeout = AppLockTime.OneMinutes; }
+            else if (cell.Equals(Time3)) { Settings.LockTimeout = AppLockTime.ThreeMinutes; }
+            else if (cell.Equals(Time4)) { Settings.LockTimeout = AppLockTime.TenMinutes; }
+            else if (cell.Equals(Time5)) { Settings.LockTimeout = AppLockTime.FifteenMinutes; }
+            else if (cell.Equals(Time6)) { Settings.LockTimeout = AppLockTime.Disable; }
 
             // Restarts the lock countdown so the new timeout applies from this moment rather than
             // from the last reset.
@@ -50,7 +50,7 @@ namespace Provider
 
             // With no timeout there is nothing to exempt, so both exceptions are forced on, saved,
             // and locked from editing; any real timeout makes the switches editable again.
-            if (Settings.LockTimeout != -1) {
+            if (Settings.LockTimeout != AppLockTime.Disable) {
                 this.signInSwitch.IsEnabled = true;
                 this.signOutSwitch.IsEnabled = true;
             } else
@@ -92,22 +92,22 @@ namespace Provider
         {
             switch (Settings.LockTimeout)
             {
-                case 30:
+                case AppLockTime.ThirtySeconds:
                     UpdateVisibility(true, false, false, false, false, false);
                     break;
-                case 60:
+                case AppLockTime.OneMinutes:
                     UpdateVisibility(false, true, false, false, false, false);
                     break;
-                case 180:
+                case AppLockTime.ThreeMinutes:
                     UpdateVisibility(false, false, true, false, false, false);
                     break;
-                case 600:
+                case AppLockTime.TenMinutes:
                     UpdateVisibility(false, false, false, true, false, false);
                     break;
-                case 900:
+                case AppLockTime.FifteenMinutes:
                     UpdateVisibility(false, false, false, false, true, false);
                     break;
-                case -1:
+                case AppLockTime.Disable:
                     UpdateVisibility(false, false, false, false, false, true);
                     break;
                 default:
