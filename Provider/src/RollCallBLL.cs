@@ -106,18 +106,18 @@ namespace Provider
 
 			switch (rollCallStatus.Value)
 			{
-				case 0:
+				case (int)RollCallStatusEnum.Unaccouted:
 					return Status.Unaccounted;
-				case 1:
-				case 2:
+				case (int)RollCallStatusEnum.SignedIn:
+				case (int)RollCallStatusEnum.SignedInBatch:
 					return Status.SignedIn;
-				case 3:
-				case 4:
+				case (int)RollCallStatusEnum.Absent:
+				case (int)RollCallStatusEnum.AbsentBatch:
 					return Status.Absent;
-				case 5:
-				case 6:
-				case 7:
-				case 8:
+				case (int)RollCallStatusEnum.In_SignedOut:
+				case (int)RollCallStatusEnum.SignedOut:
+				case (int)RollCallStatusEnum.In_SignedOutBatch:
+				case (int)RollCallStatusEnum.SignedOutBatch:
 					return Status.SignedOut;
 				default:
 					return Status.Unaccounted;
@@ -226,7 +226,7 @@ namespace Provider
 
 				// For method 1142 each temperature change is also logged as roll-call action 51.
 				// Other methods only update the temperature.
-				if (methodId == 1142 && App.DB.SaveRollCall(string.Empty, 51, attendance, null).Result <= 0)
+				if (methodId == (int)SignInOutMethodEnum.Signature && App.DB.SaveRollCall(string.Empty, (int)ActionTypeEnum.SignatureInTemperature, attendance, null).Result <= 0)
 					return false;
 			}
 			return true;
@@ -288,7 +288,7 @@ namespace Provider
 			// Types 1145 and 1146 widen a single selected attendance to every record for the same
 			// child, site and program category, so related sessions are signed in together. With
 			// two or more records already selected, the list is used as given.
-			if ((typeId == 1145 || typeId == 1146)
+			if ((typeId == (int)ProgramTypeEnum.Regular || typeId == (int)ProgramTypeEnum.Holiday)
 				&& attendanceList.Count() == 1)
 			{
 				AttendanceModel attendance = attendanceList.First();
@@ -304,22 +304,22 @@ namespace Provider
 				// memory.
 				switch (methodId)
 				{
-					case 1140:
+					case (int)SignInOutMethodEnum.RollCall:
 						attendance.SignedInBy = string.Format(AppResources.labelRollCallBy, App.CurrentUser.DisplayName);
-						actionTypeId = 1;
+						actionTypeId = (int)ActionTypeEnum.RollCallIn;
 						break;
-					case 1142:
+					case (int)SignInOutMethodEnum.Signature:
 						// A contact type of -1 marks a staff signature, which gets a staff label
 						// and its own action type. Any other contact signs by name.
-						if (signatureModel.ContactTypeId == -1)
+						if (signatureModel.ContactTypeId == (int)ContactTypeEnum.Staff)
 						{
 							attendance.SignedInBy = string.Format(AppResources.labelSignatureStaff, signatureModel.ContactName);
-							actionTypeId = 17;
+							actionTypeId = (int)ActionTypeEnum.StaffSignIn;
 						}
 						else
 						{
 							attendance.SignedInBy = signatureModel.ContactName;
-							actionTypeId = 3;
+							actionTypeId = (int)ActionTypeEnum.SignatureIn;
 						}
 						break;
 					default:
@@ -331,13 +331,13 @@ namespace Provider
 				attendance.ActualStartKeyedBy = App.CurrentUser.Username;
 				attendance.HasAttended = true;
 				attendance.AbsentReason = null;
-				attendance.RollCallStatus = 1;
+				attendance.RollCallStatus = (int)RollCallStatusEnum.SignedIn;
 			}
 
 			switch (typeId)
 			{
-				case 1145:
-				case 1146:
+				case (int)ProgramTypeEnum.Regular:
+				case (int)ProgramTypeEnum.Holiday:
 					// Sessions are walked in order of booked start. The first session whose booked
 					// end is still ahead of the site time takes the current time. Every later
 					// session then takes its own booked start as the actual start. For example,
@@ -365,8 +365,8 @@ namespace Provider
 						}
 					}
 					break;
-				case 1147:
-				case 1148:
+				case (int)ProgramTypeEnum.Class:
+				case (int)ProgramTypeEnum.Camp:
 					break;
 				default:
 					return false;
@@ -403,7 +403,7 @@ namespace Provider
 				return false;
 
 			List<AttendanceModel> attendanceList = selectedChild.AttendanceList;
-			if ((typeId == 1145 || typeId == 1146) 
+			if ((typeId == (int)ProgramTypeEnum.Regular || typeId == (int)ProgramTypeEnum.Holiday) 
 				&& attendanceList.Count() == 1)
 			{
 				AttendanceModel attendance = attendanceList.First();
@@ -415,20 +415,20 @@ namespace Provider
 			{
 				switch (methodId)
 				{
-					case 1140:
+					case (int)SignInOutMethodEnum.RollCall:
 						attendance.SignedBy = string.Format(AppResources.labelRollCallBy, App.CurrentUser.DisplayName);
-						actionTypeId = 2;
+						actionTypeId = (int)ActionTypeEnum.RollCallOut;
 						break;
-					case 1142:
-						if (signatureModel.ContactTypeId == -1)
+					case (int)SignInOutMethodEnum.Signature:
+						if (signatureModel.ContactTypeId == (int)ContactTypeEnum.Staff)
 						{
 							attendance.SignedBy = string.Format(AppResources.labelSignatureStaff, signatureModel.ContactName);
-							actionTypeId = 18;
+							actionTypeId = (int)ActionTypeEnum.StaffSignOut;
 						}
 						else
 						{
 							attendance.SignedBy = signatureModel.ContactName;
-							actionTypeId = 4;
+							actionTypeId = (int)ActionTypeEnum.SignatureOut;
 						}
 						break;
 					default:
@@ -438,13 +438,13 @@ namespace Provider
 				attendance.ActualEnd = dt;
 				attendance.ActualEndKeyedOn = dt;
 				attendance.ActualEndKeyedBy = App.CurrentUser.Username;
-				attendance.RollCallStatus = 5;
+				attendance.RollCallStatus = (int)RollCallStatusEnum.In_SignedOut;
 			}
 
 			switch (typeId)
 			{
-				case 1145:
-				case 1146:
+				case (int)ProgramTypeEnum.Regular:
+				case (int)ProgramTypeEnum.Holiday:
 					// This mirrors the sign-in pass in reverse. Sessions are walked from the
 					// latest booked end. The first one that started before now takes the current
 					// time, and each earlier one takes its booked end. For example, with
@@ -469,8 +469,8 @@ namespace Provider
 						}
 					}
 					break;
-				case 1147:
-				case 1148:
+				case (int)ProgramTypeEnum.Class:
+				case (int)ProgramTypeEnum.Camp:
 					break;
 				default:
 					return false;
@@ -504,7 +504,7 @@ namespace Provider
 				return false;
 
 			List<AttendanceModel> attendanceList = selectedChild.AttendanceList;
-			if ((typeId == 1145 || typeId == 1146) 
+			if ((typeId == (int)ProgramTypeEnum.Regular || typeId == (int)ProgramTypeEnum.Holiday) 
 				&& attendanceList.Count() == 1)
 			{
 				AttendanceModel attendance = attendanceList.First();
@@ -521,13 +521,13 @@ namespace Provider
                 attendance.ActualStartKeyedOn = null;
 				attendance.ActualStartKeyedBy = null;
 				attendance.SignedInBy = null;
-				attendance.RollCallStatus = 3;
+				attendance.RollCallStatus = (int)RollCallStatusEnum.Absent;
                 DateTime dt = DateTimeCenter.GetSiteDate(attendance.SiteId);
                 if (dt.Date == attendance.Day.Date && !App.DB.UpdateAttendance(actionName, attendance))
                     return false;
 				
 				// Action type 9 records an on-site absence. No signature is stored with it.
-				if ((await App.DB.SaveRollCall(actionName, 9, attendance, 
+				if ((await App.DB.SaveRollCall(actionName, (int)ActionTypeEnum.Absent, attendance, 
 										  	  null)) <= 0)
 					return false;
 			}
@@ -559,7 +559,7 @@ namespace Provider
 
 			// overlapping checks
 			List<AttendanceModel> attendanceList = selectedChild.AttendanceList;
-			if ((typeId == 1145 || typeId == 1146) && attendanceList.Count() == 1)
+			if ((typeId == (int)ProgramTypeEnum.Regular || typeId == (int)ProgramTypeEnum.Holiday) && attendanceList.Count() == 1)
 			{
 				AttendanceModel attendance = attendanceList.First();
 				attendanceList = rawList.Where(x => x.SiteId == selectedChild.SiteId && x.ChildId == selectedChild.Id && x.ProgramCategoryId == attendance.ProgramCategoryId).ToList();
@@ -591,7 +591,7 @@ namespace Provider
 				attendance.RollCallStatus = null;
 			}
 
-			int actionId = 10;
+			int actionId = (int)ActionTypeEnum.SignInClear;
 
 			// SAVE for all
 			foreach (AttendanceModel attendance in attendanceList)
@@ -646,7 +646,7 @@ namespace Provider
 
 			// overlapping checks
 			List<AttendanceModel> attendanceList = selectedChild.AttendanceList;
-			if ((typeId == 1145 || typeId == 1146) 
+			if ((typeId == (int)ProgramTypeEnum.Regular || typeId == (int)ProgramTypeEnum.Holiday) 
 				&& attendanceList.Count() == 1)
 			{
 				AttendanceModel attendance = attendanceList.First();
@@ -682,7 +682,7 @@ namespace Provider
 					return result;
 				}
 
-				if ((await App.DB.SaveRollCall(actionName, 11, 
+				if ((await App.DB.SaveRollCall(actionName, (int)ActionTypeEnum.SignOutClear, 
 												 	  attendance, null)) <= 0)
 				{
 					result.ErrorMessage = AppResources.rollcallFailPersist;
@@ -715,7 +715,7 @@ namespace Provider
                 DateTime dt = DateTimeCenter.GetSiteTime(attendance.SiteId);
 				// Only method 1140 is accepted for driver runs. An unknown action name leaves
 				// actionTypeId at -1, and that value is then saved.
-				if (methodId == 1140)
+				if (methodId == (int)SignInOutMethodEnum.RollCall)
 				{
 					if ("Pickup Sign In".Equals(actionName))
 					{
@@ -723,16 +723,16 @@ namespace Provider
 						attendance.PickupSignInBy = string.Format(AppResources.labelRollCallBy, App.CurrentUser.DisplayName);
 						attendance.PickupSignInOn = dt;
 						attendance.NoPickUpReason = null;
-						attendance.PickupStatus = 1;
-						actionTypeId = 20;
+						attendance.PickupStatus = (int)RollCallStatusEnum.SignedIn;
+						actionTypeId = (int)ActionTypeEnum.PickupIn;
 					}
 					else if ("Drop Off Sign In".Equals(actionName))
 					{
 						attendance.DeliverySignInBy = string.Format(AppResources.labelRollCallBy, App.CurrentUser.DisplayName);
 						attendance.DeliverySignInOn = dt;
 						attendance.NoDeliveryReason = null;
-						attendance.DeliveryStatus = 1;
-						actionTypeId = 25;
+						attendance.DeliveryStatus = (int)RollCallStatusEnum.SignedIn;
+						actionTypeId = (int)ActionTypeEnum.DeliveryIn;
 					}
 				}
 				else
@@ -774,21 +774,21 @@ namespace Provider
 			foreach (AttendanceModel attendance in attendanceList)
 			{
                 DateTime dt = DateTimeCenter.GetSiteTime(attendance.SiteId);
-				if (methodId == 1140)
+				if (methodId == (int)SignInOutMethodEnum.RollCall)
 				{
 					if ("Pickup Sign Out".Equals(actionName))
 					{
 						attendance.PickupSignOutOn = dt;
 						attendance.PickupSignOutBy = string.Format(AppResources.labelRollCallBy, App.CurrentUser.DisplayName);
-						actionTypeId = 21;
-						attendance.PickupStatus = 5;
+						actionTypeId = (int)ActionTypeEnum.PickupOut;
+						attendance.PickupStatus = (int)RollCallStatusEnum.In_SignedOut;
 					}
 					else if ("Drop Off Sign Out".Equals(actionName))
 					{
 						attendance.DeliverySignOutOn = dt;
 						attendance.DeliverySignOutBy = string.Format(AppResources.labelRollCallBy, App.CurrentUser.DisplayName);
-						actionTypeId = 26;
-						attendance.DeliveryStatus = 5;
+						actionTypeId = (int)ActionTypeEnum.DeliveryOut;
+						attendance.DeliveryStatus = (int)RollCallStatusEnum.In_SignedOut;
 					}
 				}
 				else
@@ -834,16 +834,16 @@ namespace Provider
 					attendance.NoPickUpReason = absentReason;
 					attendance.PickupSignInOn = null;
 					attendance.PickupSignInBy = null;
-					attendance.PickupStatus = 3;
-					action_id = 24;
+					attendance.PickupStatus = (int)RollCallStatusEnum.Absent;
+					action_id = (int)ActionTypeEnum.PickupAbsent;
 				}
 				else if ("Drop Off Sign In".Equals(actionName))
 				{
 					attendance.NoDeliveryReason = absentReason;
 					attendance.DeliverySignInOn = null;
 					attendance.DeliverySignInBy = null;
-					attendance.DeliveryStatus = 3;
-					action_id = 29;
+					attendance.DeliveryStatus = (int)RollCallStatusEnum.Absent;
+					action_id = (int)ActionTypeEnum.DeliveryAbsent;
 				}
 
                 DateTime dt = DateTimeCenter.GetSiteDate(attendance.SiteId);
@@ -902,14 +902,14 @@ namespace Provider
 						attendance.PickupSignInOn = null;
 						attendance.NoPickUpReason = null;
 						attendance.PickupStatus = null;
-						action_id = 22;
+						action_id = (int)ActionTypeEnum.PickupInClear;
 						break;
 					case "Drop Off Sign In Done":
 						attendance.DeliverySignInBy = null;
 						attendance.DeliverySignInOn = null;
 						attendance.NoDeliveryReason = null;
 						attendance.DeliveryStatus = null;
-						action_id = 27;
+						action_id = (int)ActionTypeEnum.DeliveryInClear;
 						break;
 				}
 			}
@@ -984,13 +984,13 @@ namespace Provider
 						// Subtracting 4 moves status 5 back to the signed-in value 1, matching the
 						// undo of an on-site sign-out.
 						attendance.PickupStatus = attendance.PickupStatus - 4;
-						action_id = 23;
+						action_id = (int)ActionTypeEnum.PickupOutClear;
 						break;
 					case "Drop Off Sign Out Done":
 						attendance.DeliverySignOutOn = null;
 						attendance.DeliverySignOutBy = null;
 						attendance.DeliveryStatus = attendance.DeliveryStatus - 4;
-						action_id = 28;
+						action_id = (int)ActionTypeEnum.DeliveryOutClear;
 						break;
 				}
 			}
