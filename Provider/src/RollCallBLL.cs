@@ -1063,7 +1063,7 @@ namespace Provider
 			ActionTakenFrom action = GetActionTakenFrom(actionName);
 			// The displayed status comes from the first attendance only, read through the status
 			// field that matches the action. Null when the list is null or empty.
-			int? status = child.AttendanceList?.Select(x => ChildExtensions.RollCallStatus(x, actionName)).FirstOrDefault();
+			int? status = child.AttendanceList?.Select(x => x.RollCallStatus(actionName)).FirstOrDefault();
 			DateTime? signInTime;
 			string signInBy;
 			switch (action)
@@ -1113,7 +1113,7 @@ namespace Provider
 		{
 			AttendanceBLL bll = new AttendanceBLL();
 			ActionTakenFrom action = GetActionTakenFrom(actionName);
-			int? status = child.AttendanceList?.Select(x => ChildExtensions.RollCallStatus(x, actionName)).FirstOrDefault();
+			int? status = child.AttendanceList?.Select(x => x.RollCallStatus(actionName)).FirstOrDefault();
 			DateTime? signOutTime;
 			string signedOutBy;
 			switch (action)
