@@ -120,7 +120,7 @@ namespace Provider
                     return;
                 }
 
-                await PopupNavigation.Instance.PushAsync(new TemperaturePopupView(SelectedRollCall, this, 1142, false));
+                await PopupNavigation.Instance.PushAsync(new TemperaturePopupView(SelectedRollCall, this, (int)SignInOutMethodEnum.Signature, false));
                 enabled = true;
             });
         }

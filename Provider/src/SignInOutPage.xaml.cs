@@ -35,7 +35,7 @@ namespace Provider
                 // Temperature entry shows when the app setting is 1 and the page runs by roster
                 // (method 1140), or when the current site is in the list above regardless of
                 // method.
-                return (App.CurrentSetting.TemperatureOption == 1 && methodId == 1140) || temperatureSchoolId.Contains(Settings.CurrentSiteId);
+                return (App.CurrentSetting.TemperatureOption == 1 && methodId == (int)SignInOutMethodEnum.RollCall) || temperatureSchoolId.Contains(Settings.CurrentSiteId);
             }
         }
 
@@ -176,7 +176,7 @@ namespace Provider
 
                 switch (methodId)
                 {
-                    case 1140: //By Roster
+                    case (int)SignInOutMethodEnum.RollCall: //By Roster
                         if (ActionNameType.IsActionSignIn(ActionName))
                         {
                             await new RollCallBLL().SignIn(ActionName, Program.TypeId, methodId, SelectedRollCall.Child, null);
@@ -193,7 +193,7 @@ namespace Provider
                         break;
                     // By contact, signing finishes in ContactPage, which reports back through
                     // OnSignatureSuccess and removes the signed children there.
-                    case 1142: //By Contact
+                    case (int)SignInOutMethodEnum.Signature: //By Contact
 
                         var signablePage1 = new ContactPage(this);
                         await Navigation.PushAsync(signablePage1);

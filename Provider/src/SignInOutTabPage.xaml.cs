@@ -20,9 +20,9 @@ namespace Provider
                 {
                     var curPage = CurrentPage as SignInOutPage;
 
-                    if (curPage.ActionName.Equals("Sign In") && MethodId == 1142 && Settings.IsSignInLockException)
+                    if (curPage.ActionName.Equals("Sign In") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignInLockException)
                         return false;
-                    if (curPage.ActionName.Equals("Sign Out") && MethodId == 1142 && Settings.IsSignOutLockException)
+                    if (curPage.ActionName.Equals("Sign Out") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignOutLockException)
                         return false;
                     return true;
                 }
@@ -33,9 +33,9 @@ namespace Provider
 
                     // The done tab carries the inverted name, so "Sign In Done" here comes from a
                     // tab page opened for sign-out, and the sign-in setting applies to it.
-                    if (curPage.ActionName.Equals("Sign In Done") && MethodId == 1142 && Settings.IsSignInLockException)
+                    if (curPage.ActionName.Equals("Sign In Done") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignInLockException)
                         return false;
-                    if (curPage.ActionName.Equals("Sign Out Done") && MethodId == 1142 && Settings.IsSignOutLockException)
+                    if (curPage.ActionName.Equals("Sign Out Done") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignOutLockException)
                         return false;
                     return true;
                 }
@@ -111,7 +111,7 @@ namespace Provider
         {
             // A PIN is asked only in by-contact mode with the exit setting for this action on; a
             // cancelled keypad leaves the page open.
-            if (MethodId == 1142 && ((Action == "Sign In" && Settings.IsExitSignInPinRequired) || (Action == "Sign Out" && Settings.IsExitSignOutPinRequired)))
+            if (MethodId == (int)SignInOutMethodEnum.Signature && ((Action == "Sign In" && Settings.IsExitSignInPinRequired) || (Action == "Sign Out" && Settings.IsExitSignOutPinRequired)))
             {
                 var keyPad = new KeyPadPage(App.CurrentUser.PinCode, false, KeyPadPage.UnLockType.UnlockApplication);
                 keyPad.IsCancellable = true;

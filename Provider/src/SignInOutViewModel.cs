@@ -127,11 +127,11 @@ namespace Provider
                 // Any action name other than "Sign In" signs out.
                 if (ActionName == "Sign In")
                 {
-                    isSigned = await rbll.SignIn(ActionName, ProgramTypeId, 1142, child, Signature);
+                    isSigned = await rbll.SignIn(ActionName, ProgramTypeId, (int)SignInOutMethodEnum.Signature, child, Signature);
                 }
                 else
                 {
-                    isSigned = await rbll.SignOut(ActionName, ProgramTypeId, 1142, child, Signature);
+                    isSigned = await rbll.SignOut(ActionName, ProgramTypeId, (int)SignInOutMethodEnum.Signature, child, Signature);
                 }
 
                 if (isSigned)
