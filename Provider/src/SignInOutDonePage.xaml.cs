@@ -171,8 +171,8 @@ namespace Provider
 
         public void OnItemSelected(object sender, EventArgs e)
         {
-            ListView selected = (ListView)sender;
-            selected.SelectedItem = null;
+            ListView listView = (ListView)sender;
+            listView.SelectedItem = null;
         }
 
         public async void OnItemTapped(object sender, ItemTappedEventArgs e)
@@ -257,14 +257,14 @@ namespace Provider
         /// </summary>
         public void RemoveRollCall(ChildModel model)
         {
-            var obj = childList.Models.Where(x => x.Child.Id.Equals(model.Id)).FirstOrDefault();
-            if (obj != null)
+            var rollCall = childList.Models.Where(x => x.Child.Id.Equals(model.Id)).FirstOrDefault();
+            if (rollCall != null)
             {
                 // This cast assumes the shown source is a list; the filtered and refreshed sources
                 // both are.
                 var items = (IList<RollCallViewModel>)childListView.ItemsSource;
-                items.Remove(obj);
-                childList.Models.Remove(obj);
+                items.Remove(rollCall);
+                childList.Models.Remove(rollCall);
             }
             // Visibility follows the full list, so it stays visible while filtered results are
             // empty.

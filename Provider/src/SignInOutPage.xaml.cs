@@ -31,11 +31,11 @@ namespace Provider
         { 
             get 
             {
-                int[] temperatureSchoolId = { 636, 679, 681, 683, 687, 688, 689, 690, 1178, 1585, 1586, 1588, 1589, 1590, 1194 };
+                int[] temperatureSiteIds = { 636, 679, 681, 683, 687, 688, 689, 690, 1178, 1585, 1586, 1588, 1589, 1590, 1194 };
                 // Temperature entry shows when the app setting is 1 and the page runs by roster
                 // (method 1140), or when the current site is in the list above regardless of
                 // method.
-                return (App.CurrentSetting.TemperatureOption == 1 && methodId == (int)SignInOutMethodEnum.RollCall) || temperatureSchoolId.Contains(Settings.CurrentSiteId);
+                return (App.CurrentSetting.TemperatureOption == 1 && methodId == (int)SignInOutMethodEnum.RollCall) || temperatureSiteIds.Contains(Settings.CurrentSiteId);
             }
         }
 
@@ -195,8 +195,8 @@ namespace Provider
                     // OnSignatureSuccess and removes the signed children there.
                     case (int)SignInOutMethodEnum.Signature: //By Contact
 
-                        var signablePage1 = new ContactPage(this);
-                        await Navigation.PushAsync(signablePage1);
+                        var contactPage = new ContactPage(this);
+                        await Navigation.PushAsync(contactPage);
 
                         break;
                     default:
@@ -262,8 +262,8 @@ namespace Provider
                 // SelectedRollCall may have been replaced.
                 if (SelectedRollCall.Child != null)
                 {
-                    var tabletSignInChildDetail = new ChildInfoTabPage(SelectedRollCall.Child);
-                    Navigation.PushAsync(tabletSignInChildDetail);
+                    var infoPage = new ChildInfoTabPage(SelectedRollCall.Child);
+                    Navigation.PushAsync(infoPage);
                 }
             };
             await Navigation.PushModalAsync(keyPad);
@@ -367,9 +367,9 @@ namespace Provider
             childListView.EndRefresh();
         }
 
-        public void RemoveRollCall(IList<ChildModel> model)
+        public void RemoveRollCall(IList<ChildModel> children)
         {
-            foreach (var item in model)
+            foreach (var item in children)
             {
                 // Children not in the list are skipped, so duplicates or already-removed ids are
                 // harmless.
