@@ -120,12 +120,12 @@ namespace Provider
                 // Alerts exist for arrivals only; sign-out pages never get the SMS item.
                 if (ActionNameType.IsActionSignIn(ActionName) && programBll.IsSmsNotificationAllowed(SelectedDate))
                 {
-                    item = new ToolbarItem(notificationName, string.Join(".", "ic_action_notify"), new Action(async () =>
+                    item = new ToolbarItem(notificationName, string.Join(".", "ic_action_notify"), async () =>
                     {
                         // ChildList is read when the item is tapped, not when it is created, so
                         // the alert covers whoever is still listed at that moment.
                         await Navigation.PushAsync(new SmsNotificationPage(SmsNotification.Type.NotifyArrive, ChildList.Models.Select(x => x.Child).ToList()));
-                    }));
+                    });
 
                     ToolbarItems.Add(item);
                 }
@@ -161,7 +161,7 @@ namespace Provider
 
             enabled = false;
 
-            await App.GlobalLayout.PreventMultiClicking(((CachedImage)sender), new Func<Task>(async () =>
+            await App.GlobalLayout.PreventMultiClicking((CachedImage)sender, async () =>
             {
                 CachedImage target = (CachedImage)sender;
                 SelectedRollCall = (RollCallViewModel)target.BindingContext;
@@ -205,7 +205,7 @@ namespace Provider
                 }
 
                 enabled = true;
-            }));
+            });
         }
 
         public async void OnTemperature(object sender, EventArgs e)
@@ -215,7 +215,7 @@ namespace Provider
 
             enabled = false;
 
-            await App.GlobalLayout.PreventMultiClicking((CachedImage)sender, new Func<Task>(async () =>
+            await App.GlobalLayout.PreventMultiClicking((CachedImage)sender, async () =>
             {
                 CachedImage target = (CachedImage)sender;
 
@@ -231,7 +231,7 @@ namespace Provider
                 await PopupNavigation.Instance.PushAsync(new TemperaturePopupView(SelectedRollCall, this, methodId));
 
                 enabled = true;
-            }));
+            });
         }
 
         public void OnItemSelected(object sender, EventArgs e)

@@ -16,26 +16,22 @@ namespace Provider
         {
             get
             {
-                if (CurrentPage is SignInOutPage)
+                if (CurrentPage is SignInOutPage signInOutPage)
                 {
-                    var curPage = CurrentPage as SignInOutPage;
-
-                    if (curPage.ActionName.Equals("Sign In") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignInLockException)
+                    if (signInOutPage.ActionName.Equals("Sign In") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignInLockException)
                         return false;
-                    if (curPage.ActionName.Equals("Sign Out") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignOutLockException)
+                    if (signInOutPage.ActionName.Equals("Sign Out") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignOutLockException)
                         return false;
                     return true;
                 }
 
-                if (CurrentPage is SignInOutDonePage)
+                if (CurrentPage is SignInOutDonePage donePage)
                 {
-                    var curPage = CurrentPage as SignInOutDonePage;
-
                     // The done tab carries the inverted name, so "Sign In Done" here comes from a
                     // tab page opened for sign-out, and the sign-in setting applies to it.
-                    if (curPage.ActionName.Equals("Sign In Done") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignInLockException)
+                    if (donePage.ActionName.Equals("Sign In Done") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignInLockException)
                         return false;
-                    if (curPage.ActionName.Equals("Sign Out Done") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignOutLockException)
+                    if (donePage.ActionName.Equals("Sign Out Done") && MethodId == (int)SignInOutMethodEnum.Signature && Settings.IsSignOutLockException)
                         return false;
                     return true;
                 }
