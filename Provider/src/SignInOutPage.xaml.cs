@@ -120,7 +120,7 @@ namespace Provider
                 // Alerts exist for arrivals only; sign-out pages never get the SMS item.
                 if (ActionNameType.IsActionSignIn(ActionName) && programBll.IsSmsNotificationAllowed(SelectedDate))
                 {
-                    item = new ToolbarItem(notificationName, string.Join(".", "ic_action_notify"), async () =>
+                    item = new ToolbarItem(notificationName, "ic_action_notify", async () =>
                     {
                         // ChildList is read when the item is tapped, not when it is created, so
                         // the alert covers whoever is still listed at that moment.
