@@ -186,9 +186,8 @@ namespace Provider
                     return;
                 }
 
-                if (e.Item is SelectableViewModel<ChildModel>)
+                if (e.Item is SelectableViewModel<ChildModel> selectableChild)
                 {
-                    SelectableViewModel<ChildModel> selectableChild = e.Item as SelectableViewModel<ChildModel>;
                     model.SelectChild(selectableChild);
                 }
                 dataList.SelectedItem = null;
