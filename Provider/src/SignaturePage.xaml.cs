@@ -109,7 +109,7 @@ namespace Provider
                 var parentBL = new ParentBLL();
                 // Only children that are both selected and marked signed are handed back to the
                 // caller.
-                IEnumerable<ChildModel> childModel = model.SelectableChildren.Where(x => x.Selected && x.IsSigned).Select(x => x.Model);
+                IEnumerable<ChildModel> signedChildren = model.SelectableChildren.Where(x => x.Selected && x.IsSigned).Select(x => x.Model);
 
                 ToastUtil.ShowSuccess(AppResources.messageSaved);
 
@@ -127,7 +127,7 @@ namespace Provider
                         await Navigation.PopAsync(false);
                     }
 
-                    context.OnSignatureSuccess(childModel.ToList());
+                    context.OnSignatureSuccess(signedChildren.ToList());
                 }
             }
             else
@@ -141,11 +141,11 @@ namespace Provider
             var oscarReview = model.GetOscarReview();
             var parentNote = model.GetParentNote();
 
-            var g1 = new GroupViewModel<string>() { LongName = AppResources.groupNote, ShortName = "N" };
-            var g2 = new GroupViewModel<string>() { LongName = AppResources.groupChildren, ShortName = "C", HasButton = true };
-            g2.ButtonName = AppResources.labelTickAll;
+            var noteGroup = new GroupViewModel<string>() { LongName = AppResources.groupNote, ShortName = "N" };
+            var childrenGroup = new GroupViewModel<string>() { LongName = AppResources.groupChildren, ShortName = "C", HasButton = true };
+            childrenGroup.ButtonName = AppResources.labelTickAll;
             // Tick All passes true to select every child, while a single tap passes no flag.
-            g2.OnTapped = new Command((obj) =>
+            childrenGroup.OnTapped = new Command((obj) =>
             {
                 foreach (SelectableViewModel<ChildModel> m in model.SelectableChildren)
                 {
@@ -155,25 +155,25 @@ namespace Provider
 
             if (!String.IsNullOrEmpty(oscarReview))
             {
-                g1.Add(oscarReview);
+                noteGroup.Add(oscarReview);
             }
 
             foreach (var item in parentNote)
             {
-                g1.Add(item);
+                noteGroup.Add(item);
             }
 
             foreach (var item in model.SelectableChildren)
             {
-                g2.Add(item);
+                childrenGroup.Add(item);
             }
 
             group = new ObservableCollection<GroupViewModel<string>>();
             // Empty groups are left out so no bare header is shown.
-            if (g1.Count > 0)
-                group.Add(g1);
-            if (g2.Count > 0)
-                group.Add(g2);
+            if (noteGroup.Count > 0)
+                group.Add(noteGroup);
+            if (childrenGroup.Count > 0)
+                group.Add(childrenGroup);
 
             dataList.ItemsSource = group;
 
