@@ -35,7 +35,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM ServerCommand WHERE Id = ?";
-                var list = db.ExecuteScalar<ServerCommand>(sql, id);
+                db.ExecuteScalar<ServerCommand>(sql, id);
             }
         }
     }

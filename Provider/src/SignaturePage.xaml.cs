@@ -106,7 +106,6 @@ namespace Provider
                     await DisplayAlert("", String.Format(AppResources.alertSaveSignatureFailed, message), AppResources.alertOk);
                 }
 
-                var parentBL = new ParentBLL();
                 // Only children that are both selected and marked signed are handed back to the
                 // caller.
                 IEnumerable<ChildModel> signedChildren = model.SelectableChildren.Where(x => x.Selected && x.IsSigned).Select(x => x.Model);

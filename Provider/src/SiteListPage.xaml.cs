@@ -58,7 +58,6 @@ namespace Provider
 
             view.IsEnabled = false;
 
-            var accessSiteBLL = new SiteBLL();
             AccessSite selectedSite = e.Item as AccessSite;
 
             string alertConfirmation = string.Format(AppResources.alertSelectSite, selectedSite.Name);
