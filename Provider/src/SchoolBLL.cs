@@ -58,8 +58,7 @@ namespace Provider
         {
             var dal = new SchoolDAL();
             // Returns null when the school is not among the site's feeder schools.
-            var school = dal.GetFeederSchool(siteId).Where(x => x.Id == schoolId).FirstOrDefault();
-            return school;
+            return dal.GetFeederSchool(siteId).Where(x => x.Id == schoolId).FirstOrDefault();
         }
 
         /// <summary>

@@ -43,8 +43,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT * FROM FeederSchool WHERE SiteId = ? ";
-                var result = db.Query<FeederSchoolModel>(sql, siteId);
-                return result;
+                return db.Query<FeederSchoolModel>(sql, siteId);
             }
         }
     }

@@ -21,8 +21,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT * FROM ServerCommand";
-                var result = db.Query<ServerCommand>(sql);
-                return result;
+                return db.Query<ServerCommand>(sql);
             }
         }
 

@@ -56,8 +56,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT Id, Name, UserId, Key FROM AccessSite WHERE Id = ?";
-                var item = db.Query<AccessSite>(sql, siteId).FirstOrDefault();
-                return item;
+                return db.Query<AccessSite>(sql, siteId).FirstOrDefault();
             }
         }
 
@@ -72,8 +71,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT Id, Name, UserId, Key FROM AccessSite WHERE Id = ? AND UserId = ?;";
-                var item = db.Query<AccessSite>(sql, siteId, userId).FirstOrDefault();
-                return item;
+                return db.Query<AccessSite>(sql, siteId, userId).FirstOrDefault();
             }
         }
 
@@ -83,8 +81,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT Id, Name, UserId, Key FROM AccessSite WHERE UserId = ?;";
-                var item = db.Query<AccessSite>(sql, userId);
-                return item;
+                return db.Query<AccessSite>(sql, userId);
             }
         }
 
@@ -101,8 +98,7 @@ namespace Provider
                     "s.ExtraMinRate, s.BeforeThreshold, s.AfterThreshold, s.TemperatureOption, s.HeadOfficeId, s.HeadOfficeName, s.IsSubsidyEnabled, s.CurrencySymbol," +
                     "s.CurrentDateTime FROM SiteSetting s WHERE s.SiteId = ?";
 
-                var item = db.Query<SiteSetting>(sql, siteId).FirstOrDefault();
-                return item;
+                return db.Query<SiteSetting>(sql, siteId).FirstOrDefault();
             }
         }
 
@@ -116,8 +112,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT * FROM SiteNote WHERE SiteId = ? AND IsActive = 1";
-                var items = db.Query<SiteNoteModel>(sql, siteId).ToList();
-                return items;
+                return db.Query<SiteNoteModel>(sql, siteId).ToList();
             }
         }
     }
