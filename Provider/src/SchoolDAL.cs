@@ -21,14 +21,14 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                var f = dbProvider.GetDatabase().Table<FeederSchool>().Where(x => x.SiteId == siteId).ToList();
-                if (f == null || (f != null && f.Count() == 0))
+                var schools = dbProvider.GetDatabase().Table<FeederSchool>().Where(x => x.SiteId == siteId).ToList();
+                if (schools == null || (schools != null && schools.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
                 else
                 {
-                    return f.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                    return schools.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
                 }
             }
         }
