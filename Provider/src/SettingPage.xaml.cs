@@ -166,8 +166,7 @@ namespace Provider
             if (!view.IsEnabled) return;
 
             view.IsEnabled = false;
-            SettingPinChangePage s = new SettingPinChangePage();
-            await Navigation.PushAsync(s);
+            await Navigation.PushAsync(new SettingPinChangePage());
             view.IsEnabled = true;
         }
 
@@ -178,11 +177,11 @@ namespace Provider
             if (!view.IsEnabled) return;
 
             view.IsEnabled = false;
-            SettingAppLockPage s = new SettingAppLockPage();
+            SettingAppLockPage appLockPage = new SettingAppLockPage();
             // The lock page reports back through OnActionResult, which refreshes the timeout
             // label.
-            s.OnTimeoutSet = this;
-            await Navigation.PushAsync(s);
+            appLockPage.OnTimeoutSet = this;
+            await Navigation.PushAsync(appLockPage);
             view.IsEnabled = true;
 
         }
