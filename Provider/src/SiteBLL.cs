@@ -181,7 +181,7 @@ namespace Provider
             return notes.Where(x =>
             {
                 // Notes without a date never match. Only the calendar date is compared.
-                if (!x.Date.HasValue || !x.Date.HasValue) return false;
+                if (!x.Date.HasValue) return false;
                 else return x.Date.Value.Equals(date.Date);
             }).ToList();
         }
