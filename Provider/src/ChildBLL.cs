@@ -297,8 +297,7 @@ namespace Provider
         {
             ContactDAL contactDAL = new ContactDAL(App.DB);
             var childList = new List<int> { childId };
-            bool? ia = isActive;
-            var contactList = contactDAL.GetAllContactByChildren(childList, null, null, ia);
+            var contactList = contactDAL.GetAllContactByChildren(childList, null, null, isActive);
 
             DynamicFieldDAL dynamicFieldDAL = new DynamicFieldDAL(App.DB);
             var dynamics = dynamicFieldDAL.GetDynamicAddressByChildId(siteId, childId);
@@ -412,7 +411,6 @@ namespace Provider
         /// </summary>
         public void SetHasUnauthorized(IList<ChildModel> children, int siteId, bool? isActive)
         {
-            ContactDAL contactDAL = new ContactDAL(App.DB);
             var listHasUnauthorized = GetUnauthorizedType(siteId, isActive).GroupBy(x => x.ChildId).Select(x => x.Key).ToList();
             foreach (var child in children)
             {
