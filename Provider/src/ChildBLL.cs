@@ -319,11 +319,11 @@ namespace Provider
             return contactList;
         }
 
-        public IList<ContactModel> GetContactByType(IList<ContactModel> model, string contentType)
+        public IList<ContactModel> GetContactByType(IList<ContactModel> model, string contactType)
         {
-            if (contentType != ContactType.NonAuthorisedPickup)
+            if (contactType != ContactType.NonAuthorisedPickup)
             {
-                return model.Where(contact => contact.ContactType == contentType).ToList();
+                return model.Where(contact => contact.ContactType == contactType).ToList();
             }
             else
             {
