@@ -126,7 +126,6 @@ namespace Provider
         /// </summary>
         public AuthorizedPickupDTO ToAuthorizedPickupDTO()
         {
-            ChildRelationViewModel cvm = this.RelationViewModel;
             AuthorizedPickupDTO pickupDTO = new AuthorizedPickupDTO();
 
             pickupDTO.ParentId = this.ParentId;
@@ -166,7 +165,7 @@ namespace Provider
         /// </summary>
         public ContactModel ToContactModel()
         {
-            ContactModel model = new ContactModel
+            return new ContactModel
             {
                 SiteId = Settings.CurrentSiteId,
                 FirstName = this.Contact.FirstName,
@@ -187,7 +186,6 @@ namespace Provider
                 CustodyInfo = this.ChildContact.CustodyInfo,
                 SocialWorkerId = this.ChildContact.SocialWorkerId
             };
-            return model;
         }
 
         /// <summary>
