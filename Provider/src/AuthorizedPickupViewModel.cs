@@ -14,7 +14,7 @@ namespace Provider
         public int ParentId { get; set; }
         public int ChildId { get; set; }
 
-        private ChildRelationViewModel relativeViewModel;
+        private ChildRelationViewModel relationViewModel;
         private ChildContact childContact;
 
         private bool isApplyToAll;
@@ -25,18 +25,18 @@ namespace Provider
         /// </summary>
         public ChildRelationViewModel RelationViewModel
         {
-            get { return relativeViewModel; }
+            get { return relationViewModel; }
         }
 
         public ChildContact ChildContact
         {
             get { return childContact; }
-            // Every new ChildContact is also pushed into relativeViewModel, so relation edits and
-            // the fields here change the same object. relativeViewModel must exist before this
+            // Every new ChildContact is also pushed into relationViewModel, so relation edits and
+            // the fields here change the same object. relationViewModel must exist before this
             // setter runs.
             set {
                 childContact = value;
-                relativeViewModel.ChildContact = value;
+                relationViewModel.ChildContact = value;
                 OnPropertyChanged("ChildContact");
             }
         }
@@ -189,7 +189,7 @@ namespace Provider
         }
 
         /// <summary>
-        /// Order matters: relativeViewModel is created first, because assigning ChildContact on the
+        /// Order matters: relationViewModel is created first, because assigning ChildContact on the
         /// last line writes into it. It starts with a null ChildContact and receives the real
         /// instance from that setter.
         /// </summary>
@@ -197,7 +197,7 @@ namespace Provider
         {
             this.ChildId = childId;
             this.ParentId = parentId;
-            this.relativeViewModel = new ChildRelationViewModel(this.ChildContact);
+            this.relationViewModel = new ChildRelationViewModel(this.ChildContact);
             this.Contact = new Contact();
             this.ChildContact = new ChildContact(){ ChildId = childId };
         }
