@@ -93,8 +93,7 @@ namespace Provider
                         {
                             // The user list is rebuilt even when it is already the current page.
                             Application.Current.MainPage = new NavigationPage(new UserListPage());
-                            site = new AccessSite { Id = 0, Name = "Unknown", UserId = 0, TypeId = (int)SiteType.User };
-                            return site;
+                            return new AccessSite { Id = 0, Name = "Unknown", UserId = 0, TypeId = (int)SiteType.User };
                         }
 
                         // Only navigates when the site list is not already showing; otherwise it
@@ -102,8 +101,7 @@ namespace Provider
                         if (Application.Current.MainPage is NavigationPage && !((Application.Current.MainPage as NavigationPage).CurrentPage is SiteListPage))
                         { 
                             Application.Current.MainPage = new NavigationPage(new SiteListPage());
-                            site = new AccessSite { Id = 0, Name = "Unknown", UserId = 0, TypeId = (int)SiteType.User };
-                            return site;
+                            return new AccessSite { Id = 0, Name = "Unknown", UserId = 0, TypeId = (int)SiteType.User };
                         }
                     }
                     else if (site == null && !(Application.Current.MainPage is LoginPage))
@@ -303,7 +301,6 @@ namespace Provider
 
         public async Task<bool> IsCorrectTimeWithLocal(int siteId ,SiteSetting settings)
         {
-            SiteBLL siteBLL = new SiteBLL();
             DateTime currentaDataTime = settings.CurrentDateTime;
             // The check uses the site Id, not the settings value; that value only fills the
             // message.
