@@ -96,7 +96,7 @@ namespace Provider
         private static Microsoft.WindowsAzure.Storage.Blob.CloudBlobContainer GetBlobContainer(StorageType type)
         {
 
-            var v = GetName(type);
+            var containerName = GetName(type);
             // Retrieve storage account from connection string.
             var storageAccount = Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(ConnectionString);
 
@@ -104,7 +104,7 @@ namespace Provider
             var blobClient = storageAccount.CreateCloudBlobClient();
 
             // Retrieve reference to a previously created container.
-            return blobClient.GetContainerReference(v.ToLower());
+            return blobClient.GetContainerReference(containerName.ToLower());
         }
 
         /// <summary>
