@@ -131,7 +131,7 @@ namespace Provider
 
                     await blockBlob.UploadFromStreamAsync(stream);
 
-                    return await System.Threading.Tasks.Task.FromResult(true);
+                    return true;
                 }
                 return false;
             }
