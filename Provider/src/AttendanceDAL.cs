@@ -26,16 +26,16 @@ namespace Provider
             lock (Database.locker)
             {
                 date = DateTimeCenter.GetSiteDate(siteId);
-                List<Attendance> a = dbProvider.GetDatabase().Table<Attendance>().Where(x => x.SiteId == siteId && x.Day == date).ToList();
+                List<Attendance> attendances = dbProvider.GetDatabase().Table<Attendance>().Where(x => x.SiteId == siteId && x.Day == date).ToList();
                 // No rows for the site date gives the minimum date, so the next sync asks for
                 // everything from the start.
-                if (a == null || (a != null && a.Count() == 0))
+                if (attendances == null || (attendances != null && attendances.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
                 // Rows with a null UpdatedOn count as the minimum date; a non-null value that does
                 // not parse throws FormatException.
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return attendances.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }
         }
 

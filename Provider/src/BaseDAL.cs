@@ -81,9 +81,9 @@ namespace Provider
             var db = dbProvider.GetDatabase();
             lock (Database.locker)
             {
-                foreach (T type in collection)
+                foreach (T item in collection)
                 {
-                    db.Delete(type);
+                    db.Delete(item);
                 }
             }
         }

@@ -22,12 +22,12 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                List<Child> a = dbProvider.GetDatabase().Table<Child>().Where(x => x.SiteId == siteId).ToList();
-                if (a == null || (a != null && a.Count() == 0))
+                List<Child> children = dbProvider.GetDatabase().Table<Child>().Where(x => x.SiteId == siteId).ToList();
+                if (children == null || (children != null && children.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return children.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }         
         }
 
@@ -35,12 +35,12 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                List<ChildDoc> a = dbProvider.GetDatabase().Table<ChildDoc>().Where(x => x.SiteId == siteId).ToList();
-                if (a == null || (a != null && a.Count() == 0))
+                List<ChildDoc> childDocs = dbProvider.GetDatabase().Table<ChildDoc>().Where(x => x.SiteId == siteId).ToList();
+                if (childDocs == null || (childDocs != null && childDocs.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return childDocs.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }
         }
 
@@ -48,12 +48,12 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                List<ChildMedical> a = dbProvider.GetDatabase().Table<ChildMedical>().Where(x => x.SiteId == siteId).ToList();
-                if (a == null || (a != null && a.Count() == 0))
+                List<ChildMedical> childMedicals = dbProvider.GetDatabase().Table<ChildMedical>().Where(x => x.SiteId == siteId).ToList();
+                if (childMedicals == null || (childMedicals != null && childMedicals.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return childMedicals.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }
         }
 
@@ -61,12 +61,12 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                List<ChildContact> a = dbProvider.GetDatabase().Table<ChildContact>().Where(x => x.SiteId == siteId).ToList();
-                if (a == null || (a != null && a.Count() == 0))
+                List<ChildContact> childContacts = dbProvider.GetDatabase().Table<ChildContact>().Where(x => x.SiteId == siteId).ToList();
+                if (childContacts == null || (childContacts != null && childContacts.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return childContacts.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }
         }
         

@@ -17,12 +17,12 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                List<Contact> a = dbProvider.GetDatabase().Table<Contact>().Where(x => x.SiteId == siteId).ToList();
-                if (a == null || (a != null && a.Count() == 0))
+                List<Contact> contacts = dbProvider.GetDatabase().Table<Contact>().Where(x => x.SiteId == siteId).ToList();
+                if (contacts == null || (contacts != null && contacts.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return contacts.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }         
         }
 
@@ -30,12 +30,12 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                List<ChildContactDoc> a = dbProvider.GetDatabase().Table<ChildContactDoc>().Where(x => x.SiteId == siteId).ToList();
-                if (a == null || (a != null && a.Count() == 0))
+                List<ChildContactDoc> custodyDocs = dbProvider.GetDatabase().Table<ChildContactDoc>().Where(x => x.SiteId == siteId).ToList();
+                if (custodyDocs == null || (custodyDocs != null && custodyDocs.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
-                return a.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                return custodyDocs.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
             }
         }
 
