@@ -40,13 +40,10 @@ namespace Provider
 
         public int Delete<T>(T item)
         {
-            int a = 0;
             lock (Database.locker)
             {
-                a = dbProvider.GetDatabase().Delete(item);
+                return dbProvider.GetDatabase().Delete(item);
             }
-
-            return a;
         }
 
         public int DeleteAll<T>()

@@ -83,8 +83,7 @@ namespace Provider
                             "INNER JOIN ChildContact cc ON cc.ChildId = C.Id " +
                             "WHERE cc.CanPickup = 1 AND cc.ContactId = ? AND C.SiteId = {0} AND cc.SiteId = {0} AND (? IS NULL OR ? = C.IsActive)";
                 query = String.Format(query, App.CurrentSite.Id);
-                var list = connection.Query<ChildModel>(query, contactId, isActive, isActive);
-                return list;
+                return connection.Query<ChildModel>(query, contactId, isActive, isActive);
             }
         }
 
