@@ -15,8 +15,7 @@ namespace Provider
         /// </summary>
         private int id;
         /// <summary>
-        /// Key is null until both SiteId and Id are nonzero. The setter is private, so only those
-        /// two setters fill it.
+        /// Key is null until both SiteId and Id are nonzero.
         /// </summary>
         [PrimaryKey]
         public string Key

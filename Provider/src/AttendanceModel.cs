@@ -76,8 +76,7 @@ namespace Provider
         public DateTime? RollCallUpdatedOn { get; set; }
 
         /// <summary>
-        /// Copies the fields to the database record. Key, Child and PickupSignInBy-style fields are
-        /// copied as listed, but Key and Child are not.
+        /// Copies the fields to the database record; Key and Child are not copied.
         /// </summary>
         public Attendance GetAttendance() {
             return new Attendance() {

@@ -29,7 +29,7 @@ namespace Provider
             {
                 id = value;
                 // Both SiteId and Id must be nonzero before the key exists, for example 6 and 40
-                // give "6_40". The key setter is private.
+                // give "6_40".
                 if (value != 0 && SiteId != 0)
                 {
                     Key = $"{SiteId}_{value}";

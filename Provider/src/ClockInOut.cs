@@ -26,7 +26,6 @@ namespace Provider
 			if (model.ClockOut.HasValue && model.ClockOut.HasValue)
 				return Status.ClockedOut;
 
-			// Reached only when ClockOut is set but ClockIn is not.
 			return Status.Error;
 		}
 
