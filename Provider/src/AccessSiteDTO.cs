@@ -25,14 +25,13 @@ namespace Provider
 
         public AccessSite GetAccessSite()
         {
-            var accessSite = new AccessSite
+            return new AccessSite
             {
                 Id = Id,
                 UserId = UserId,
                 Name = Name,
                 TypeId = TypeId
             };
-            return accessSite;
         }
     }
 }

@@ -95,7 +95,7 @@ namespace Provider
         /// </summary>
         public Attendance GetAttendance(int siteId)
         {
-            var attendance = new Attendance
+            return new Attendance
             {
                 Id = AttendanceId,
                 SiteId = siteId,
@@ -157,8 +157,6 @@ namespace Provider
                 UpdatedOn = UpdatedOn,
                 RollCallUpdatedOn = RollCallUpdatedOn
             };
-
-            return attendance;
         }
 
         /// <summary>
@@ -166,7 +164,7 @@ namespace Provider
         /// </summary>
         public AttendanceModel GetAttendenceModel(int siteId)
         {
-            var attendanceModel = new AttendanceModel
+            return new AttendanceModel
             {
                 Day = Day,
                 Id = AttendanceId,
@@ -228,7 +226,6 @@ namespace Provider
                 UpdatedOn = UpdatedOn,
                 RollCallUpdatedOn = RollCallUpdatedOn
             };
-            return attendanceModel;
         }
     }
 }
