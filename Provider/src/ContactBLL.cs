@@ -129,7 +129,7 @@ namespace Provider
 				FirstName = App.CurrentUser.FirstName,
 				LastName = App.CurrentUser.LastName,
 				Mobile = String.Empty,
-				Type = -1
+				Type = (int)ContactTypeEnum.Staff
 			});
 
 			return contactList;

@@ -21,18 +21,18 @@ namespace Provider
 		{
 			switch (type)
 			{
-				case -1:
+				case (int)ContactTypeEnum.Staff:
 					return Staff;
-				case 0:
+				case (int)ContactTypeEnum.Parent:
 					return Parent;
-				case 10:
+				case (int)ContactTypeEnum.SecondaryParent:
 					return SecondaryParent;
-				case 11:
-				case 12:
+				case (int)ContactTypeEnum.EmergencyContact1:
+				case (int)ContactTypeEnum.EmergencyContact2:
 					return EmergencyContact;
 				// For pickup contacts: CanPickup true means authorised, null means inactive, and
 				// false means non-authorised.
-				case 100023:
+				case (int)ContactTypeEnum.Pickup:
 					return canPickup.GetValueOrDefault() ? AuthorisedPickup : (!canPickup.HasValue ? Inactive : NonAuthorisedPickup);
 				default:
 					return null;
