@@ -23,7 +23,7 @@ namespace Provider
             InitializeComponent();
             Title = model.Name;
 
-            var attendanceModel = new AttendanceBLL();
+            var attendanceBLL = new AttendanceBLL();
             var profile = new GroupViewModel<object>() { LongName = "Infomation" };
             profile.Add(new ChildSummaryTemplateSelector.Profile(model));
             
@@ -33,7 +33,7 @@ namespace Provider
             var listSource = new ObservableCollection<GroupViewModel<object>>();
             listSource.Add(profile);
 
-            var summaryResults = attendanceModel.GetChildSessionSummary(model.ProgramModelList, model.AttendanceModelList);
+            var summaryResults = attendanceBLL.GetChildSessionSummary(model.ProgramModelList, model.AttendanceModelList);
             foreach (GroupViewModel<ProgramModel> summaryResult in summaryResults)
             {
                 var group = new GroupViewModel<object>() { LongName = summaryResult.LongName };

@@ -32,8 +32,8 @@ namespace Provider
 			var page = new KeyPadPage(SelectedUser.PinCode, false, KeyPadPage.UnLockType.ValidationUserOnly);
 			page.OnPinValid = () =>
 			{
-				var cm = new ChildInfoTabPage(SelectedChild);
-				Navigation.PushAsync(cm);
+				var infoPage = new ChildInfoTabPage(SelectedChild);
+				Navigation.PushAsync(infoPage);
 			};
 			await Navigation.PushModalAsync(page);
 		}

@@ -24,9 +24,9 @@ namespace Provider
 			// another tap handler.
 			if (dataList.ItemsSource == null)
 			{
-                var operation = new ChildBLL();
-				var medicals = operation.GetMedicals(Child.Id, true);
-				var docs = operation.GetMedicalDocuments(Child.Id, true);
+                var bll = new ChildBLL();
+				var medicals = bll.GetMedicals(Child.Id, true);
+				var docs = bll.GetMedicalDocuments(Child.Id, true);
 
 				var groupList = new ObservableCollection<GroupViewModel<string>>();
 
@@ -86,12 +86,12 @@ namespace Provider
 						else
 						{
 						
-                            var bytes = await HttpUtil.GetRemoteFile($"{String.Format(Constants.MediaChildMedicalRoot, doc.FileName)}");
+                            var response = await HttpUtil.GetRemoteFile($"{String.Format(Constants.MediaChildMedicalRoot, doc.FileName)}");
 							// On any status other than OK, or if saving gives no path, nothing
 							// opens and no message is shown.
-							if (bytes.StatusCode == HttpStatusCode.OK)
+							if (response.StatusCode == HttpStatusCode.OK)
 							{
-								var saveFile = await storage.SaveFile(bytes.Data, doc.FileName);
+								var saveFile = await storage.SaveFile(response.Data, doc.FileName);
 								if (!string.IsNullOrEmpty(saveFile))
 								{
 									var page = new PdfViewerPage(doc.Name, saveFile);

@@ -34,15 +34,15 @@ namespace Provider
                 if (attendance.IsMarkedAbsent.HasValue && attendance.IsMarkedAbsent.Value) {
                     summary += AppResources.textMarkedAbsent + "\n"; 
                 }
-                RollCallBLL b = new RollCallBLL();
-                switch (b.GetStatus(attendance.RollCallStatus)) {
+                RollCallBLL bll = new RollCallBLL();
+                switch (bll.GetStatus(attendance.RollCallStatus)) {
                     case RollCallBLL.Status.SignedIn:
-                        summary += b.GetOnSiteSignInTime(attendance) + "\n"; break;
+                        summary += bll.GetOnSiteSignInTime(attendance) + "\n"; break;
                     case RollCallBLL.Status.Absent:
-                        summary += b.GetOnSiteAbsentReason(attendance) + "\n"; break;
+                        summary += bll.GetOnSiteAbsentReason(attendance) + "\n"; break;
                     case RollCallBLL.Status.SignedOut:
-                        summary += b.GetOnSiteSignInTime(attendance) + "\n"; 
-                        summary += b.GetOnSiteSignOutTime(attendance) + "\n"; break;
+                        summary += bll.GetOnSiteSignInTime(attendance) + "\n"; 
+                        summary += bll.GetOnSiteSignOutTime(attendance) + "\n"; break;
                     // Unaccounted adds only a blank line. Statuses not listed add nothing.
                     case RollCallBLL.Status.Unaccounted:
                         summary += "\n"; break;

@@ -29,12 +29,12 @@ namespace Provider
 			// Loads only on the first visit; later tab switches keep the earlier list.
 			if (dataList.ItemsSource == null)
 			{
-				var operation = new ChildBLL();
+				var bll = new ChildBLL();
 
-				var docs = operation.GetCustodyDocuments(child.Id, true);
-				var contacts = operation.GetContactByChildId(child.SiteId, child.Id, true);
+				var docs = bll.GetCustodyDocuments(child.Id, true);
+				var contacts = bll.GetContactByChildId(child.SiteId, child.Id, true);
 
-				var unAuthPickups = operation.GetContactByType(contacts, ContactType.NonAuthorisedPickup);
+				var unAuthPickups = bll.GetContactByType(contacts, ContactType.NonAuthorisedPickup);
 
 				var groups = new ObservableCollection<GroupViewModel<string>>();
 
@@ -70,11 +70,11 @@ namespace Provider
 			// the same row can be tapped again.
 			if (dataList.SelectedItem != null)
 			{
-				var operation = new ChildBLL();
+				var bll = new ChildBLL();
 
 				var contact = e.Item as ContactModel;
 
-				var docs = operation.GetCustodyDocuments(child.Id, contact.Id);
+				var docs = bll.GetCustodyDocuments(child.Id, contact.Id);
 
 				// The documents page opens only when the contact has at least one custody
 				// document.

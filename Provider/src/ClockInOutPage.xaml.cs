@@ -46,10 +46,10 @@ namespace Provider
         {
             if(App.CurrentSite != null)
             {
-                var json = await new StaffBLL().GetRoster(datePicker.SelectedDate, App.CurrentSite.Id);
-                if(json.Data != null)
+                var rosterData = await new StaffBLL().GetRoster(datePicker.SelectedDate, App.CurrentSite.Id);
+                if(rosterData.Data != null)
                 {
-                    vmStaffs = json.Data.Select(x =>
+                    vmStaffs = rosterData.Data.Select(x =>
                     {
                         return new StaffViewModel(x)
                         {

@@ -57,8 +57,8 @@ namespace Provider
                 return;
             }
 
-            var ms = MediaStorage.GetInstance(MediaStorage.Type.StaffSignature);
-            var filepath = signaturePad.SaveImage.Invoke(ms.Path, MediaStorage.GenerateNewFilename());
+            var storage = MediaStorage.GetInstance(MediaStorage.Type.StaffSignature);
+            var filepath = signaturePad.SaveImage.Invoke(storage.Path, MediaStorage.GenerateNewFilename());
             // An empty path means the image was not saved, so clocking is not attempted.
             if (string.IsNullOrEmpty(filepath))
             {
