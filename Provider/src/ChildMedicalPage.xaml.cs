@@ -86,7 +86,7 @@ namespace Provider
 						else
 						{
 						
-                            var response = await HttpUtil.GetRemoteFile($"{String.Format(Constants.MediaChildMedicalRoot, doc.FileName)}");
+                            var response = await HttpUtil.GetRemoteFile(String.Format(Constants.MediaChildMedicalRoot, doc.FileName));
 							// On any status other than OK, or if saving gives no path, nothing
 							// opens and no message is shown.
 							if (response.StatusCode == HttpStatusCode.OK)
