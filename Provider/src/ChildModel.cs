@@ -59,8 +59,7 @@ namespace Provider
         {
             get
             {
-                var address = StringHelper.GetAddress(new string[] { StreetNum, Address, Suburb, City, Country, PostCode });
-                return address;
+                return StringHelper.GetAddress(new string[] { StreetNum, Address, Suburb, City, Country, PostCode });
             }
         }
 

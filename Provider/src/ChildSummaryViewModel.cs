@@ -38,9 +38,8 @@ namespace Provider
         {
             get
             {
-                String ageClassroom = String.Format(AppResources.formatAge, this.Age) + "  " +
+                return String.Format(AppResources.formatAge, this.Age) + "  " +
                                       string.Format(AppResources.formatClassroom,this.Classroom);
-                return ageClassroom;
             }
         }
 

@@ -64,8 +64,7 @@ namespace Provider
         public string DisplayAddress {
 
             get {
-                var address = StringHelper.GetAddress(new string[]{StreetNum, Address, Suburb, City, Country, PostCode});
-                return address;
+                return StringHelper.GetAddress(new string[]{StreetNum, Address, Suburb, City, Country, PostCode});
             }
         }
 
