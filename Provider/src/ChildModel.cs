@@ -195,7 +195,7 @@ namespace Provider
         /// </summary>
         public int RollCallStatus {
             get {
-                var attendance  = this.AttendanceList?.Select(x => x).FirstOrDefault();
+                var attendance  = this.AttendanceList?.FirstOrDefault();
                 if(attendance != null)
                 {
                     if(attendance.RollCallStatus.HasValue)
@@ -212,7 +212,7 @@ namespace Provider
 
         public int DriverPickupStatus {
             get {
-                var attendance  = this.AttendanceList?.Select(x => x).FirstOrDefault();
+                var attendance  = this.AttendanceList?.FirstOrDefault();
                 if (attendance != null) {
                     if (attendance.PickupStatus.HasValue) {
                         if (attendance.PickupStatus.HasValue) {
@@ -226,7 +226,7 @@ namespace Provider
 
         public int DriverDeliveryStatus {
             get {
-                var attendance  = this.AttendanceList?.Select(x => x).FirstOrDefault();
+                var attendance  = this.AttendanceList?.FirstOrDefault();
                 if(attendance != null)
                 {
                     if(attendance.DeliveryStatus.HasValue)
