@@ -77,19 +77,19 @@ namespace Provider
 			// emergency contacts and secondary parents.
 			var authPickups = bll.GetContactByType(contacts, ContactType.AuthorisedPickup).Where(x =>
 			{
-				if (!x.CanPickup.HasValue || !x.CanPickup.HasValue) return false;
+				if (!x.CanPickup.HasValue) return false;
 				return x.CanPickup.Value;
 			}).ToList();
 
 			var emergencyContact = bll.GetContactByType(contacts, ContactType.EmergencyContact).Where(x =>
 			{
-				if (!x.CanPickup.HasValue || !x.CanPickup.HasValue) return false;
+				if (!x.CanPickup.HasValue) return false;
 				return x.CanPickup.Value;
 			}).ToList();
 
 			var secondaryParent = bll.GetContactByType(contacts, ContactType.SecondaryParent).Where(x =>
 			{
-				if (!x.CanPickup.HasValue || !x.CanPickup.HasValue) return false;
+				if (!x.CanPickup.HasValue) return false;
 				return x.CanPickup.Value;
 			}).ToList();
 

@@ -73,10 +73,7 @@ namespace Provider
             {
                 if (DOB.HasValue)
                 {
-                    if (DOB.HasValue)
-                    {
-                        return ChildExtensions.GetAge(DateTimeCenter.GetSiteTime(SiteId), DOB.Value);
-                    }
+                    return ChildExtensions.GetAge(DateTimeCenter.GetSiteTime(SiteId), DOB.Value);
                 }
                 return null;
             }
@@ -177,11 +174,8 @@ namespace Provider
                 foreach(AttendanceModel item in AttendanceList) {
                     if (item.IsMarkedAbsent.HasValue)
                     {
-                        if(item.IsMarkedAbsent.HasValue)
-                        {
-                            if(item.IsMarkedAbsent.Value) {
-                                return true;
-                            }
+                        if(item.IsMarkedAbsent.Value) {
+                            return true;
                         }
                     }
                 }
@@ -200,10 +194,7 @@ namespace Provider
                 {
                     if(attendance.RollCallStatus.HasValue)
                     {
-                        if(attendance.RollCallStatus.HasValue)
-                        {
-                            return attendance.RollCallStatus.Value;
-                        }
+                        return attendance.RollCallStatus.Value;
                     }
                 }
                 return 0;
@@ -215,9 +206,7 @@ namespace Provider
                 var attendance  = this.AttendanceList?.FirstOrDefault();
                 if (attendance != null) {
                     if (attendance.PickupStatus.HasValue) {
-                        if (attendance.PickupStatus.HasValue) {
-                            return attendance.PickupStatus.Value;
-                        }
+                        return attendance.PickupStatus.Value;
                     }
                 }
                 return 0;
@@ -231,10 +220,7 @@ namespace Provider
                 {
                     if(attendance.DeliveryStatus.HasValue)
                     {
-                        if(attendance.DeliveryStatus.HasValue)
-                        {
-                            return attendance.DeliveryStatus.Value;
-                        }
+                        return attendance.DeliveryStatus.Value;
                     }
                 }
                 return 0;

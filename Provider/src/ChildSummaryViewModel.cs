@@ -44,14 +44,11 @@ namespace Provider
         }
 
         /// <summary>
-        /// Both checks test the same nullable. A missing age shows as an empty string.
+        /// A missing age shows as an empty string.
         /// </summary>
         public string Age { 
             get {
                 if (this.ChildModel.Age == null){
-                    return "";
-                }
-                if (!this.ChildModel.Age.HasValue){
                     return "";
                 }
                 return this.ChildModel.Age.Value.ToString();

@@ -15,15 +15,15 @@ namespace Provider
 		/// </summary>
 		public static Status GetStatus(StaffRosterModel model)
 		{
-			if (!model.ClockIn.HasValue || (model.ClockIn.HasValue && !model.ClockIn.HasValue))
+			if (!model.ClockIn.HasValue)
 				return Status.None;
 			else
 			{
-				if (model.ClockIn.HasValue && model.ClockIn.HasValue && (!model.ClockOut.HasValue || (model.ClockOut.HasValue && !model.ClockOut.HasValue)))
+				if (model.ClockIn.HasValue && !model.ClockOut.HasValue)
 					return Status.ClockedIn;
 			}
 
-			if (model.ClockOut.HasValue && model.ClockOut.HasValue)
+			if (model.ClockOut.HasValue)
 				return Status.ClockedOut;
 
 			return Status.Error;
@@ -34,15 +34,15 @@ namespace Provider
 		/// </summary>
 		public static Status GetStatus(StaffRoster model)
 		{
-			if (!model.ClockIn.HasValue || (model.ClockIn.HasValue && !model.ClockIn.HasValue))
+			if (!model.ClockIn.HasValue)
 				return Status.None;
 			else
 			{
-				if (model.ClockIn.HasValue && model.ClockIn.HasValue && (!model.ClockOut.HasValue || (model.ClockOut.HasValue && !model.ClockOut.HasValue)))
+				if (model.ClockIn.HasValue && !model.ClockOut.HasValue)
 					return Status.ClockedIn;
 			}
 
-			if (model.ClockOut.HasValue && model.ClockOut.HasValue)
+			if (model.ClockOut.HasValue)
 				return Status.ClockedOut;
 
 			return Status.Error;
