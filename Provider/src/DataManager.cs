@@ -229,10 +229,10 @@ namespace Provider
 			var newAttendanceList = GetAttendances("");
 			try
 			{
-				// Rows are grouped per child through q<ChildModel> keys. The child of each group
+				// Rows are grouped per child through ChildGroupKey<ChildModel> keys. The child of each group
 				// gets that group's rows as its AttendanceList, which overwrites any earlier list
 				// on the same instance.
-				var childList = newAttendanceList.GroupBy(x => new q<ChildModel>(x.Child))
+				var childList = newAttendanceList.GroupBy(x => new ChildGroupKey<ChildModel>(x.Child))
 								  .Select(g =>
 								  {
 									  g.Key.Child.AttendanceList = g.Select(x => x).ToList();
@@ -336,7 +336,7 @@ namespace Provider
 			}
 			try
 			{
-				return attendanceList.GroupBy(x => new q<ChildModel>(x.Child))
+				return attendanceList.GroupBy(x => new ChildGroupKey<ChildModel>(x.Child))
 					  .Select(g =>
 					  {
 						  g.Key.Child.AttendanceList = g.Select(x => x).ToList();
