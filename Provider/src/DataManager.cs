@@ -107,12 +107,12 @@ namespace Provider
 		public IEnumerable<AttendanceModel> GetRollCallStatusByAction(IList<AttendanceModel> attendanceList, string action, out int rollCallStatus)
 		{
 			rollCallStatus = 0;
-			var newAttendanceList = attendanceList as IEnumerable<AttendanceModel>;
+			IEnumerable<AttendanceModel> newAttendanceList = attendanceList;
 			if (ActionNameType.IsActionSignOut(action))
 			{
-				int[] validRollCallStatus = new int[] { (int)RollCallStatus.SingingIn, (int)RollCallStatus.SingedIn, (int)RollCallStatus.ChildRelease, (int)RollCallStatus.SecurityCodeReleased, (int)RollCallStatus.DeleveryAuthorized, (int)RollCallStatus.DeliderAuthorizeCodeReleased };
+				int[] validRollCallStatus = new int[] { RollCallStatus.SingingIn, RollCallStatus.SingedIn, RollCallStatus.ChildRelease, RollCallStatus.SecurityCodeReleased, RollCallStatus.DeleveryAuthorized, RollCallStatus.DeliderAuthorizeCodeReleased };
 				newAttendanceList = attendanceList.Where(x => validRollCallStatus.Contains(x.RollCallStatus(action)));
-				rollCallStatus = (int)RollCallStatus.SingInDone;
+				rollCallStatus = RollCallStatus.SingInDone;
 
 			}
 			newAttendanceList = newAttendanceList.Where(x => x.IsActive);
@@ -266,20 +266,20 @@ namespace Provider
 			//拿現場要簽到或簽退的
 			if (ActionNameType.IsActionSignIn(action))
 			{
-				attendanceList = attendanceList.Where(x => x.RollCallStatus(action) == (int)RollCallStatus.NoShow);
+				attendanceList = attendanceList.Where(x => x.RollCallStatus(action) == RollCallStatus.NoShow);
 			}
 			else if (ActionNameType.IsActionSignOut(action))
 			{
-				attendanceList = attendanceList.Where(x => x.RollCallStatus(action) == (int)RollCallStatus.SingingIn || x.RollCallStatus(action) == (int)RollCallStatus.SingedIn);
+				attendanceList = attendanceList.Where(x => x.RollCallStatus(action) == RollCallStatus.SingingIn || x.RollCallStatus(action) == RollCallStatus.SingedIn);
 			}
 			else if (ActionNameType.IsActionSignInDone(action))
 			{
-				attendanceList = attendanceList.Where(x => x.RollCallStatus(action) > (int)RollCallStatus.NoShow);
+				attendanceList = attendanceList.Where(x => x.RollCallStatus(action) > RollCallStatus.NoShow);
 			}
 			else if (ActionNameType.IsActionSignOutDone(action))
 			{
 				//拿現場簽退完畢
-				int[] validRollCallStatus = new int[] { (int)RollCallStatus.ChildRelease, (int)RollCallStatus.SecurityCodeReleased, (int)RollCallStatus.DeliderAuthorizeCodeReleased, (int)RollCallStatus.DeleveryAuthorized };
+				int[] validRollCallStatus = new int[] { RollCallStatus.ChildRelease, RollCallStatus.SecurityCodeReleased, RollCallStatus.DeliderAuthorizeCodeReleased, RollCallStatus.DeleveryAuthorized };
 				attendanceList = attendanceList.Where(x => validRollCallStatus.Contains(x.RollCallStatus(action)));
 			}
 
