@@ -106,7 +106,7 @@ namespace Provider
 		/// </summary>
 		public IEnumerable<AttendanceModel> GetRollCallStatusByAction(IList<AttendanceModel> attendanceList, string action, out int rollCallStatus)
 		{
-			rollCallStatus = 0;
+			rollCallStatus = RollCallStatus.NoShow;
 			IEnumerable<AttendanceModel> newAttendanceList = attendanceList;
 			if (ActionNameType.IsActionSignOut(action))
 			{
