@@ -241,9 +241,9 @@ namespace Provider
 				// The medical and unauthorized flags are only set when at least one child exists.
 				if (childList.Count() > 0)
 				{
-					var hc = new ChildBLL();
-					hc.SetHasMedical(childList, true);
-					hc.SetHasUnauthorized(childList, Settings.CurrentSiteId, true);
+					var childBLL = new ChildBLL();
+					childBLL.SetHasMedical(childList, true);
+					childBLL.SetHasUnauthorized(childList, Settings.CurrentSiteId, true);
 				}
 				return childList;
 			}
