@@ -26,9 +26,7 @@ namespace Provider
                 {
                     // A contact who cannot pick up gets the unauthorized template whatever its
                     // type, so this check must stay first.
-                    if ((model.CanPickup != null
-                            && model.CanPickup.HasValue)
-                        && model.CanPickup.HasValue && !model.CanPickup.Value)
+                    if (model.CanPickup.HasValue && !model.CanPickup.Value)
                     {
                         return UnauthorizedTemplate;
                     }

@@ -124,7 +124,7 @@ namespace Provider
                     return unFilteredList.Where(x => 
                     {
                         // A null flag counts as not matching.
-                        if (x.Child.HasMedical == null || x.Child.HasMedical == null)
+                        if (x.Child.HasMedical == null)
                         {
                             return false;
                         }
@@ -152,7 +152,7 @@ namespace Provider
                 case Filter.Unauthorized:
                     return unFilteredList.Where(x =>
                     {
-                        if (x.Child.HasUnauthorized == null || x.Child.HasUnauthorized == null)
+                        if (x.Child.HasUnauthorized == null)
                         {
                             return false;
                         }

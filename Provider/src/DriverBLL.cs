@@ -193,8 +193,8 @@ namespace Provider
                                 {
                                     switch (actionBy)
                                     {
-                                        case ActionTakenFrom.Pickup: return (x.AllowDriverPickup != null && x.AllowDriverPickup.HasValue && x.Child.SchoolId != null && x.Child.SchoolId != null) ? x.AllowDriverPickup.Value : false;
-                                        case ActionTakenFrom.Delivery: return (x.AllowDriverDropOff != null && x.AllowDriverDropOff.HasValue && x.Child.SchoolId != null && x.Child.SchoolId != null) ? x.AllowDriverDropOff.Value : false;
+                                        case ActionTakenFrom.Pickup: return (x.AllowDriverPickup.HasValue && x.Child.SchoolId != null) ? x.AllowDriverPickup.Value : false;
+                                        case ActionTakenFrom.Delivery: return (x.AllowDriverDropOff.HasValue && x.Child.SchoolId != null) ? x.AllowDriverDropOff.Value : false;
                                         default: return false;
                                     }
                                 })

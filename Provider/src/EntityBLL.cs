@@ -19,7 +19,7 @@ namespace Provider
         public bool IsLastUpdateBeforeToday(int siteId, EntityIDEnum entityId)
         {
             var entityStatus = GetStatus(siteId, entityId);
-            if (entityStatus != null && entityStatus.LastUpdated != null && entityStatus.LastUpdated.HasValue)
+            if (entityStatus != null && entityStatus.LastUpdated.HasValue)
             {
                 DateTime lastUpdated = entityStatus.LastUpdated.Value.Date;
                 DateTime today = DateTimeCenter.GetSiteDate(siteId);
