@@ -285,13 +285,11 @@ namespace Provider
             var unfilteredList = await DataManager.Instance.GetChildList(session, date, "");
             var attendanceList = ApplyFilter(DataManager.Instance.GetAttendances(), filter);
 
-            var childList = unfilteredList;
-
             var childViewModel = new ObservableCollection<ChildSummaryViewModel>();
 
             // The child list is passed through Filter() before matching, so children removed there
             // never appear, even if they have attendances.
-            foreach (var child in childList.Filter())
+            foreach (var child in unfilteredList.Filter())
             {
                 var attendances = attendanceList.Where(a => a.ChildId == child.Id).ToList();
 

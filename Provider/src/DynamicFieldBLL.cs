@@ -30,8 +30,7 @@ namespace Provider
                     }
                 }
             }
-            var res = new CommonResult<bool>() { IsSuccess = true, Data = true };
-            return res;
+            return new CommonResult<bool>() { IsSuccess = true, Data = true };
         }
     }
 }

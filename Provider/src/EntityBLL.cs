@@ -122,8 +122,7 @@ namespace Provider
 
         public IList<EntityModel> GetStatus(int siteId)
         {
-            var result = entityDAL.GetStatus(siteId);
-            return result.ToList();
+            return entityDAL.GetStatus(siteId).ToList();
         }
         public EntityModel GetStatus(int siteId, EntityIDEnum entity)
         {
