@@ -254,7 +254,7 @@ namespace Provider
         public DataStatusViewModel()
         {
             
-            this.SyncAndDataStatus = 0;
+            this.SyncAndDataStatus = (int)DataSubmission.HasSyncOrUpload.NoSyncNoData;
         }
 
 

@@ -56,7 +56,7 @@ namespace Provider
                 // Every program is stamped with the school and with method id 1140 for both
                 // sign-in and sign-out.
                 var programList = DataManager.Instance.GetProgramList(schoolAttendanceList.ToList(), action, rollcallStatus)
-                    .Select(x => { x.SchoolId = school.Id; x.SchoolName = school.Name; x.SignInMethodId = 1140; x.SignOutMethodId = 1140; return x; }).ToList();
+                    .Select(x => { x.SchoolId = school.Id; x.SchoolName = school.Name; x.SignInMethodId = (int)SignInOutMethodEnum.RollCall; x.SignOutMethodId = (int)SignInOutMethodEnum.RollCall; return x; }).ToList();
                 // The summary entry is added only when programs exist, so a school with none keeps
                 // an empty list.
                 if (programList.Count() > 0)
@@ -67,8 +67,8 @@ namespace Provider
                         Name = AppResources.allPrograms,
                         SchoolId = school.Id,
                         SchoolName = school.Name,
-                        SignInMethodId = 1140,
-                        SignOutMethodId = 1140,
+                        SignInMethodId = (int)SignInOutMethodEnum.RollCall,
+                        SignOutMethodId = (int)SignInOutMethodEnum.RollCall,
                         TotalCount = school.ChildrenCount,
                         AccountedCount = schoolAttendanceList.Where(c => c.RollCallStatus(action) > rollcallStatus).GroupBy(c => c.ChildId).Count()
                     };
@@ -101,7 +101,7 @@ namespace Provider
                     // One placeholder program is added per classroom, all with the all-programs id
                     // and method 1140, so ProgramList has as many entries as there were
                     // classrooms.
-                    var programModel = new ProgramModel { Id = ProgramModel.ALLPROGRAMS_ID, SignInMethodId = 1140, SignOutMethodId = 1140 }; programList.Add(programModel); return x; }).ToList();
+                    var programModel = new ProgramModel { Id = ProgramModel.ALLPROGRAMS_ID, SignInMethodId = (int)SignInOutMethodEnum.RollCall, SignOutMethodId = (int)SignInOutMethodEnum.RollCall }; programList.Add(programModel); return x; }).ToList();
                 if (classroomList.Count() > 0)
                 {
                     ClassroomModel allClassroom = new ClassroomModel
