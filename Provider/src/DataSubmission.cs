@@ -202,17 +202,9 @@ namespace Provider
                 await Instance.SendSignatureWithRollCallTransaction();
                 await Instance.SendSignatureWithClockInOutTransaction();
 
-                NavigationPage navMain = null;
-                if (Application.Current.MainPage is NavigationPage)
-                {
-                    navMain = Application.Current.MainPage as NavigationPage;
-                }
+                NavigationPage navMain = Application.Current.MainPage as NavigationPage;
 
-                IAutoUploadable autoUploadPage = null;
-                if (navMain != null && navMain.CurrentPage is IAutoUploadable)
-                {
-                    autoUploadPage = navMain.CurrentPage as IAutoUploadable;
-                }
+                IAutoUploadable autoUploadPage = navMain?.CurrentPage as IAutoUploadable;
 
                 // Head counts are held back only while the visible page implements IAutoUploadable
                 // and disallows them. Any other page allows them.

@@ -105,9 +105,8 @@ namespace Provider
                         return;
                     }
                     isEnabled = false;
-                    if (obj is GroupViewModel<SchoolModel>)
+                    if (obj is GroupViewModel<SchoolModel> view)
                     {
-                        var view = obj as GroupViewModel<SchoolModel>;
                         var bll = new SchoolBLL();
                         if (bll.HasFeederSchool(Settings.CurrentSiteId, view.Data.Id))
                         {
@@ -146,10 +145,10 @@ namespace Provider
             }
             view.IsEnabled = false;
             var group = e.Group as GroupViewModel<SchoolModel>;
-            var classroomViewModel = e.Item is ClassroomViewModel ? e.Item as ClassroomViewModel : null;
+            var classroomViewModel = e.Item as ClassroomViewModel;
             // A classroom row carries no program, so the group's first program is used; an empty
             // ProgramList would throw here.
-            var programModel = (e.Item is ProgramViewModel) ? (e.Item as ProgramViewModel).Model : group.Data.ProgramList[0];
+            var programModel = e.Item is ProgramViewModel programViewModel ? programViewModel.Model : group.Data.ProgramList[0];
             // Stays -1 when the action name matches none of the four cases.
             int methodId = -1;
             switch (actionName)
