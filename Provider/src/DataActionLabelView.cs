@@ -39,9 +39,9 @@ namespace Provider
 		/// Both properties bind two-way by default; ActionContent starts as null and Type as None.
 		/// </summary>
 		public static readonly BindableProperty ActionContentProperty =
-			BindableProperty.Create(nameof(ActionContent), typeof(string), typeof(string), null, BindingMode.TwoWay, null, null, null, null, null);
+			BindableProperty.Create(nameof(ActionContent), typeof(string), typeof(string), null, BindingMode.TwoWay);
 
 		public static readonly BindableProperty TypeProperty =
-			BindableProperty.Create(nameof(Type), typeof(DataActionType), typeof(DataActionType), DataActionType.None, BindingMode.TwoWay, null, null, null, null, null);
+			BindableProperty.Create(nameof(Type), typeof(DataActionType), typeof(DataActionType), DataActionType.None, BindingMode.TwoWay);
 	}
 }

@@ -115,22 +115,22 @@ namespace Provider
                                     // attendance comes last, and listeners are notified only when
                                     // it completes.
                                     int siteId = Settings.CurrentSiteId;
-                                    bool isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildProfile, siteId, null, null, null);
+                                    bool isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildProfile, siteId);
                                     if (isSucceed)
                                     {
-                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildContact, siteId, null, null, null);
+                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.ChildContact, siteId);
                                     }
                                     if (isSucceed)
                                     {
-                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.Parent, siteId, null, null, null);
+                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.Parent, siteId);
                                     }
                                     if (isSucceed)
                                     {
-                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.Contact, siteId, null, null, null);
+                                        isSucceed = await DataDownload.Instance.PullData(DataDownload.DownloadType.Contact, siteId);
                                     }
                                     if (isSucceed)
                                     {
-                                        bool isComplete = await DataDownload.Instance.PullData(DataDownload.DownloadType.DailyAttendance, siteId, null, null, null);
+                                        bool isComplete = await DataDownload.Instance.PullData(DataDownload.DownloadType.DailyAttendance, siteId);
                                         if (isComplete)
                                         {
                                             Device.BeginInvokeOnMainThread(() =>

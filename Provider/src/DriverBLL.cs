@@ -187,8 +187,8 @@ namespace Provider
         private IList<AttendanceModel> GetDriverAllowedAction(string actionName)
         {
             ActionTakenFrom actionBy = new RollCallBLL().GetActionTakenFrom(actionName);
-            // Passing null uses the app's current filter.
-            return FilterExtensions.Filter(DataManager.Instance.RawList, null)
+            // With no filter given, the app's current filter is used.
+            return DataManager.Instance.RawList.Filter()
                                 .Where(x =>
                                 {
                                     switch (actionBy)
