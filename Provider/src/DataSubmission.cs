@@ -544,8 +544,8 @@ namespace Provider
 
             if (App.Instance.IsConnected())
             {
-                var hclDTO = JsonConvert.SerializeObject(headCountLines);
-                var result = await new HttpRequestClient().PostJsonRequest<string>(Constants.PathUpdateHeadCountLine, hclDTO);
+                var jsonData = JsonConvert.SerializeObject(headCountLines);
+                var result = await new HttpRequestClient().PostJsonRequest<string>(Constants.PathUpdateHeadCountLine, jsonData);
 
                 if (result.IsSuccess)
                 {

@@ -22,8 +22,8 @@ namespace Provider.Filter
             OptionPage page = new OptionPage();
             page.LoadData(() =>
             {
-                var filterFunc = new FilterBLL();
-                return filterFunc.GetOrgGroupList(Settings.CurrentSiteId).Select(x => new OptionViewModel(x.Name,x)).ToList();
+                var filterBLL = new FilterBLL();
+                return filterBLL.GetOrgGroupList(Settings.CurrentSiteId).Select(x => new OptionViewModel(x.Name,x)).ToList();
             });
             page.Title = AppResources.headingGroup;
             page.ToolBarItemName = AppResources.controlNoGroup;
