@@ -21,14 +21,14 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                var temps = dbProvider.GetDatabase().Table<StaffRoster>().Where(x => x.SiteId == siteId).ToList();
-                if (temps == null || (temps != null && temps.Count() == 0))
+                var rosters = dbProvider.GetDatabase().Table<StaffRoster>().Where(x => x.SiteId == siteId).ToList();
+                if (rosters == null || (rosters != null && rosters.Count() == 0))
                 {
                     return DateTime.Parse(Constants.MinimumDateString);
                 }
                 else
                 {
-                    return temps.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
+                    return rosters.Max(x => x.UpdatedOn != null ? DateTime.Parse(x.UpdatedOn) : DateTime.Parse(Constants.MinimumDateString));
                 }
             }
         }
@@ -153,11 +153,11 @@ namespace Provider
                 var db = this.dbProvider.GetDatabase();
                 string sql = "SELECT * FROM StaffRoster WHERE SiteId = ? AND IsActive = 1 ORDER BY StartDate, FirstName, LastName";
 
-                var temps = db.Query<StaffRoster>(sql, siteId)
+                var rosters = db.Query<StaffRoster>(sql, siteId)
                     .Where(x => x.StartDate.Date.Equals(day.Date) && x.EndDate.Date.Equals(day.Date))
                     .ToList();
 
-                return ConvertToStaffModel(temps);
+                return ConvertToStaffModel(rosters);
             }
         }
 

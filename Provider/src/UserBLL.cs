@@ -99,13 +99,13 @@ namespace Provider
             }
 
             var db = App.DB;
-            UserModel UserModel = SaveOrReplaceToken(token);
-            UserDTO userDTO = await DownloadUser(UserModel);
+            UserModel savedUser = SaveOrReplaceToken(token);
+            UserDTO userDTO = await DownloadUser(savedUser);
             // Role 9 is rejected the same way as a failed download, and the current user is
             // cleared; a refused user is not kept on the device.
             if (userDTO == null || userDTO.RoleId == 9)
             {
-                if (userDTO != null) RemoveUser(UserModel.Id);
+                if (userDTO != null) RemoveUser(savedUser.Id);
                 App.CurrentUser = null;
                 return false;
             }

@@ -51,13 +51,13 @@ namespace Provider.Version1
             public async Task<CommonResult<IList<StaffModel>>> GetClockInOutByDay(int siteId, DateTime day)
             {
                 // The day is sent as a culture-free "yyyy-MM-dd" string, for example 2024-03-05.
-                CommonResult<IEnumerable<StaffRosterDTO>> urlClockInOuts = await DataDownload.Instance.FetchStaffRoster(siteId, day.ToString("yyyy-MM-dd"));
-                if (urlClockInOuts.IsSuccess)
+                CommonResult<IEnumerable<StaffRosterDTO>> rosterResult = await DataDownload.Instance.FetchStaffRoster(siteId, day.ToString("yyyy-MM-dd"));
+                if (rosterResult.IsSuccess)
                 {
                     // Each OrderBy re-sorts the whole sequence, so the final order is by FirstName
                     // alone; LastName and StartDate only keep their relative order among equal
                     // first names because LINQ sorting is stable.
-                    IList<StaffModel> result = new StaffDAL(App.DB).ConvertToStaffModel(urlClockInOuts.Data.Where(x => x.IsActive).OrderBy(x => x.StartDate).OrderBy(x => x.LastName).OrderBy(x => x.FirstName).Select(x => x.GetStaffRosterDB()));
+                    IList<StaffModel> result = new StaffDAL(App.DB).ConvertToStaffModel(rosterResult.Data.Where(x => x.IsActive).OrderBy(x => x.StartDate).OrderBy(x => x.LastName).OrderBy(x => x.FirstName).Select(x => x.GetStaffRosterDB()));
 
                     return OK<IList<StaffModel>>(result);
                 }
@@ -65,7 +65,7 @@ namespace Provider.Version1
                 {
                     // On failure the caller gets the download's message and null Data, so callers
                     // must check IsSuccess first.
-                    return Error<IList<StaffModel>>(nameof(StaffManagement), nameof(GetClockInOutByDay), urlClockInOuts.ErrorMessage, string.Empty);
+                    return Error<IList<StaffModel>>(nameof(StaffManagement), nameof(GetClockInOutByDay), rosterResult.ErrorMessage, string.Empty);
                 }
             }
         }

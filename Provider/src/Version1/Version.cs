@@ -12,13 +12,13 @@ namespace Provider.Version1
                 // The current app version is placed into the check path so the server can compare
                 // it.
                 string url = string.Format(Constants.PathCheckVersioning, Constants.AppVersion);
-                CommonResult<int> getCategoryListResult = await new HttpRequestClient().GetRequest<int>(url);
+                CommonResult<int> checkResult = await new HttpRequestClient().GetRequest<int>(url);
 
-                if (getCategoryListResult.IsSuccess)
+                if (checkResult.IsSuccess)
                 {
                     // Server codes: -1 none, 0 optional, 1 required; any other value is treated as
                     // no upgrade.
-                    switch (getCategoryListResult.Data)
+                    switch (checkResult.Data)
                     {
                         case -1:
                             return VersionAction.UpgradeNoNeed;
