@@ -110,7 +110,7 @@ namespace Provider
                     var now = DateTimeCenter.GetSiteTime(siteId);
 
                     var transaction = new ClockInOutTransaction();
-                    transaction.ActionId = 0;
+                    transaction.ActionId = (int)StaffClockActionId.ClockIn;
                     transaction.ActionType = "ClockIn";
                     transaction.ActionMethod = "Signature";
                     transaction.HappenedOn = now;
@@ -166,7 +166,7 @@ namespace Provider
                     var now = DateTimeCenter.GetSiteTime(siteId);
 
                     var transaction = new ClockInOutTransaction();
-                    transaction.ActionId = 1;
+                    transaction.ActionId = (int)StaffClockActionId.ClockOut;
                     transaction.ActionType = "ClockOut";
                     transaction.ActionMethod = "Signature";
                     transaction.HappenedOn = now;
