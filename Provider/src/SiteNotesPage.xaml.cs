@@ -114,7 +114,6 @@ namespace Provider
                     dayNames[dayNames.Count - 1].Selected = false;
                 }
             });
-            // ButtonNames is assigned after the click action here, the reverse of ChildNotePage.
             this.days.ButtonNames = dayNames;
         }
     }

@@ -4,9 +4,6 @@ namespace Provider
 {
     public class TestData
     {
-        /// <summary>
-        /// Not used by the code shown.
-        /// </summary>
         private static int seed = 9000000;
         private static int GetRandomIndex(int total)
         {
