@@ -22,7 +22,7 @@ namespace Provider
             var contactBLL = new ContactBLL();
             // The list is built once from the children passed in; removals change only this
             // collection, and that collection is what gets sent.
-            var smsContacts = contactBLL.GetSmsContact(children).AsEnumerable();
+            var smsContacts = contactBLL.GetSmsContact(children);
             listView.ItemsSource = new ObservableCollection<SmsContactViewModel>(smsContacts);
         }
 

@@ -86,27 +86,24 @@ namespace Provider.Version1
         {
             // Acts only when the tap comes from an image bound to a head count line; other senders
             // are ignored.
-            if (sender is Image && ((Image)sender).BindingContext is HeadCountLineViewModel)
+            if (sender is Image image && image.BindingContext is HeadCountLineViewModel selected)
             {
-                HeadCountLineViewModel selected = (((Image)sender).BindingContext as HeadCountLineViewModel);
                 (this.BindingContext as ShowAllHeadCountLinesViewModel).OnUndoCommand.Execute(selected);
             }
         }
 
         private void OnAcceptedTapped(object sender, EventArgs e)
         {
-            if (sender is Image && ((Image)sender).BindingContext is HeadCountLineViewModel)
+            if (sender is Image image && image.BindingContext is HeadCountLineViewModel selected)
             {
-                HeadCountLineViewModel selected = (((Image)sender).BindingContext as HeadCountLineViewModel);
                 (this.BindingContext as ShowAllHeadCountLinesViewModel).OnAcceptCommand.Execute(selected);
             }
         }
 
         private void OnAbsentTapped(object sender, EventArgs e)
         {
-            if (sender is Image && ((Image)sender).BindingContext is HeadCountLineViewModel)
+            if (sender is Image image && image.BindingContext is HeadCountLineViewModel selected)
             {
-                HeadCountLineViewModel selected = (((Image)sender).BindingContext as HeadCountLineViewModel);
                 (this.BindingContext as ShowAllHeadCountLinesViewModel).OnAbsentCommand.Execute(selected);
             }
         }
