@@ -15,8 +15,7 @@ namespace Provider
         {
             lock (Database.locker)
             {
-                var result = this.dbProvider.GetDatabase().Table<SiteReference>().Where(x => x.TypeId == refType).ToList();
-                return result;
+                return this.dbProvider.GetDatabase().Table<SiteReference>().Where(x => x.TypeId == refType).ToList();
             }
         }
 

@@ -24,15 +24,12 @@ namespace Provider
 
             if (!heartBeatResult.IsSuccess) return false;
 
-            var result = await new HttpRequestClient().WebSignIn();
-
-            return result;
+            return await new HttpRequestClient().WebSignIn();
         }
 
         public async Task<bool> Login(string username, string password)
         {
-            var result = await new HttpRequestClient().Login(username, password);
-            return result;
+            return await new HttpRequestClient().Login(username, password);
         }
 
         public async Task<bool> LogOutUser()

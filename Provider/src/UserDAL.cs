@@ -24,8 +24,7 @@ namespace Provider
                 string sql = "SELECT A.Id, A.Username, A.ContactId, A.RoleId, A.Email, A.Mobile, A.FirstName, A.LastName, A.Image, A.PinCode, A.AccessToken, A.RefreshToken, A.TokenType, A.ExpiresIn, A.TokenExpire, A.TokenIssued " +
                     "FROM AppUser A;";
 
-                var items = db.Query<UserModel>(sql, new object[] { }).ToList();
-                return items;
+                return db.Query<UserModel>(sql, new object[] { }).ToList();
             }
         }
 
@@ -78,8 +77,7 @@ namespace Provider
             lock (Database.locker)
             {
                 var conn = dbProvider.GetDatabase();
-                var result = conn.Table<AppUser>().Select(i => i).Any();
-                return result;
+                return conn.Table<AppUser>().Select(i => i).Any();
             }
         }
 
@@ -92,8 +90,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM Permission WHERE UserId = ?;";
-                var result = db.Execute(sql, userId.Value);
-                return result;
+                return db.Execute(sql, userId.Value);
             }
         }
 
@@ -103,8 +100,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM AppUser WHERE Id = ?;";
-                var result = db.Execute(sql, userId.Value);
-                return result;
+                return db.Execute(sql, userId.Value);
             }
         }
 
@@ -114,8 +110,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM AccessSite WHERE UserId = ?;";
-                var result = db.Execute(sql, userId.Value);
-                return result;
+                return db.Execute(sql, userId.Value);
             }
         }
 
@@ -125,8 +120,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM GroupFilter WHERE UserId = ?";
-                var result = db.Execute(sql, userId.Value);
-                return result;
+                return db.Execute(sql, userId.Value);
             }
         }
 
@@ -136,8 +130,7 @@ namespace Provider
             {
                 var db = this.dbProvider.GetDatabase();
                 string sql = "DELETE FROM BasicFilter WHERE UserId = ?";
-                var result = db.Execute(sql, userId.Value);
-                return result;
+                return db.Execute(sql, userId.Value);
             }
         }
 

@@ -98,8 +98,7 @@ namespace Provider.Version1
             var before = hcLine.IsAccounted;
             // The stored flag takes whatever SetAccounted returns, not the requested toggle.
             hcLine.IsAccounted = await new HeadCountLineBLL().SetAccounted(Child?.SiteId ?? Settings.CurrentSiteId, hcLine, toggle);
-            var changed = hcLine.IsAccounted == before ? false : true;
-            return changed;
+            return hcLine.IsAccounted != before;
         }
     }
 }

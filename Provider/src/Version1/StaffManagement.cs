@@ -19,14 +19,12 @@ namespace Provider.Version1
             /// </summary>
             protected CommonResult<T> OK<T>(T data)
             {
-                CommonResult<T> cr = new CommonResult<T>()
+                return new CommonResult<T>()
                 {
                     Data = data,
                     IsSuccess = true,
                     ErrorMessage = string.Empty,
                 };
-
-                return cr;
             }
 
             /// <summary>
@@ -35,14 +33,12 @@ namespace Provider.Version1
             /// </summary>
             protected CommonResult<T> Error<T>(string className, string methodName, string message, string stackTrace)
             {
-                CommonResult<T> cr = new CommonResult<T>()
+                return new CommonResult<T>()
                 {
                     Data = default(T),
                     IsSuccess = false,
                     ErrorMessage = message,
                 };
-
-                return cr;
             }
         }
 
