@@ -52,7 +52,6 @@ namespace Provider
 
         public async Task<UserDTO> DownloadUser(UserModel user)
         {
-            var db = App.DB;
             var actionUrl = Constants.PathGetUser;
 
             var response = await new HttpRequestClient(user).GetRequest<UserDTO>(actionUrl);
@@ -95,7 +94,6 @@ namespace Provider
                 return false;
             }
 
-            var db = App.DB;
             UserModel savedUser = SaveOrReplaceToken(token);
             UserDTO userDTO = await DownloadUser(savedUser);
             // Role 9 is rejected the same way as a failed download, and the current user is
