@@ -91,7 +91,7 @@ namespace Provider
             // the index below.
             dayNames.Add(new SelectableViewModel<string> { Model = "ALL" });
             days.Name = AppResources.labelDay;
-            this.days.ButtonClickedAction = new Action<int>((int index) =>
+            this.days.ButtonClickedAction = index =>
             {
                 var day = dayNames[index];
                 if (day.Model.Equals("ALL"))
@@ -113,7 +113,7 @@ namespace Provider
                     // state to the weekdays.
                     dayNames[dayNames.Count - 1].Selected = false;
                 }
-            });
+            };
             this.days.ButtonNames = dayNames;
         }
     }

@@ -119,7 +119,7 @@ namespace Provider
             {
                 // A new Command is built on every read of the property; the string parameter must
                 // be "SITE" or "USER", anything else does nothing.
-                return new Command(new Action<object>(async (obj) =>
+                return new Command(async (obj) =>
                 {
                     string str = (string)obj;
                     switch (str)
@@ -137,7 +137,7 @@ namespace Provider
                             UpdateTextMessageTemplate();
                             break;
                     }
-                }));
+                });
             }
         }
 
@@ -145,7 +145,7 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>((param) =>
+                return new Command((param) =>
                 {
                     // The parameter is compared with the localized level names, so it must match
                     // the AppResources text exactly; an unknown name keeps the current level.
@@ -166,7 +166,7 @@ namespace Provider
                     {
                         Level = SmsNotification.Level.ParentAndGuardianAndEmergency;
                     }
-                }));
+                });
             }
         }
 
@@ -174,7 +174,7 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>(async (obj) =>
+                return new Command(async (obj) =>
                 {
                     // Checks the text, not isUserModified, so a message of only whitespace is
                     // refused.
@@ -194,7 +194,7 @@ namespace Provider
                         Action?.OnActionResult(this, new Result() { MessageTemplate = MessageBody.Text, Level = Level });
                         await Navigation.PopAsync();
                     }
-                }));
+                });
             }
         }
 
@@ -202,10 +202,10 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>(async (obj) =>
+                return new Command(async (obj) =>
                 {
                     await Navigation.PopAsync();
-                }));
+                });
             }
         }
 

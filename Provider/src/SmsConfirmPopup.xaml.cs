@@ -54,9 +54,9 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>((obj) =>
+                return new Command((obj) =>
                 {
-                }));
+                });
             }
         }
 
@@ -64,9 +64,9 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>((obj) =>
+                return new Command((obj) =>
                 {
-                }));
+                });
             }
         }
 
@@ -74,9 +74,9 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>(async (obj) =>
+                return new Command(async (obj) =>
                 {
-                }));
+                });
             }
         }
 
@@ -84,9 +84,9 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>(async (obj) =>
+                return new Command(async (obj) =>
                 {
-                }));
+                });
             }
         }
 
@@ -94,9 +94,9 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>(async (obj) =>
+                return new Command(async (obj) =>
                 {
-                }));
+                });
             }
         }
 

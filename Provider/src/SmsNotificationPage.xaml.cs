@@ -38,10 +38,10 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>((obj) =>
+                return new Command((obj) =>
                 {
                     Device.OpenUri(new Uri("https://www.childcareportal.example/status"));
-                }));
+                });
             }
         }
 
@@ -81,14 +81,14 @@ namespace Provider
         {
             get
             {
-                return new Command(new Action<object>((obj) =>
+                return new Command((obj) =>
                 {
                     // The command parameter must be the row's SmsContactViewModel; the
                     // ObservableCollection updates the list.
                     var smsContact = (SmsContactViewModel)obj;
                     var contactListViewItems = (ObservableCollection<SmsContactViewModel>)listView.ItemsSource;
                     contactListViewItems.Remove(smsContact);
-                }));
+                });
             }
         }
     }

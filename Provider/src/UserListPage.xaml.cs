@@ -137,7 +137,7 @@ namespace Provider
         /// site selection. True opens the stored site. False only shows an alert and leaves the
         /// current user unchanged.
         /// </summary>
-        public Action OnPinValid() => new Action(async () =>
+        public Action OnPinValid() => async () =>
         {
            var accessSiteBLL = new SiteBLL();
             var accessSite = new AccessSite();
@@ -159,7 +159,7 @@ namespace Provider
                 string alertMessage = string.Format(AppResources.formatNoSitePermission, SelectedUser.DisplayName, Settings.CurrentSiteName);
                 await DisplayAlert(AppResources.alert, alertMessage, AppResources.alertOk);
             }
-        });
+        };
 
         public void OnCancel()
         {

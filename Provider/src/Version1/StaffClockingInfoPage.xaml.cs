@@ -17,7 +17,7 @@ namespace Provider.Version1
 
             // Date changes reload through PreventMultiClicking, so repeated picks while a load
             // runs are guarded; the first load below bypasses it.
-            datePicker.OnDateChanged = new Action<DateTime>(async (obj) => await App.GlobalLayout.PreventMultiClicking(datePicker, async () => await clockInfo.LoadData(Content, datePicker.SelectedDate)));
+            datePicker.OnDateChanged = async (obj) => await App.GlobalLayout.PreventMultiClicking(datePicker, async () => await clockInfo.LoadData(Content, datePicker.SelectedDate));
             datePicker.SelectToday();
             // Loads today's records once at construction, without awaiting.
             clockInfo.LoadData(Content, datePicker.SelectedDate);
