@@ -170,9 +170,9 @@ namespace Provider
                     ShortName = ""
                 };
                 var sessions = program.Sessions;
-                // A program of type 1147 adds no row for itself, so its group lists only its
+                // A Class program adds no row for itself, so its group lists only its
                 // sessions.
-                if (program.TypeId != 1147)
+                if (program.TypeId != (int)ProgramTypeEnum.Class)
                 {
                     group.Add(new ProgramViewModel(program));
                 }

@@ -77,9 +77,9 @@ namespace Provider.Filter
                 foreach (var model in programModelList)
                 {
                     AddProgramHeaderUI(model.Name);
-                    // Programs with TypeId 1147 get a header but no selectable row of their own.
+                    // Class programs get a header but no selectable row of their own.
                     // Their sessions are still listed.
-                    if (model.TypeId != 1147)
+                    if (model.TypeId != (int)ProgramTypeEnum.Class)
                     {
                         var programView = new ProgramItemView();
                         var programViewModel = new ProgramViewModel(model);

@@ -300,16 +300,16 @@ namespace Provider.Pages.Booking.Express.ExistingChild.ViewModel
                         // Each session goes to the endpoint of its own TypeId; the holiday sessions
                         // are sent only when the regular ones were booked. A session of neither
                         // type is not booked.
-                        if (selected.Any(x => x.TypeId == 1145))
+                        if (selected.Any(x => x.TypeId == (int)ProgramTypeEnum.Regular))
                         {
-                            var sptIds = selected.Where(x => x.TypeId == 1145).Select(x => x.SessionId).ToArray();
+                            var sptIds = selected.Where(x => x.TypeId == (int)ProgramTypeEnum.Regular).Select(x => x.SessionId).ToArray();
                             // This path sends only session ids, while the holiday path below sends
                             // the full session models.
                             result = await bookingBll.UploadQuickBooking(SiteId, childIds, sptIds);
                         }
-                        if (selected.Any(x => x.TypeId == 1146) && (result == null || result.IsSuccess))
+                        if (selected.Any(x => x.TypeId == (int)ProgramTypeEnum.Holiday) && (result == null || result.IsSuccess))
                         {
-                            var sessions = selected.Where(x => x.TypeId == 1146).ToList();
+                            var sessions = selected.Where(x => x.TypeId == (int)ProgramTypeEnum.Holiday).ToList();
                             result = await bookingBll.UploadQuickBookingHoliday(SiteId, childIds, sessions);
                         }
 
