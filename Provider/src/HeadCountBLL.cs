@@ -171,13 +171,13 @@ namespace Provider
             string genderName = "";
             if (model.Basic != null && model.Basic.GenderId != null)
             {
-                // Only gender ids 13 and 14 produce a name; any other id adds nothing.
+                // Only the male and female gender ids produce a name; any other id adds nothing.
                 switch (model.Basic.GenderId)
                 {
-                    case 13:
+                    case (int)GenderTypeEnum.MALE:
                         genderName = GenderType.Male;
                         break;
-                    case 14:
+                    case (int)GenderTypeEnum.FEMALE:
                         genderName = GenderType.Female;
                         break;
                 }
