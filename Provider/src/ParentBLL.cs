@@ -160,9 +160,9 @@ namespace Provider
             {
                 foreach(var item in dynamics)
                 {
-                    // Only entries with EntityName 1 whose EntityId is this row's ContactId become
+                    // Only Primary entries whose EntityId is this row's ContactId become
                     // address fields.
-                    if (x.ContactId == item.EntityId && item.EntityName == 1)
+                    if (x.ContactId == item.EntityId && item.EntityName == (int)DynamicFieldEntity.ContactAddressEntityNameType.Primary)
                     {
                         // The collection is created only when a matching entry exists, so rows
                         // with no address keep DynamicAddress as null.

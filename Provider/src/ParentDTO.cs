@@ -83,7 +83,7 @@ namespace Provider
 		}
 
 		/// <summary>
-		/// Builds the parent's contact with Id taken from ContactId and Type fixed at 0. UpdatedOn
+		/// Builds the parent's contact with Id taken from ContactId and Type fixed at Parent. UpdatedOn
 		/// is not set here, unlike in GetParent.
 		/// </summary>
 		public Contact GetContact(int siteId)
@@ -92,7 +92,7 @@ namespace Provider
 			{
 				Id = ContactId,
 				SiteId = siteId,
-				Type = 0,
+				Type = (int)ContactTypeEnum.Parent,
 				FirstName = FirstName,
 				LastName = LastName,
 				PhotoName = PhotoName,
