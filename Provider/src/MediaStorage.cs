@@ -252,25 +252,25 @@ namespace Provider
             Type type = Type.None;
             switch (typeId)
             {
-                case 0:
+                case (int)Type.Signature:
                     type = Type.Signature;
                     break;
-                case 1:
+                case (int)Type.ChildProfile:
                     type = Type.ChildProfile;
                     break;
-                case 2:
+                case (int)Type.ContactProfile:
                     type = Type.ContactProfile;
                     break;
-                case 3:
+                case (int)Type.ChildDoc:
                     type = Type.ChildDoc;
                     break;
-                case 4:
+                case (int)Type.ChildContactDoc:
                     type = Type.ChildContactDoc;
                     break;
-                case 5:
+                case (int)Type.StaffProfile:
                     type = Type.StaffProfile;
                     break;
-                case 6:
+                case (int)Type.StaffSignature:
                     type = Type.StaffSignature;
                     break;
             }
