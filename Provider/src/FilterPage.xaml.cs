@@ -34,9 +34,8 @@ namespace Provider
             // A default result, such as null from the ungroup button, clears the group choice.
             if (!EqualityComparer<T>.Default.Equals(result, default(T)))
             {
-                if (result is OrgGroup)
+                if (result is OrgGroup group)
                 {
-                    var group = result as OrgGroup;
                     filterViewModel.Group = group;
                 }
             }

@@ -41,7 +41,7 @@ namespace Provider
 
             // A concrete session uses its own name. A program that has sessions but is not a
             // session is labelled "all sessions". Anything else leaves the name null.
-            string sessionName = (program is SessionModel) ? ((SessionModel)program).SessionName : null;
+            string sessionName = (program as SessionModel)?.SessionName;
             if(sessionName == null && program != null && program.Sessions.Count() > 0)
             {
                 sessionName = AppResources.allSessions;

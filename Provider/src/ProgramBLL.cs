@@ -237,7 +237,7 @@ namespace Provider
             if (beforeTimeDiff < 0) return 0;
 
             // Get difference and get the extra time and threshold 20 min - 3 = 17 
-            var minuteExtra = beforeTimeDiff - (double?)threshHold;
+            var minuteExtra = beforeTimeDiff - threshHold;
 
             // Check if pass the threshold
             if (minuteExtra <= 0) return 0;
@@ -265,7 +265,7 @@ namespace Provider
             if (afterTimeDiff < 0) return 0;
 
             // Get difference and get the extra time and threshold 20 min - 3 = 17 
-            var minuteExtra = afterTimeDiff - (double?)threshHold;
+            var minuteExtra = afterTimeDiff - threshHold;
 
             // Check if pass the threshold
             if (minuteExtra <= 0) return 0;

@@ -146,10 +146,8 @@ namespace Provider.Filter
                     if(controll is ProgramItemView){
                         var viewModel = controll.BindingContext as ProgramViewModel;
                         ProgramModel m1 = viewModel.Model;
-                        if (m1 is SessionModel && model is SessionModel)
+                        if (m1 is SessionModel m && model is SessionModel m2)
                         {
-                            var m2 = model as SessionModel;
-                            var m = m1 as SessionModel;
                             if (m2.Id.Equals(m.Id) && m2.TypeId.Equals(m.TypeId) && m2.SessionName.Equals(m.SessionName))
                             {
                                 viewModel.IsSelected = true;
@@ -159,13 +157,12 @@ namespace Provider.Filter
                         }
                         else if (m1!=null && model!=null && !(model is SessionModel))
                         {
-                            var m = m1 as ProgramModel;
-                            if (m.Id.Equals(model.Id) && m.TypeId.Equals(model.TypeId))
+                            if (m1.Id.Equals(model.Id) && m1.TypeId.Equals(model.TypeId))
                             {
                                 viewModel.IsSelected = true;
                                 // Here the row's own model is returned instead of the one passed
                                 // in.
-                                return m;
+                                return m1;
                             }
                         }
                         
