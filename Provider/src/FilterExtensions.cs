@@ -33,8 +33,7 @@ namespace Provider
             if (filterDAL.IsGroupActive(groupId, siteId))
             {
                 var childGroupList = filterDAL.GetChildOrgGroupList(groupId, siteId);
-                var filteredChildren = unfilterChildren.Where(x => comparison(x, childGroupList)).ToList();
-                return filteredChildren;
+                return unfilterChildren.Where(x => comparison(x, childGroupList)).ToList();
             }
             return unfilterChildren;
         }
@@ -48,8 +47,7 @@ namespace Provider
             BasicFilter selectedFilter = localFilter == null ? App.CurrentFilter.Basic : localFilter;
             if (selectedFilter !=null)
             {
-                var filteredChildren = unfilterChildren.Where(x => comparison(x, selectedFilter)).ToList();
-                return filteredChildren;
+                return unfilterChildren.Where(x => comparison(x, selectedFilter)).ToList();
             }
             return unfilterChildren;
         }

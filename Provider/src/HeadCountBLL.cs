@@ -124,8 +124,7 @@ namespace Provider
             var hcLineDAL = new HeadCountLineDAL(App.DB);
             // Keeps only head counts of the type for this action taken on the same calendar day;
             // the time of day is ignored.
-            var result = hcDAL.Get(siteId, id, hcGuid, isdirty).Where(x => x.TypeId == ActionNameType.GetHeadCountTypeIdBySignOutAction(actionName).Value && x.HeadCountOn.Date.Equals(selectedDate.Date)).ToList();
-            return result;
+            return hcDAL.Get(siteId, id, hcGuid, isdirty).Where(x => x.TypeId == ActionNameType.GetHeadCountTypeIdBySignOutAction(actionName).Value && x.HeadCountOn.Date.Equals(selectedDate.Date)).ToList();
         }
 
         public async Task<HeadCountModel> UpdateTableInDB(HeadCountModel hcModel, DataSubmission.Action action)

@@ -118,9 +118,7 @@ namespace Provider {
 		/// </summary>
 		private async Task<bool> AttemptAccessSite() {
 			var bll = new SiteBLL();
-			var site = new AccessSite();
-			// The initial AccessSite is discarded, because the out parameter overwrites it.
-			var isAccessible = bll.IsAccessible(out site, Settings.CurrentSiteId, App.CurrentUser);
+			var isAccessible = bll.IsAccessible(out var site, Settings.CurrentSiteId, App.CurrentUser);
 			AppLogger.Instance.AddLog(AppLogLevel.Information, "LoginPage", "LoginPage", "isAccessible", isAccessible == null ? "NULL" : isAccessible.ToString());
 			if (isAccessible == null) {
 				return true;

@@ -216,9 +216,7 @@ namespace Provider
 
         private View GetEmptyLayout()
         {
-            StackLayout layout = new StackLayout();
-
-            return layout;
+            return new StackLayout();
         }
 
         private View GetLogo()

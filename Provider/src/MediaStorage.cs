@@ -64,8 +64,7 @@ namespace Provider
         /// <returns>The all files.</returns>
         public string[] GetAllFiles()
         {
-            string[] files = Directory.GetFiles(Path);
-            return files;
+            return Directory.GetFiles(Path);
         }
 
         /// <summary>

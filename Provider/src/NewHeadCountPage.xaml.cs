@@ -147,8 +147,7 @@ namespace Provider
             {
                 if (result is OrgGroup)
                 {
-                    var group = result as OrgGroup;
-                    filterViewModel.Group = group;
+                    filterViewModel.Group = result as OrgGroup;
                 }
             }
             else
@@ -166,13 +165,11 @@ namespace Provider
             {
                 if (result is SessionModel)
                 {
-                    var session = result as SessionModel;
-                    Program = session;
+                    Program = result as SessionModel;
                 }
                 else if (result is ProgramModel)
                 {
-                    var pro = result as ProgramModel;
-                    Program = pro;
+                    Program = result as ProgramModel;
                 }
             }
             else

@@ -20,8 +20,7 @@ namespace Provider.Filter
         {
             foreach (View controll in container.Children)
             {
-                var controllBindingContext = controll.BindingContext;
-                if (controllBindingContext is ProgramViewModel viewModel)
+                if (controll.BindingContext is ProgramViewModel viewModel)
                 {
                     viewModel.IsSelected = false;
                 }
