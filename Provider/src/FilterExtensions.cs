@@ -71,10 +71,10 @@ namespace Provider
                 return false;
             }, filterOrgGroup);
 
-            return Filter(filterAfterGrouping, (Child, Filter) =>
+            return Filter(filterAfterGrouping, (child, basicFilter) =>
             {
-                var isInAgeRange = filterBLL.IsAgeWithin(Filter, Child.Age);
-                var isInGender = filterBLL.IsSameGender(Filter, Child.GenderId);
+                var isInAgeRange = filterBLL.IsAgeWithin(basicFilter, child.Age);
+                var isInGender = filterBLL.IsSameGender(basicFilter, child.GenderId);
                 return isInAgeRange && isInGender;
             }, filterBasic);
         }
@@ -96,12 +96,12 @@ namespace Provider
 
             // Rows without an attached Child are always dropped here, but they survive when there
             // is no basic filter. AppendChild should run first.
-            return Filter(filterAfterGrouping, (Attendance, Filter) =>
+            return Filter(filterAfterGrouping, (attendance, basicFilter) =>
             {
-                if (Attendance.Child != null)
+                if (attendance.Child != null)
                 {
-                    var isInAgeRange = filterBLL.IsAgeWithin(Filter, Attendance.Child.Age);
-                    var isInGender = filterBLL.IsSameGender(Filter, Attendance.Child.GenderId);
+                    var isInAgeRange = filterBLL.IsAgeWithin(basicFilter, attendance.Child.Age);
+                    var isInGender = filterBLL.IsSameGender(basicFilter, attendance.Child.GenderId);
                     return isInAgeRange && isInGender;
                 }
                 return false;

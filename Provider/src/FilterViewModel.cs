@@ -64,7 +64,7 @@ namespace Provider
             Group = null;
         }
 
-        public FilterViewModel(BasicFilter basic, OrgGroup groupF)
+        public FilterViewModel(BasicFilter basic, OrgGroup group)
         {
             // With no saved filter, start from the default age range, no gender, and the current
             // site and user. This needs App.CurrentUser to be set.
@@ -84,7 +84,7 @@ namespace Provider
                 // A copy: the caller's filter changes only when the page applies it.
                 Basic = new BasicFilter { SiteId = basic.SiteId, UserId = basic.UserId, Key = basic.Key, FromAge = basic.FromAge, ToAge = basic.ToAge, GenderId = basic.GenderId };
             }
-            Group = groupF;
+            Group = group;
         }
 
         public string GroupName

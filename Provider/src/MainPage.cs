@@ -145,9 +145,8 @@ namespace Provider
             grid.Children.Add(GetLogo(), 1, 3, 0, 2);
 
             int maxColumnSize = 4;
-            // x is the grid row and y the grid column, despite the names; tiles start at row 2,
-            // column 0.
-            int x = 2, y = 0;
+            // Tiles start at row 2, column 0.
+            int row = 2, column = 0;
 
             foreach (string actionString in actions)
             {
@@ -193,17 +192,16 @@ namespace Provider
                                 }
                             }
                         };
-                        // Grid.Children.Add takes (view, column, row), which is why y comes before
-                        // x.
-                        grid.Children.Add(stackLayout, y, x);
-                        y++;
+                        // Grid.Children.Add takes (view, column, row).
+                        grid.Children.Add(stackLayout, column, row);
+                        column++;
 
                         // After four tiles the column resets and the next tile moves down a row,
                         // e.g. the fifth granted tile lands at row 3, column 0.
-                        if (y >= maxColumnSize)
+                        if (column >= maxColumnSize)
                         {
-                            y = 0;
-                            x++;
+                            column = 0;
+                            row++;
                         }
 
                         break;

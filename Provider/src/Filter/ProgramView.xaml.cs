@@ -52,8 +52,8 @@ namespace Provider.Filter
                 OrgGroup =  filter.Group
             });
 
-            var action = new RollCallBLL();
-            RollCallBLL.ActionTakenFrom actionTaken = action.GetActionTakenFrom(actionName);
+            var rollCallBLL = new RollCallBLL();
+            RollCallBLL.ActionTakenFrom actionTaken = rollCallBLL.GetActionTakenFrom(actionName);
 
 
             // An empty result shows one centred message instead of rows, whatever the roll call

@@ -115,9 +115,9 @@ namespace Provider.Pages.Booking.Express.ExistingChild.ViewModel
                         ChildBLL bll = new ChildBLL();
                         var children = bll.GetAll(isActive: true);
 
-                        var parentBLL = new ParentDAL();
+                        var parentDAL = new ParentDAL();
                         var parentIds = children.Select(x => x.ParentId);
-                        var parents = parentBLL.GetParents(parentIds,isActive:true);
+                        var parents = parentDAL.GetParents(parentIds,isActive:true);
 
                         foreach (var child in children)
                         {
