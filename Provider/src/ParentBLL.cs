@@ -42,21 +42,21 @@ namespace Provider
                     // already in local storage.
                     if (isAllowMediaDownload)
                     {
-                        var defaultResult = await HttpUtil.GetRemoteFile(string.Format(Constants.MediaRoot, pContact.PhotoName));
+                        var responseFile = await HttpUtil.GetRemoteFile(string.Format(Constants.MediaRoot, pContact.PhotoName));
                         // Any status other than NotFound still goes to SaveFile, so other failed
                         // responses reach the queue only through an empty SaveFile result.
-                        if (defaultResult.StatusCode != HttpStatusCode.NotFound)
+                        if (responseFile.StatusCode != HttpStatusCode.NotFound)
                         {
                             // An empty path from SaveFile means the file was not stored; the photo
                             // name is kept and the file is queued for a later retry.
-                            if (string.IsNullOrEmpty(await storage.SaveFile(defaultResult.Data, pContact.PhotoName)) && !string.IsNullOrEmpty(pContact.PhotoName))
+                            if (string.IsNullOrEmpty(await storage.SaveFile(responseFile.Data, pContact.PhotoName)) && !string.IsNullOrEmpty(pContact.PhotoName))
                             {
                                 AppLogger.Instance.AddLog(AppLogLevel.Warning, nameof(ParentBLL), nameof(Save),
                                                           $"Unable to parent contact image (Id: {pContact.Id})", "");
                                 queue.SaveData(folderType, new MediaQueueData() { SiteId = siteId, FileName = pContact.PhotoName });
                             }
                         }
-                        else if (defaultResult.StatusCode == HttpStatusCode.NotFound)
+                        else if (responseFile.StatusCode == HttpStatusCode.NotFound)
                         {
                             // A photo missing on the server is dropped from the contact, so it is
                             // neither saved nor queued.
@@ -220,13 +220,13 @@ namespace Provider
             // Notes are returned only if the selected contact belongs to this parent; otherwise
             // the list is empty.
             if (this.Get(parent, null, null, null).Any(x => x.ContactId == selectedContact))
-                return this.GetNearExpireParentNodes(siteId, parent, null);
+                return this.GetUnexpiredParentNotes(siteId, parent, null);
             else return new List<ParentNoteModel>();
         }
 
         /** Get parent notes that have not expired yet
             */
-        public IList<ParentNoteModel> GetNearExpireParentNodes(int siteId, int parentId, bool? isActive)
+        public IList<ParentNoteModel> GetUnexpiredParentNotes(int siteId, int parentId, bool? isActive)
         {
             var siteDate = DateTimeCenter.GetSiteDate(siteId);
             var parentDAL = new ParentDAL();
