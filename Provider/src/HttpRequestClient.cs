@@ -11,7 +11,6 @@ using Plugin.DeviceInfo;
 using Plugin.DeviceInfo.Abstractions;
 using Provider.BLL.Model;
 using Xamarin.Forms;
-using Constants = Provider.Constants;
 
 namespace Provider {
 	/// <summary>
@@ -269,7 +268,7 @@ namespace Provider {
 				$"&notificationid={notificationId}" +
 				$"&Username={Uri.EscapeDataString(username ?? string.Empty)}" +
 				$"&Password={Uri.EscapeDataString(password ?? string.Empty)}" +
-				$"&AppVersion={Provider.Constants.AppVersion}"
+				$"&AppVersion={Constants.AppVersion}"
 				, Encoding.UTF8, "plain/text");
 
 			using (var client = new HttpClient()) {

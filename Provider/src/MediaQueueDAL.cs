@@ -12,7 +12,7 @@ namespace Provider
         /// <summary>
         /// Every queued media row for the site.
         /// </summary>
-        public System.Collections.Generic.IList<Provider.MediaQueueData> GetImaegs(int siteId)
+        public IList<MediaQueueData> GetImaegs(int siteId)
         {
             lock (Database.locker)
             {
