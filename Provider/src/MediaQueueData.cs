@@ -4,7 +4,7 @@ using System;
 namespace Provider
 {
     /// <summary>
-    /// A media file waiting to upload. The id is local and assigned by SQLite.
+    /// A media file waiting to download. The id is local and assigned by SQLite.
     /// </summary>
     public class MediaQueueData
     {
@@ -13,7 +13,7 @@ namespace Provider
         public int SiteId { get; set; }
         public string FileName { get; set; }
         /// <summary>
-        /// TypeId says which kind of media this is. The values are not defined in this file.
+        /// TypeId says which kind of media this is, as a MediaStorage.Type value.
         /// </summary>
         public int TypeId { get; set; }
         public DateTime DateCreated { get; set; }

@@ -156,7 +156,7 @@ namespace Provider.Pages.Booking.Express.ExistingChild.ViewModel
                     page.ResultAction = this;
 
                     var bookingBll = new BookingBLL();
-                    // The device date is passed in, but the shown GetQuickBookingSessions only
+                    // The device date is passed in, but GetQuickBookingSessions only
                     // uses the current site id.
                     var result = await bookingBll.GetQuickBookingSessions(DateTimeCenter.GetDeviceDate());
                     if (result.IsSuccess)
