@@ -327,9 +327,8 @@ namespace Provider
             }
             else
             {
-                // The condition checks HasValue twice. In effect it keeps contacts whose CanPickup
-                // is set to false, and a null value is left out.
-                return model.Where(x => x.CanPickup.HasValue && x.CanPickup.HasValue ? !x.CanPickup.Value : false).ToList();
+                // Keeps contacts whose CanPickup is set to false; a null value is left out.
+                return model.Where(x => x.CanPickup.HasValue ? !x.CanPickup.Value : false).ToList();
             }
         }
 
